@@ -52,6 +52,37 @@ namespace Acupwnture
     }
 
     /// <summary>
+    /// The five elements a piece can be. The order matches the textures, bars and sheens.
+    /// </summary>
+    public enum Element
+    {
+        Fire = 0,
+        Metal = 1,
+        Earth = 2,
+        Water = 3,
+        Wood = 4,
+    }
+
+    /// <summary>
+    /// Cell codes of the grid: the five elements, burned coal and the six ice blocks.
+    /// </summary>
+    public enum ElementState
+    {
+        Fire = 0,
+        Metal = 1,
+        Stone = 2,
+        Water = 3,
+        Wood = 4,
+        FireSpecial = 8,
+        Ice1 = 9,
+        Ice2 = 10,
+        Ice3 = 11,
+        Ice4 = 12,
+        Ice5 = 13,
+        Ice6 = 14,
+    }
+
+    /// <summary>
     /// List of possible transition states.
     /// </summary>
     public enum ScreenState

@@ -78,7 +78,7 @@ namespace Acupwnture
                         }
                     }
 
-                    if (AnimationState == Animation.Grid)
+                    if (AnimationState == Animation.None)
                     {
                         float elapsedTime = (float)gameTime.ElapsedGameTime.TotalSeconds;
                         ConvertFreeze();
@@ -362,7 +362,7 @@ namespace Acupwnture
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
             // everything is drawn in order of layers
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);
             // draws the grid and orb backgrounds

@@ -31,7 +31,7 @@ namespace Acupwnture
             // the base class renders.
             SpriteBatch sp = this.ScreenManager.SpriteBatch;
             base.Draw(gameTime);
-            sp.Begin();
+            sp.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // Exactly five rows, 80 pixels apart from y = 180; PlayerName5 and Time5 must each
             // hold at least five entries.

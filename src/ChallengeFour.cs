@@ -115,7 +115,7 @@ namespace Acupwnture
                     }
 
 
-                    if (AnimationState == Animation.Normal)
+                    if (AnimationState == Animation.None)
                     {
 
                         float timeElapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
@@ -460,7 +460,7 @@ namespace Acupwnture
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
 
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);

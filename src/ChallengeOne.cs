@@ -404,7 +404,7 @@ namespace Acupwnture
         public override void Draw(GameTime gameTime)
         {
             SpriteBatch sp = this.ScreenManager.SpriteBatch;
-            sp.Begin();
+            sp.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             sp.Draw(backgroundTexture, backgroundPosition, Color.White);
             sp.Draw(gridTexture, gridPosition, Color.White);
             sp.Draw(nextBoxTexture, nextBoxPosition, Color.White);

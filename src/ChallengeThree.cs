@@ -1147,7 +1147,7 @@ namespace Acupwnture
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);
             spriteBatch.Draw(gridTexture, gridPosition, Color.White);
@@ -1192,7 +1192,7 @@ namespace Acupwnture
 
             // A second batch is opened after base.Draw, so lightning, wood and the chain text are
             // drawn on top of whatever the base screen draws.
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             if (lightningOn)
             {

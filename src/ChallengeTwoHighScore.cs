@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 
 namespace Acupwnture
@@ -27,7 +26,7 @@ namespace Acupwnture
             base.Draw(gameTime);
 
             // draws high score text and numbers
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             for (int i = 0; i < 5; i++)
             {
                 // frame one
@@ -36,13 +35,13 @@ namespace Acupwnture
 
                 for (int j = 1; j <= 8; j++)
                 {
-                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.PlayerName2[i], new Vector2(301 + j, (181 + j) + (i * 80)), new Color(64, 64, 64, (byte)(alpha / 2)), 0, Vector2.Zero, .3888889f, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.PlayerName2[i], new Vector2(301 + j, (181 + j) + (i * 80)), new Color(64, 64, 64, (int)(alpha / 2)), 0, Vector2.Zero, .3888889f, SpriteEffects.None, 0);
                 }
 
                 spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.PlayerName2[i], new Vector2(300, 180 + (i * 80)), new Color(255, 255, 255, alpha), 0, Vector2.Zero, .3888889f, SpriteEffects.None, 0);
                 // A second font at alpha/2.5 is laid over the white text. Rows are 80 pixels
                 // apart, starting at y 180.
-                spriteBatch.DrawString(Fonts.WinScreenFont, StageData.PlayerName2[i], new Vector2(300, 180 + (i * 80)), new Color(255, 255, 255, (byte)(alpha / 2.5f)), 0, Vector2.Zero, .3888889f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFont, StageData.PlayerName2[i], new Vector2(300, 180 + (i * 80)), new Color(255, 255, 255, (int)(alpha / 2.5f)), 0, Vector2.Zero, .3888889f, SpriteEffects.None, 0);
                 
                 // frame two
                 spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.Time2[i].ToString("#000.0") + "sec", new Vector2(699, 179 + (i * 80)), new Color(0, 0, 0, alpha), 0, Vector2.Zero, .3888889f, SpriteEffects.None, 0);
@@ -50,11 +49,11 @@ namespace Acupwnture
 
                 for (int j = 1; j <= 8; j++)
                 {
-                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.Time2[i].ToString("#000.0") + "sec", new Vector2(701 + j, (181 + j) + (i * 80)), new Color(64, 64, 64, (byte)(alpha / 2)), 0, Vector2.Zero, .3888889f, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.Time2[i].ToString("#000.0") + "sec", new Vector2(701 + j, (181 + j) + (i * 80)), new Color(64, 64, 64, (int)(alpha / 2)), 0, Vector2.Zero, .3888889f, SpriteEffects.None, 0);
                 }
 
                 spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.Time2[i].ToString("#000.0") + "sec", new Vector2(700, 180 + (i * 80)), new Color(255, 255, 255, alpha), 0, Vector2.Zero, .3888889f, SpriteEffects.None, 0);
-                spriteBatch.DrawString(Fonts.WinScreenFont, StageData.Time2[i].ToString("#000.0") + "sec", new Vector2(700, 180 + (i * 80)), new Color(255, 255, 255, (byte)(alpha / 2.5f)), 0, Vector2.Zero, .3888889f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFont, StageData.Time2[i].ToString("#000.0") + "sec", new Vector2(700, 180 + (i * 80)), new Color(255, 255, 255, (int)(alpha / 2.5f)), 0, Vector2.Zero, .3888889f, SpriteEffects.None, 0);
             }
             spriteBatch.End();
         }

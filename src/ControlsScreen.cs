@@ -61,7 +61,7 @@ namespace Acupwnture
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
             Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             // The background is drawn at the origin with no scaling, so it is meant to fill the
             // viewport at its own size.
             spriteBatch.Draw(backgroundTexture,

@@ -904,7 +904,7 @@ namespace Acupwnture
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
             
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);
             spriteBatch.Draw(gridTexture, gridPosition, Color.White);
@@ -954,7 +954,7 @@ namespace Acupwnture
                                 }
                                 else
                                 {
-                                    spriteBatch.Draw(pieceTextures[gridSize[row, col]], destRect, sourceRect, new Color(255, 255, 255, (byte)(255 - ((sandDurationTimer - 16) * 51))));
+                                    spriteBatch.Draw(pieceTextures[gridSize[row, col]], destRect, sourceRect, new Color(255, 255, 255, (int)(255 - ((sandDurationTimer - 16) * 51))));
                                 }
                             }
                         }
@@ -987,7 +987,7 @@ namespace Acupwnture
                         }
                         else
                         {
-                            spriteBatch.Draw(lightningSpriteSheet, destRect, sourceRect, new Color(255, 255, 255, (byte)(255 - ((lightningDurationTimer - 16) * 51))));
+                            spriteBatch.Draw(lightningSpriteSheet, destRect, sourceRect, new Color(255, 255, 255, (int)(255 - ((lightningDurationTimer - 16) * 51))));
                         }
                     }
                 }

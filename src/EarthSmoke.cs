@@ -40,7 +40,7 @@ namespace Acupwnture
 
             
 
-            spriteBlendMode = SpriteBlendMode.AlphaBlend;
+            spriteBlendMode = BlendState.AlphaBlend;
         }
         protected override void InitializeParticle(Particles p, Vector2 where)
         {

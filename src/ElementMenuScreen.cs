@@ -701,7 +701,7 @@ namespace Acupwnture
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
             Viewport viewport = this.ScreenManager.GraphicsDevice.Viewport;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // Draw the background.
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);

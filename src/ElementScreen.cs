@@ -165,7 +165,7 @@ namespace Acupwnture
 
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             spriteBatch.DrawString(Fonts.WinScreenFontWhite, destroys, new Vector2(159, 399), Color.Black,
                                      0f, Vector2.Zero, 0.5f, SpriteEffects.None, 0f);

@@ -1286,9 +1286,9 @@ namespace Acupwnture
                                             chainMult *= 1.5f;
                                             chain++;
 
-                                            if (chain > GamePlayScreen.MaxChain)
+                                            if (chain > MaxChain)
                                             {
-                                                GamePlayScreen.MaxChain = chain;
+                                                MaxChain = chain;
                                             }
 
                                             WriteGemsToGrid();
@@ -1889,7 +1889,7 @@ namespace Acupwnture
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);
 
             spriteBatch.Draw(gridTexture, gridPosition, Color.White);
@@ -1930,7 +1930,7 @@ namespace Acupwnture
                                 {
                                     // Sand fades out over its last 4 s. Alpha goes from 255 to 0
                                     // at 63.75 per second, for example 127 at 18 s.
-                                    spriteBatch.Draw(GamePlayScreen.pieceTextures[gridSize[i, j]], destRect, sourceRect, new Color(255, 255, 255, (byte)(255 - (sandDurationTimer - 16f) * 63.75f)));
+                                    spriteBatch.Draw(GamePlayScreen.pieceTextures[gridSize[i, j]], destRect, sourceRect, new Color(255, 255, 255, (int)(255 - (sandDurationTimer - 16f) * 63.75f)));
                                 }
                                 else
                                 {
@@ -2036,7 +2036,7 @@ namespace Acupwnture
                         {
                             // Lightning fades at 51 per second from 16 s, so it reaches 51, not 0,
                             // at 20 s. This branch also runs when lightningDurationTimer is 0.
-                            spriteBatch.Draw(lightningSpriteSheet, destRect, sourceRect, new Color(255, 255, 255, (byte)(255 - (lightningDurationTimer - 16f) * 51)));
+                            spriteBatch.Draw(lightningSpriteSheet, destRect, sourceRect, new Color(255, 255, 255, (int)(255 - (lightningDurationTimer - 16f) * 51)));
                         }
                         
                     }
@@ -2160,7 +2160,7 @@ namespace Acupwnture
 
             base.Draw(gameTime);
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             if ((int)GamePlayScreen.AnimationState == 0 || GamePlayScreen.AnimationState == Animation.Piece)
             {

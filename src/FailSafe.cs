@@ -132,7 +132,7 @@ namespace Acupwnture
                     // While recharging, alpha is 128 + 8.5333 × cooldown, and 8.5333 is 128/15. A
                     // cooldown of 0 gives 128 (half), 7.5 gives 192 and 15 gives 255. A cooldown
                     // above about 15 goes past 255 in the byte cast.
-                    spriteBatch.Draw(GamePlayScreen.pieceTextures[6], startingPosition + new Vector2(-55 * i, 0), new Color(255, 255, 255, (byte)(128 + 8.53333333f * failsafeCooldown)));
+                    spriteBatch.Draw(GamePlayScreen.pieceTextures[6], startingPosition + new Vector2(-55 * i, 0), new Color(255, 255, 255, (int)(128 + 8.53333333f * failsafeCooldown)));
                 }
 
             }

@@ -738,7 +738,7 @@ namespace Acupwnture
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);
             spriteBatch.Draw(gridTexture, gridPosition, Color.White);
             spriteBatch.Draw(nextBoxTexture, nextBoxPosition, Color.White);
@@ -784,7 +784,7 @@ namespace Acupwnture
                                 else
                                 {
                                     spriteBatch.Draw(pieceTextures[gridSize[i, j]], destRect, sourceRect,
-                                                 new Color(255, 255, 255, (byte)(255 - (sandDurationTimer - 16.0f) * 51.0f)));
+                                                 new Color(255, 255, 255, (int)(255 - (sandDurationTimer - 16.0f) * 51.0f)));
                                 }
                             }
                             #endregion

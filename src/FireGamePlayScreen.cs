@@ -622,7 +622,7 @@ namespace Acupwnture
         {
             SpriteBatch spriteBatch = this.ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             //Draws background first
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);

@@ -1071,7 +1071,7 @@ namespace Acupwnture
     {
         SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-        spriteBatch.Begin();
+        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
         // Draw the background, grid, and piece.
         spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);
         spriteBatch.Draw(gridTexture, gridPosition, Color.White);

@@ -1062,7 +1062,7 @@ namespace Acupwnture
         public override void Draw(GameTime gameTime)
         {                     
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);
             spriteBatch.Draw(gridTexture, gridPosition, Color.White);

@@ -1257,7 +1257,7 @@ namespace Acupwnture
         public override void Draw(GameTime gameTime)
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);
             spriteBatch.Draw(gridTexture, gridPosition, Color.White);
@@ -1324,7 +1324,7 @@ namespace Acupwnture
 
             // A second batch draws the tree and the chain text over everything that base.Draw
             // renders.
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             if (AnimationState == Animation.Tree || AnimationState == Animation.Done)
             {
                 Vector2 woodPosition = Piece.startingPiecePosition + Piece.GridCoordinates(11, 0) + new Vector2(0, -15);

@@ -327,7 +327,7 @@ namespace Acupwnture
                 loseString = "Game Over";
             }
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // Both banners share this one measurement. The banner not in play stays 600 pixels up,
             // off a 720-high screen.

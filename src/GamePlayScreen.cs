@@ -3048,7 +3048,7 @@ namespace Acupwnture
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             //Draws the level/mode label on the upper right hand of the game screen
             if (MainMenuScreen.gameMode == GameMode.Standard || MainMenuScreen.gameMode == GameMode.Endless)
@@ -3157,7 +3157,7 @@ namespace Acupwnture
                 // The negative sign turns the segment counter-clockwise as the gauge fills.
                 spriteBatch.Draw(topSilverEnemyBar, 
                     new Rectangle(768 + topSilverEnemyBar.Width / 2 + 98, 216 + topSilverEnemyBar.Height / 2, topSilverEnemyBar.Width, topSilverEnemyBar.Height),
-                    null, new Color(255, 255, 255, topAlpha),  (float)(-(0.0174532925199433 * tierOneScale)), new Vector2(topSilverEnemyBar.Width / 2, topSilverEnemyBar.Height / 2), SpriteEffects.None, 0);
+                    null, new Color(255, 255, 255, (int)topAlpha),  (float)(-(0.0174532925199433 * tierOneScale)), new Vector2(topSilverEnemyBar.Width / 2, topSilverEnemyBar.Height / 2), SpriteEffects.None, 0);
                 // Once the first tier reaches 120 degrees its silver cover is made fully
                 // transparent.
                 if (tierOneScale == 120)
@@ -3325,7 +3325,7 @@ namespace Acupwnture
             }
             //draw all animated smoke and explosions
             spriteBatch.End(); 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             if (AnimationState == Animation.Piece)
             {
                 fireSmoke.Draw(this, gameTime);
@@ -3338,7 +3338,7 @@ namespace Acupwnture
             spriteBatch.End();
             // Explosions are drawn with additive blending in a separate batch after the smoke, so
             // they brighten whatever lies under them.
-            spriteBatch.Begin(SpriteBlendMode.Additive);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
             if (AnimationState == Animation.Piece)
             {
                 fireExplosion.Draw(this, gameTime);

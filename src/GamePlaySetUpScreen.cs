@@ -304,7 +304,7 @@ namespace Acupwnture
         {
             SpriteBatch spriteBatch = this.ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // The title is rebuilt on every draw from the current mode. If the mode matches none
             // of these, it keeps its last value and stays null before the first match, which would
@@ -349,18 +349,18 @@ namespace Acupwnture
             for (int i = -6; i <= 6; i++)
             {
                 if (i < (-3) || i > 3)
-                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, stageScreen, new Vector2((1280 - textSize.X + i) / 2, (720 - textSize.Y + i) / 2 + levelHeight), new Color(64, 64, 64, transitionAlpha));
+                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, stageScreen, new Vector2((1280 - textSize.X + i) / 2, (720 - textSize.Y + i) / 2 + levelHeight), new Color(64, 64, 64, (int)transitionAlpha));
             }
 
             for (int i = -3; i <= 3; i++)
             {
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, stageScreen, new Vector2((1280 - textSize.X + i) / 2, (720 - textSize.Y + i) / 2 + levelHeight), new Color(0, 0, 0, transitionAlpha));
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, stageScreen, new Vector2((1280 - textSize.X + i) / 2, (720 - textSize.Y + i) / 2 + levelHeight), new Color(0, 0, 0, (int)transitionAlpha));
             }
 
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, stageScreen, new Vector2((1280 - textSize.X) / 2, (720 - textSize.Y) / 2 + levelHeight), new Color(255, 255, 255, transitionAlpha));
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, stageScreen, new Vector2((1280 - textSize.X) / 2, (720 - textSize.Y) / 2 + levelHeight), new Color(255, 255, 255, (int)transitionAlpha));
 
             // 0.549... is 140/255, so this overlay gets about 55% of the title's current alpha.
-            spriteBatch.DrawString(Fonts.WinScreenFont, stageScreen, new Vector2((1280 - textSize.X) / 2, (720 - textSize.Y) / 2 + levelHeight), new Color(255, 255, 255, (byte)(0.54901960784313725490196078431373f * transitionAlpha)));
+            spriteBatch.DrawString(Fonts.WinScreenFont, stageScreen, new Vector2((1280 - textSize.X) / 2, (720 - textSize.Y) / 2 + levelHeight), new Color(255, 255, 255, (int)(0.54901960784313725490196078431373f * transitionAlpha)));
 
             for (int i = -6; i <= 6; i++)
             {
@@ -376,7 +376,7 @@ namespace Acupwnture
             spriteBatch.DrawString(Fonts.WinScreenFontWhite, three, new Vector2((1280 - textSize1.X) / 2, (720 - textSize1.Y) / 2), Color.White, 0.0f, Vector2.Zero, threeScale / 20f, SpriteEffects.None, 0.0f);
 
             // With the full alpha of 255, this overlay works out to 140.
-            spriteBatch.DrawString(Fonts.WinScreenFont, three, new Vector2((1280 - textSize1.X) / 2, (720 - textSize1.Y) / 2), new Color(255, 255, 255, (byte)(0.54901960784313725490196078431373f * 255)), 0.0f, Vector2.Zero, threeScale / 20f, SpriteEffects.None, 0.0f);
+            spriteBatch.DrawString(Fonts.WinScreenFont, three, new Vector2((1280 - textSize1.X) / 2, (720 - textSize1.Y) / 2), new Color(255, 255, 255, (int)(0.54901960784313725490196078431373f * 255)), 0.0f, Vector2.Zero, threeScale / 20f, SpriteEffects.None, 0.0f);
 
             for (int i = -6; i <= 6; i++)
             {
@@ -391,7 +391,7 @@ namespace Acupwnture
 
             spriteBatch.DrawString(Fonts.WinScreenFontWhite, two, new Vector2((1280 - textSize2.X) / 2, (720 - textSize2.Y) / 2), Color.White, 0.0f, Vector2.Zero, twoScale / 20f, SpriteEffects.None, 0.0f);
 
-            spriteBatch.DrawString(Fonts.WinScreenFont, two, new Vector2((1280 - textSize2.X) / 2, (720 - textSize2.Y) / 2), new Color(255, 255, 255, (byte)(0.54901960784313725490196078431373f * 255)), 0.0f, Vector2.Zero, twoScale / 20f, SpriteEffects.None, 0.0f);
+            spriteBatch.DrawString(Fonts.WinScreenFont, two, new Vector2((1280 - textSize2.X) / 2, (720 - textSize2.Y) / 2), new Color(255, 255, 255, (int)(0.54901960784313725490196078431373f * 255)), 0.0f, Vector2.Zero, twoScale / 20f, SpriteEffects.None, 0.0f);
 
             for (int i = -6; i <= 6; i++)
             {
@@ -406,7 +406,7 @@ namespace Acupwnture
 
             spriteBatch.DrawString(Fonts.WinScreenFontWhite, one, new Vector2((1280 - textSize3.X) / 2, (720 - textSize3.Y) / 2), Color.White, 0.0f, Vector2.Zero, oneScale / 20f, SpriteEffects.None, 0.0f);
 
-            spriteBatch.DrawString(Fonts.WinScreenFont, one, new Vector2((1280 - textSize3.X) / 2, (720 - textSize3.Y) / 2), new Color(255, 255, 255, (byte)(0.54901960784313725490196078431373f * 255)), 0.0f, Vector2.Zero, oneScale / 20f, SpriteEffects.None, 0.0f);
+            spriteBatch.DrawString(Fonts.WinScreenFont, one, new Vector2((1280 - textSize3.X) / 2, (720 - textSize3.Y) / 2), new Color(255, 255, 255, (int)(0.54901960784313725490196078431373f * 255)), 0.0f, Vector2.Zero, oneScale / 20f, SpriteEffects.None, 0.0f);
 
             for (int i = -6; i <= 6; i++)
             {
@@ -421,7 +421,7 @@ namespace Acupwnture
 
             spriteBatch.DrawString(Fonts.WinScreenFontWhite, go, new Vector2((1280 - textSize4.X) / 2, (720 - textSize4.Y) / 2), Color.White, 0.0f, Vector2.Zero, goScale / 20f, SpriteEffects.None, 0.0f);
 
-            spriteBatch.DrawString(Fonts.WinScreenFont, go, new Vector2((1280 - textSize4.X) / 2, (720 - textSize4.Y) / 2), new Color(255, 255, 255, (byte)(0.54901960784313725490196078431373f * 255)), 0.0f, Vector2.Zero, goScale / 20f, SpriteEffects.None, 0.0f);
+            spriteBatch.DrawString(Fonts.WinScreenFont, go, new Vector2((1280 - textSize4.X) / 2, (720 - textSize4.Y) / 2), new Color(255, 255, 255, (int)(0.54901960784313725490196078431373f * 255)), 0.0f, Vector2.Zero, goScale / 20f, SpriteEffects.None, 0.0f);
 
             spriteBatch.End();
 

@@ -1058,7 +1058,7 @@ namespace Acupwnture
             SpriteBatch spriteBatch = this.ScreenManager.SpriteBatch;
             Viewport viewport = this.ScreenManager.GraphicsDevice.Viewport;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             spriteBatch.Draw(backgroundTexture, new Vector2(backgroundPosition.X,
                 backgroundPosition.Y + backgroundIncrement), Color.White);
 

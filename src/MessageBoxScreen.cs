@@ -73,7 +73,7 @@ namespace Acupwnture
         {
             ContentManager content = ScreenManager.Game.Content;
             Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
-            backgroundTexture = content.Load<Texture2D>("Graphics\\ConfirmBox");
+            backgroundTexture = content.Load<Texture2D>("Graphics/ConfirmBox");
             // Centres the box using integer division, so an odd leftover width or height drops the
             // half pixel instead of producing a fractional position.
             backgroundPosition = new Vector2((viewport.Width - backgroundTexture.Width) / 2, (viewport.Height - backgroundTexture.Height) / 2);
@@ -152,7 +152,7 @@ namespace Acupwnture
             // to centre it.
             Vector2 textPosition = (viewportSize - textSize/3) / 2;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);
 
             // Draw the message box text.

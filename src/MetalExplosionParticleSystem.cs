@@ -42,7 +42,7 @@ namespace Acupwnture
             maxRotationSpeed = MathHelper.PiOver4;
 
             // customize the blending mode
-            spriteBlendMode = SpriteBlendMode.Additive;
+            spriteBlendMode = BlendState.Additive;
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using ScreenManagment;
 
 namespace Acupwnture
 {
@@ -562,7 +561,7 @@ namespace Acupwnture
                     switch (GamePlayScreen.AnimationState)
                     {
                         #region case-0 game running
-                        case Animation.Idle:
+                        case Animation.None:
 
 
                             #region timer/collision code
@@ -966,7 +965,7 @@ namespace Acupwnture
             #region draw methods to draw the game
             #region start of main code drawing
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             //Grid
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);
@@ -1014,7 +1013,7 @@ namespace Acupwnture
                         else
                             //fading out we start at 16 seconds
                             spriteBatch.Draw(lightningSpriteSheet, destRect, sourceRect, new Color(255, 255, 255,
-                                (byte)(255 - (lightningDurationTimer - 16) * 51)));
+                                (int)(255 - (lightningDurationTimer - 16) * 51)));
                     }
                 }
             }
@@ -1093,7 +1092,7 @@ namespace Acupwnture
             maxRotationSpeed = MathHelper.PiOver4;
 
 
-            spriteBlendMode = SpriteBlendMode.AlphaBlend;
+            spriteBlendMode = BlendState.AlphaBlend;
         }
 
         protected override void InitializeParticle(Particles p, Vector2 where)
@@ -1144,7 +1143,7 @@ namespace Acupwnture
             maxRotationSpeed = MathHelper.PiOver4;
 
 
-            spriteBlendMode = SpriteBlendMode.Additive;
+            spriteBlendMode = BlendState.Additive;
         }
         /// <summary>
         /// Initialize the ParticleSystem; no texture is loaded here.

@@ -602,7 +602,7 @@ namespace Acupwnture
             // Alpha 230 of 255 dims the paused game heavily while leaving it slightly visible.
             ScreenManager.FadeBackBufferToBlack(230);
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             spriteBatch.Draw(boxTexture, boxPosition, Color.White);
 

@@ -31,7 +31,7 @@ namespace Acupwnture
             Microsoft.Xna.Framework.Content.ContentManager content = ScreenManager.Game.Content;
             Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
 
-            backgroundTexture = content.Load<Texture2D>(@"Graphics\ConfirmBox");
+            backgroundTexture = content.Load<Texture2D>("Graphics/ConfirmBox");
             // Centres the box: on a 1280-wide viewport a 600-wide texture sits at x = 340.
             backgroundPosition = new Vector2(
                 (viewport.Width - backgroundTexture.Width) / 2,
@@ -100,7 +100,7 @@ namespace Acupwnture
             // centring.
             Vector2 location = (vp - size / 3) / 2;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);
 
             spriteBatch.DrawString(Fonts.WinScreenFontWhite, message, location, Color.White, 0, Vector2.Zero, 1 / 3f, SpriteEffects.None, 0);

@@ -537,7 +537,7 @@ namespace Acupwnture
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
             // start drawing the game
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // DRAWS PIECES,GRID,AND NEXT BOX
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);

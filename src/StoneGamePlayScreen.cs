@@ -638,7 +638,7 @@ namespace Acupwnture
         public override void Draw(GameTime gameTime)
         {
             SpriteBatch spritebatch = this.ScreenManager.SpriteBatch;
-            spritebatch.Begin();
+            spritebatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             spritebatch.Draw(backgroundTexture, backgroundPosition, Color.White);
             spritebatch.Draw(gridTexture, gridPosition, Color.White);
@@ -676,7 +676,7 @@ namespace Acupwnture
                                     spritebatch.Draw(GamePlayScreen.pieceTextures[gridSize[i, j]], destRect, sourceRect, Color.White);
                                 // Draws a transparent color so sand "fades" from gem background
                                 else
-                                    spritebatch.Draw(GamePlayScreen.pieceTextures[gridSize[i, j]], destRect, sourceRect, new Color(255, 255, 255, (byte)(255f - (sandDurationTimer - 16f) * 51f)));
+                                    spritebatch.Draw(GamePlayScreen.pieceTextures[gridSize[i, j]], destRect, sourceRect, new Color(255, 255, 255, (int)(255f - (sandDurationTimer - 16f) * 51f)));
                             }
                         }
                     }

@@ -1029,7 +1029,7 @@ namespace Acupwnture
           // Create the spriteBatch                   
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);
             spriteBatch.Draw(gridTexture, gridPosition, Color.White);
@@ -1161,7 +1161,7 @@ namespace Acupwnture
                                 }
                                 else
                                 {
-                                    spriteBatch.Draw(GamePlayScreen.pieceTextures[gridSize[row, column]], destRect, sourceRect, new Color(255, 255, 255, (byte)(255 - ((sandDurationTimer-16) * 51))));
+                                    spriteBatch.Draw(GamePlayScreen.pieceTextures[gridSize[row, column]], destRect, sourceRect, new Color(255, 255, 255, (int)(255 - ((sandDurationTimer-16) * 51))));
                                 }
                             }
                         }

@@ -743,7 +743,7 @@ namespace Acupwnture
                                 {
                                     gemDropped = false;
                                     Gem(); //sets up an explosion
-                                    numberOfGems = FindMaxValue(); // looks for the highest int in the array to determine number of explosions
+                                    int numberOfGems = FindMaxValue(); // looks for the highest int in the array to determine number of explosions
                                     DropGem(numberOfGems);
 
                                     if (!gemDropped)
@@ -941,7 +941,7 @@ namespace Acupwnture
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             #region Draw Background and Grid
             // Draw the background image.

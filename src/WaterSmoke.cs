@@ -37,7 +37,7 @@ namespace Acupwnture
             minRotationSpeed = -MathHelper.PiOver4;
             maxRotationSpeed = MathHelper.PiOver4;
 
-            spriteBlendMode = SpriteBlendMode.AlphaBlend;
+            spriteBlendMode = BlendState.AlphaBlend;
         }
 
         protected override void InitializeParticle(Particles p, Vector2 where)

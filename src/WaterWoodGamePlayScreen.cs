@@ -1390,7 +1390,7 @@ namespace Acupwnture
         public override void Draw(GameTime gameTime)
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);
 
@@ -1477,7 +1477,7 @@ namespace Acupwnture
             spriteBatch.End();
             base.Draw(gameTime);
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             #region Down Wood Animation Draw
             if (GamePlayScreen.AnimationState == Animation.Tree || GamePlayScreen.AnimationState == Animation.Done)

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using GameStateManagement;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -1402,7 +1401,7 @@ namespace Acupwnture
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);
 
@@ -1444,7 +1443,7 @@ namespace Acupwnture
                                 // each second. At 18 s it is 255 - 2 * 51 = 153. Past 21 s the
                                 // byte cast would wrap around, but SandOff runs at 20 s and sandOn
                                 // is cleared then.
-                                spriteBatch.Draw(pieceTextures[gridSize[row, col]], destRect, sourceRect, new Color(255, 255, 255, (byte)(255f - ((sandDurationTimer - 16f) * 51f))));
+                                spriteBatch.Draw(pieceTextures[gridSize[row, col]], destRect, sourceRect, new Color(255, 255, 255, (int)(255f - ((sandDurationTimer - 16f) * 51f))));
                             }
                         }
                     }
@@ -1514,7 +1513,7 @@ namespace Acupwnture
                                 {
                                     // The alpha here is the same as in the sandOn branch above:
                                     // 255 - (t - 16) * 51, so 4 s of fade covers 255 → 0.
-                                    spriteBatch.Draw(pieceTextures[gridSize[row, col]], destRect, sourceRect, new Color(255, 255, 255, (byte)(255f - ((sandDurationTimer - 16f) * 51f))));
+                                    spriteBatch.Draw(pieceTextures[gridSize[row, col]], destRect, sourceRect, new Color(255, 255, 255, (int)(255f - ((sandDurationTimer - 16f) * 51f))));
                                 }
                             }
                         }
@@ -1563,7 +1562,7 @@ namespace Acupwnture
 
             base.Draw(gameTime);
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             #region AnimationDraws
             // Animation drawing
             if (AnimationState == Animation.None || AnimationState == Animation.Piece)

@@ -56,7 +56,7 @@ namespace Acupwnture
             minRotationSpeed = -MathHelper.PiOver2;
             maxRotationSpeed = MathHelper.PiOver2;
 
-            spriteBlendMode = SpriteBlendMode.Additive;
+            spriteBlendMode = BlendState.Additive;
         }
         public override void LoadContent()
         {

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.GamerServices;
 
 namespace Acupwnture
@@ -1284,7 +1283,7 @@ namespace Acupwnture
         {
             // setup
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // draw background room
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);
@@ -1328,7 +1327,7 @@ namespace Acupwnture
             // transfer any sprites needed on top of the screen, such as the pause screen
             base.Draw(gameTime);
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             if (GamePlayScreen.AnimationState == Animation.Tree || GamePlayScreen.AnimationState == Animation.Done)
             {
@@ -1378,7 +1377,7 @@ namespace Acupwnture
             spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((float)(1280 - size.X) / 2 - 1, 599), Color.Black, 0.0f, Vector2.Zero, .07f / 0.12f, SpriteEffects.None, 0);
             spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((float)(1280 - size.X) / 2 + 1, 601), Color.Black, 0.0f, Vector2.Zero, .07f / 0.12f, SpriteEffects.None, 0);
             spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((float)(1280 - size.X) / 2, 600), Color.White, 0.0f, Vector2.Zero, .07f / 0.12f, SpriteEffects.None, 0);
-            spriteBatch.DrawString(Fonts.WinScreenFont, chainAmount, new Vector2((float)(1280 - size.X) / 2, 600), new Color(Byte.MaxValue, Byte.MaxValue, Byte.MaxValue, 128), 0.0f, Vector2.Zero, .07f / 0.12f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFont, chainAmount, new Vector2((float)(1280 - size.X) / 2, 600), new Color(Byte.MaxValue, Byte.MaxValue, Byte.MaxValue, (byte)128), 0.0f, Vector2.Zero, .07f / 0.12f, SpriteEffects.None, 0);
 
             spriteBatch.End();
         }

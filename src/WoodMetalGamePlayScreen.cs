@@ -1267,7 +1267,7 @@ namespace Acupwnture
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);
             spriteBatch.Draw(gridTexture, gridPosition, Color.White);
@@ -1301,7 +1301,7 @@ namespace Acupwnture
             spriteBatch.End();
 
             base.Draw(gameTime);
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             if (lightningOn)
             {
@@ -1325,7 +1325,7 @@ namespace Acupwnture
                             {
                                 // Before t reaches 21, the alpha would fall below 0, but lightning
                                 // is cleared at t = 20, which keeps the byte cast in range.
-                                spriteBatch.Draw(lightningSpriteSheet, destRect, sourceRect, new Color(255, 255, 255, (byte)(255 - ((lightningDurationTimer - 16) * (255 / 5)))));
+                                spriteBatch.Draw(lightningSpriteSheet, destRect, sourceRect, new Color(255, 255, 255, (int)(255 - ((lightningDurationTimer - 16) * (255 / 5)))));
                             }
                         }
                     }

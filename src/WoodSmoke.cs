@@ -50,7 +50,7 @@ namespace Acupwnture
             maxRotationSpeed = MathHelper.PiOver2;
 
             // additive blending isn't so great for smoke
-            spriteBlendMode = SpriteBlendMode.AlphaBlend;
+            spriteBlendMode = BlendState.AlphaBlend;
         }
 
         protected override void InitializeParticle(Particles p, Vector2 where)
