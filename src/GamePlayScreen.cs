@@ -2704,7 +2704,7 @@ namespace Acupwnture
                 //Right Move Handle Input
                 if (InputManager.IsActionPressed(InputManager.Action.PieceRight)
                     && !InputManager.IsActionPressed(InputManager.Action.PieceLeft)
-                    && !InputManager.IsActionTriggered(InputManager.Action.PieceLeft)
+                    && !InputManager.IsActionTriggered(InputManager.Action.PieceRight)
                     && !InputManager.IsActionPressed(InputManager.Action.PieceDown)
                     && !InputManager.IsActionTriggered(InputManager.Action.PieceDown))
                 {
@@ -2876,6 +2876,7 @@ namespace Acupwnture
                 woodSmoke.Update(gameTime);
                 metalSmoke.Update(gameTime);
                 earthSmoke.Update(gameTime);
+                coalSmoke.Update(gameTime);
 
                 iceExplosion.Update(gameTime);
                 coalExplosion.Update(gameTime);
@@ -3014,7 +3015,7 @@ namespace Acupwnture
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
             if (IsActive)
             {                 
-                for (PlayerIndex player = 0; player <= PlayerIndex.Three; player++)
+                for (PlayerIndex player = 0; player <= PlayerIndex.Four; player++)
                 {
                     GamePadState CurrentGamePadState = GamePad.GetState(player);                    
                     if (!CurrentGamePadState.IsConnected && player == SplashScreen.playerIndex)
@@ -3023,7 +3024,7 @@ namespace Acupwnture
                         break;
                     }
                 }
-                for (PlayerIndex player = 0; player <= PlayerIndex.Three; player++)
+                for (PlayerIndex player = 0; player <= PlayerIndex.Four; player++)
                 {
                     if (GamePad.GetState(player).IsConnected && player == SplashScreen.playerIndex)
                     {                        

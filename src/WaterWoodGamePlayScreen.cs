@@ -30,7 +30,6 @@ namespace Acupwnture
         Texture2D iceAttack2b;
         Texture2D iceAttack2c;
         int iceCounter = 0;
-        Boolean animateIce2 = false;
         #endregion
         /// <summary>
         /// Number of cracks the ice block takes before it bursts; the Draw code has crack images
