@@ -131,6 +131,67 @@ namespace Acupwnture.Tests
             return WaitFor<MainMenuScreen>();
         }
 
+        /// <summary>
+        /// Picks the entry that many places down a menu and confirms it.
+        /// </summary>
+        public void Choose(int down)
+        {
+            Press(Keys.Down, down);
+            Press(Keys.Enter);
+        }
+
+        /// <summary>
+        /// Main menu, Practice, a difficulty (0 Beginner to 3 Insane), a tier (0 to 2) and an
+        /// element wheel entry (0 Fire, 1 Earth, 2 Metal, 3 Water, 4 Wood), then waits until the
+        /// countdown is over. A stage, when given, stands in for the tier's stage as the element
+        /// is chosen.
+        /// </summary>
+        public GamePlayScreen StartPractice(int difficulty = 0, int tier = 0, int element = 0, int stage = -1)
+        {
+            ToMainMenu();
+            Choose(1);
+            Step(60);
+            Choose(difficulty);
+            Step(60);
+            Choose(tier);
+            WaitFor<ElementMenuScreen>();
+            for (int i = 0; i < element; i++)
+            {
+                Press(Keys.Up);
+                Step(30);
+            }
+            if (stage >= 0)
+                StageData.stage = stage;
+            Press(Keys.Enter);
+            return WaitForPlay();
+        }
+
+        /// <summary>
+        /// Waits until a stage is in play: its set-up countdown has gone and it has focus.
+        /// </summary>
+        public GamePlayScreen WaitForPlay(int maxFrames = 1200)
+        {
+            StepUntil(() => Screen<GamePlaySetUpScreen>() == null && Screen<LoadingScreen>() == null
+                && Screen<GamePlayScreen>() != null && Screen<GamePlayScreen>().IsActive, maxFrames, "play");
+            return Screen<GamePlayScreen>();
+        }
+
+        /// <summary>
+        /// The stage's grid, a row a line: '.' for empty, else the cell code in hex.
+        /// </summary>
+        public static string Grid(GamePlayScreen screen)
+        {
+            int[,] grid = Field<int[,]>(screen, "gridSize");
+            System.Text.StringBuilder text = new System.Text.StringBuilder();
+            for (int r = 0; r < grid.GetLength(0); r++)
+            {
+                for (int c = 0; c < grid.GetLength(1); c++)
+                    text.Append(grid[r, c] < 0 ? "." : grid[r, c].ToString("X"));
+                text.Append('\n');
+            }
+            return text.ToString();
+        }
+
         public static T Field<T>(object target, string name)
         {
             return (T)FindField(target.GetType(), name).GetValue(target);
