@@ -685,7 +685,7 @@ namespace Acupwnture
                         }
                     }
 
-                    if (GamePlayScreen.AnimationState == Animation.Piece)
+                    if (GamePlayScreen.AnimationState == Animation.None)
                     {
                         float timeStep = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
