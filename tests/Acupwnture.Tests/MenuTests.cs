@@ -114,7 +114,7 @@ namespace Acupwnture.Tests
         public void LoadGameWithoutASaveFileSaysSo()
         {
             TestGame game = new TestGame(paid: true);
-            File.Delete(SaveFile);
+            TestGame.DeleteSave("savegame.sav");
             MainMenuScreen menu = game.ToMainMenu();
             game.Choose(1);
             MessageBoxScreen box = game.WaitFor<MessageBoxScreen>(120);
@@ -133,12 +133,12 @@ namespace Acupwnture.Tests
             TestGame game = new TestGame(paid: true);
             game.ToMainMenu();
             // Written by the game's own save code, as the save prompt after stage 5 of Earth on Hard does.
-            File.Delete(SaveFile);
+            TestGame.DeleteSave("savegame.sav");
             StageData.selectedElement = 2;
             StageData.stage = 4;
             MainMenuScreen.difficulty = Difficulty.Hard;
             SaveState.SaveGame();
-            Assert.True(File.Exists(SaveFile));
+            Assert.True(File.Exists(TestGame.SaveFile("savegame.sav")));
             StageData.selectedElement = 0;
             StageData.stage = 0;
             MainMenuScreen.difficulty = Difficulty.None;
@@ -151,12 +151,7 @@ namespace Acupwnture.Tests
             Assert.Equal(1.2f, StageData.difficultyModifier);
             Assert.Equal(GameMode.Standard, MainMenuScreen.gameMode);
             Assert.Null(game.Screen<MainMenuScreen>());
-            File.Delete(SaveFile);
-        }
-
-        static string SaveFile
-        {
-            get { return Path.Combine(TestGame.SaveFolder, SaveState.SaveGameContainerName, "savegame.sav"); }
+            TestGame.DeleteSave("savegame.sav");
         }
 
         static IList<MenuEntry> Entries(MainMenuScreen menu)

@@ -8,20 +8,9 @@ namespace Acupwnture.Tests
 {
     public class ModeTests
     {
-        static string SaveFile(string name)
-        {
-            return Path.Combine(TestGame.SaveFolder, SaveState.SaveGameContainerName, name);
-        }
-
-        static void DeleteSave(string name)
-        {
-            if (File.Exists(SaveFile(name)))
-                File.Delete(SaveFile(name));
-        }
-
         static T ReadSave<T>(string name)
         {
-            using (FileStream stream = File.OpenRead(SaveFile(name)))
+            using (FileStream stream = File.OpenRead(TestGame.SaveFile(name)))
                 return (T)new XmlSerializer(typeof(T)).Deserialize(stream);
         }
 
@@ -95,7 +84,7 @@ namespace Acupwnture.Tests
         [Fact]
         public void StandardRunsFromDifficultyThroughTutorialPlayAndWinToSaveAndTheNextStage()
         {
-            DeleteSave("savegame.sav");
+            TestGame.DeleteSave("savegame.sav");
             TestGame game = new TestGame();
             game.ToMainMenu();
             // Standard, Normal, Fire.
@@ -141,8 +130,8 @@ namespace Acupwnture.Tests
         public void WinningTheLastStandardStageShowsTheCreditsAndEnterReturnsToTheMainMenu()
         {
             // The last stage is reached through a saved game (paid copy), as a player would.
-            Directory.CreateDirectory(Path.GetDirectoryName(SaveFile("savegame.sav")));
-            using (FileStream stream = File.Create(SaveFile("savegame.sav")))
+            Directory.CreateDirectory(Path.GetDirectoryName(TestGame.SaveFile("savegame.sav")));
+            using (FileStream stream = File.Create(TestGame.SaveFile("savegame.sav")))
             {
                 new XmlSerializer(typeof(SaveGameDescription)).Serialize(stream,
                     new SaveGameDescription { Level = 15, Difficulty = Difficulty.Normal, Element = (int)Element.Fire });
@@ -209,7 +198,7 @@ namespace Acupwnture.Tests
         [Fact]
         public void ContinuousRunsToItsLastLevelThenTheWinScreenSavesTheNewHighScore()
         {
-            DeleteSave("endless.sav");
+            TestGame.DeleteSave("endless.sav");
             TestGame game = new TestGame(paid: true);
             game.ToMainMenu();
             game.Choose(2);
@@ -234,7 +223,7 @@ namespace Acupwnture.Tests
         [Fact]
         public void AWonChallengeSavesItsBestTime()
         {
-            DeleteSave("challenge1.sav");
+            TestGame.DeleteSave("challenge1.sav");
             TestGame game = new TestGame(paid: true);
             game.ToMainMenu();
             game.Choose(3);

@@ -19,7 +19,7 @@ namespace Acupwnture.Tests
         {
             TestGame game = new TestGame();
             GamePlayScreen screen = game.StartPractice();
-            Piece piece = PieceOf(screen);
+            Piece piece = TestGame.PieceOf(screen);
             Assert.Equal(2f, piece.positionCol);
 
             // The frame a key goes down moves nothing, either way.
@@ -50,7 +50,7 @@ namespace Acupwnture.Tests
 
             // Blocks: a column of blocks in column 4 stops it moving left out of column 5, and one
             // in column 6 stops it moving right again.
-            int[,] grid = GridOf(screen);
+            int[,] grid = TestGame.GridOf(screen);
             FillColumn(grid, 4);
             game.Hold(Keys.Left, 2);
             game.Step();
@@ -69,7 +69,7 @@ namespace Acupwnture.Tests
         {
             TestGame game = new TestGame();
             GamePlayScreen screen = game.StartPractice();
-            Piece piece = PieceOf(screen);
+            Piece piece = TestGame.PieceOf(screen);
             Assert.Equal(0, piece.State);
 
             // X turns clockwise (State + 1), Z counter-clockwise (State + 3), modulo 4.
@@ -102,9 +102,9 @@ namespace Acupwnture.Tests
 
             // The next piece, in column 3, between blocks.
             game.Press(Keys.Up);
-            WaitForNextPiece(game, piece);
+            game.WaitForNextPiece(piece);
             Assert.Equal(2f, piece.positionCol);
-            int[,] grid = GridOf(screen);
+            int[,] grid = TestGame.GridOf(screen);
             FillColumn(grid, 4);
             game.Press(Keys.X);
             Assert.Equal(0, piece.State);
@@ -126,8 +126,8 @@ namespace Acupwnture.Tests
         {
             TestGame game = new TestGame();
             GamePlayScreen screen = game.StartPractice();
-            Piece piece = PieceOf(screen);
-            int[,] grid = GridOf(screen);
+            Piece piece = TestGame.PieceOf(screen);
+            int[,] grid = TestGame.GridOf(screen);
 
             // Down adds 16/60 of a row a frame to the 1/60 it falls anyway.
             float row = piece.positionRow;
@@ -147,7 +147,7 @@ namespace Acupwnture.Tests
             Assert.Equal(first2, grid[16, 3]);
 
             // A hard drop lands on the stack and locks on the next frame.
-            WaitForNextPiece(game, piece);
+            game.WaitForNextPiece(piece);
             int second1 = piece.Label1;
             int second2 = piece.Label2;
             game.Press(Keys.Up);
@@ -161,8 +161,8 @@ namespace Acupwnture.Tests
         {
             TestGame game = new TestGame();
             GamePlayScreen screen = game.StartPractice();
-            Piece piece = PieceOf(screen);
-            int[,] grid = GridOf(screen);
+            Piece piece = TestGame.PieceOf(screen);
+            int[,] grid = TestGame.GridOf(screen);
 
             // Turned flat (upper cell right of the pivot), over a single block under the pivot.
             game.Press(Keys.X);
@@ -179,7 +179,7 @@ namespace Acupwnture.Tests
             Assert.Equal(center, grid[15, 4]);
 
             // The overhanging half falls to the floor on its own before the next piece comes in.
-            WaitForNextPiece(game, piece);
+            game.WaitForNextPiece(piece);
             Assert.Equal(pivot, grid[15, 3]);
             Assert.Equal(-1, grid[15, 4]);
             Assert.Equal(center, grid[16, 4]);
@@ -197,8 +197,8 @@ namespace Acupwnture.Tests
         {
             TestGame game = new TestGame();
             GamePlayScreen screen = game.StartPractice();
-            Piece piece = PieceOf(screen);
-            int[,] grid = GridOf(screen);
+            Piece piece = TestGame.PieceOf(screen);
+            int[,] grid = TestGame.GridOf(screen);
 
             // Column 3 full up to row 2: the falling piece rests in the spawn cells.
             for (int r = 2; r < GamePlayScreen.GridHeight; r++)
@@ -216,16 +216,6 @@ namespace Acupwnture.Tests
             game.WaitFor<RetryScreen>();
         }
 
-        static Piece PieceOf(GamePlayScreen screen)
-        {
-            return TestGame.Field<Piece>(screen, "piece");
-        }
-
-        static int[,] GridOf(GamePlayScreen screen)
-        {
-            return TestGame.Field<int[,]>(screen, "gridSize");
-        }
-
         /// <summary>
         /// Fills a column with blocks from row 1 down (row 0 is left free: a filled top row loses).
         /// </summary>
@@ -233,11 +223,6 @@ namespace Acupwnture.Tests
         {
             for (int r = 1; r < GamePlayScreen.GridHeight; r++)
                 grid[r, column] = Block;
-        }
-
-        static void WaitForNextPiece(TestGame game, Piece piece)
-        {
-            game.StepUntil(() => piece.State == 0 && piece.positionRow < 0.5f, 600, "the next piece");
         }
     }
 }

@@ -18,35 +18,11 @@ namespace Acupwnture.Tests
         static readonly string[] Challenges = { "One", "Two", "Three", "Four", "Five" };
 
         [Fact]
-        public void ASavedGameLoadsBackAtTheStageAfterTheOneFinished()
-        {
-            string file = SaveFile("savegame.sav");
-            Assert.False(File.Exists(file));
-
-            StageData.stage = 3;
-            StageData.selectedElement = 2;
-            MainMenuScreen.difficulty = Difficulty.Hard;
-            SaveState.SaveGame();
-            Assert.True(File.Exists(file));
-
-            StageData.stage = 0;
-            StageData.selectedElement = 0;
-            MainMenuScreen.difficulty = Difficulty.Easy;
-            MainMenuScreen.nofileFound = true;
-            SaveState.LoadGame();
-
-            Assert.False(MainMenuScreen.nofileFound);
-            Assert.Equal(4, StageData.stage);
-            Assert.Equal(2, StageData.selectedElement);
-            Assert.Equal(Difficulty.Hard, MainMenuScreen.difficulty);
-        }
-
-        [Fact]
         public void AHighScoreIsInsertedInOrderTheTableKeepsFiveAndItLoadsBack()
         {
             // With no file the table starts from its defaults (200000, 170000, 150000, 55000,
             // 10200), as the Continuous win screen finds it.
-            Assert.False(File.Exists(SaveFile("endless.sav")));
+            Assert.False(File.Exists(TestGame.DeleteSave("endless.sav")));
             SaveState.LoadEndless();
             Assert.Equal(new[] { 200000, 170000, 150000, 55000, 10200 }, StageData.Score);
 
@@ -87,7 +63,7 @@ namespace Acupwnture.Tests
                 float[] times = (float[])typeof(StageData).GetField("Time" + n).GetValue(null);
                 string[] names = (string[])typeof(StageData).GetField("PlayerName" + n).GetValue(null);
 
-                Assert.False(File.Exists(SaveFile("challenge" + n + ".sav")));
+                Assert.False(File.Exists(TestGame.DeleteSave("challenge" + n + ".sav")));
                 Call(typeof(SaveState), "LoadChallenge" + challenge);
                 float[] defaults = (float[])times.Clone();
                 string[] defaultNames = (string[])names.Clone();
@@ -150,18 +126,6 @@ namespace Acupwnture.Tests
             Assert.Null(Music());
             game.Step(10);
             Assert.Null(Music());
-        }
-
-        /// <summary>
-        /// The path of a save file, deleted first (TestGame points the saves at this test run's
-        /// own folder).
-        /// </summary>
-        static string SaveFile(string name)
-        {
-            string path = Path.Combine(TestGame.SaveFolder, SaveState.SaveGameContainerName, name);
-            if (File.Exists(path))
-                File.Delete(path);
-            return path;
         }
 
         static void Call(System.Type type, string method)

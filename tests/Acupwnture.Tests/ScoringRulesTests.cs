@@ -19,8 +19,8 @@ namespace Acupwnture.Tests
             TestGame game = new TestGame();
             // Practice, Beginner, Fire: Earth needs 70 x 0.7 = 49; its freeze factor is 1.5 x 3.
             GamePlayScreen screen = game.StartPractice();
-            Piece piece = PieceOf(screen);
-            int[,] grid = GridOf(screen);
+            Piece piece = TestGame.PieceOf(screen);
+            int[,] grid = TestGame.GridOf(screen);
             Square(grid, 15, 0, Earth);
 
             game.Step(12);
@@ -59,8 +59,8 @@ namespace Acupwnture.Tests
         {
             TestGame game = new TestGame();
             GamePlayScreen screen = game.StartPractice();
-            Piece piece = PieceOf(screen);
-            int[,] grid = GridOf(screen);
+            Piece piece = TestGame.PieceOf(screen);
+            int[,] grid = TestGame.GridOf(screen);
 
             // A Metal gem under Water that, once the Metal is gone, falls into a Water square
             // (rows 15-16, columns 1-2) with one Water cell beside it at (16, 0).
@@ -123,8 +123,8 @@ namespace Acupwnture.Tests
             TestGame game = new TestGame();
             // Beginner: the tiers fall at 80, 160 and 240.
             GamePlayScreen screen = game.StartPractice();
-            Piece piece = PieceOf(screen);
-            int[,] grid = GridOf(screen);
+            Piece piece = TestGame.PieceOf(screen);
+            int[,] grid = TestGame.GridOf(screen);
             grid[16, 0] = Metal;
             grid[16, 6] = Wood;
 
@@ -139,7 +139,7 @@ namespace Acupwnture.Tests
             // fewer) loose cells into coal.
             game.Press(Keys.Up);
             game.StepUntil(() => screen.attackTriggered1, 60, "the first attack");
-            WaitForNextPiece(game, piece);
+            game.WaitForNextPiece(piece);
             Assert.Equal(8, grid[16, 0]);
             Assert.Equal(8, grid[16, 6]);
             Assert.Equal(8, grid[15, 3]);
@@ -151,7 +151,7 @@ namespace Acupwnture.Tests
             Assert.False(screen.TierThree);
             game.Press(Keys.Up);
             game.StepUntil(() => screen.attackTriggered2, 60, "the second attack");
-            WaitForNextPiece(game, piece);
+            game.WaitForNextPiece(piece);
 
             screen.EnemyTimer = 239.9f;
             game.StepUntil(() => screen.TierThree, 30, "tier three");
@@ -167,8 +167,8 @@ namespace Acupwnture.Tests
         {
             TestGame game = new TestGame();
             GamePlayScreen screen = game.StartPractice();
-            Piece piece = PieceOf(screen);
-            int[,] grid = GridOf(screen);
+            Piece piece = TestGame.PieceOf(screen);
+            int[,] grid = TestGame.GridOf(screen);
             FailSafe failSafe = TestGame.Field<FailSafe>(screen, "failSafe");
             grid[16, 3] = Water;
             grid[16, 0] = Water;
@@ -199,7 +199,7 @@ namespace Acupwnture.Tests
             // Dropped on the Water cell in column 3, it clears every Water cell, and itself,
             // scoring nothing and filling no bar; the Metal cell stays.
             game.Press(Keys.Up);
-            WaitForNextPiece(game, piece);
+            game.WaitForNextPiece(piece);
             for (int r = 0; r < GamePlayScreen.GridHeight; r++)
                 for (int c = 0; c < GamePlayScreen.GridWidth; c++)
                 {
@@ -224,8 +224,8 @@ namespace Acupwnture.Tests
         {
             TestGame game = new TestGame();
             GamePlayScreen screen = game.StartPractice();
-            Piece piece = PieceOf(screen);
-            int[,] grid = GridOf(screen);
+            Piece piece = TestGame.PieceOf(screen);
+            int[,] grid = TestGame.GridOf(screen);
 
             // Every bar full but Metal, one short; a Metal gem about to explode.
             for (int i = 0; i < 5; i++)
@@ -265,7 +265,7 @@ namespace Acupwnture.Tests
             game.Choose(2);
             GamePlayScreen screen = game.WaitForPlay();
             Assert.IsType<EndlessGamePlayScreen>(screen);
-            Piece piece = PieceOf(screen);
+            Piece piece = TestGame.PieceOf(screen);
             Assert.Equal(0, StageData.stage);
             Assert.Equal(2.5f, StageData.freezeTimerModifierEndless);
 
@@ -285,7 +285,7 @@ namespace Acupwnture.Tests
 
             // From level 21 the freeze modifier is 0.
             StageData.stage = 20;
-            game.StepUntil(() => !screen.barRoll && PieceOf(screen).State == 0, 600, "the next level");
+            game.StepUntil(() => !screen.barRoll && TestGame.PieceOf(screen).State == 0, 600, "the next level");
             WinEndlessLevel(game, screen, piece, 20);
             Assert.Equal(21, StageData.stage);
             for (int i = 0; i < 5; i++)
@@ -327,16 +327,6 @@ namespace Acupwnture.Tests
             return rank;
         }
 
-        static Piece PieceOf(GamePlayScreen screen)
-        {
-            return TestGame.Field<Piece>(screen, "piece");
-        }
-
-        static int[,] GridOf(GamePlayScreen screen)
-        {
-            return TestGame.Field<int[,]>(screen, "gridSize");
-        }
-
         static void Square(int[,] grid, int row, int col, int element)
         {
             grid[row, col] = element;
@@ -362,12 +352,7 @@ namespace Acupwnture.Tests
             game.Press(Keys.Up);
             Assert.Equal(4, piece.State);
             if (waitForNext)
-                WaitForNextPiece(game, piece);
-        }
-
-        static void WaitForNextPiece(TestGame game, Piece piece)
-        {
-            game.StepUntil(() => piece.State == 0 && piece.positionRow < 0.5f, 600, "the next piece");
+                game.WaitForNextPiece(piece);
         }
     }
 }

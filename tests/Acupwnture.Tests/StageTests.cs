@@ -40,8 +40,8 @@ namespace Acupwnture.Tests
             { "FireWaterGamePlayScreen", s => GridHas(s, Ice1) && Coal(s) },
             { "WaterEarthGamePlayScreen", s => GridHas(s, Ice1) && SandRow(s) },
             // The void attack turns the next piece into void cells (5); it may have come in already.
-            { "SpaceGamePlayScreen", s => GamePlayScreen.spacePiece && (PieceOf(s).labelNext1 == Void && PieceOf(s).labelNext2 == Void
-                || PieceOf(s).Label1 == Void && PieceOf(s).Label2 == Void || GridHas(s, Void)) },
+            { "SpaceGamePlayScreen", s => GamePlayScreen.spacePiece && (TestGame.PieceOf(s).labelNext1 == Void && TestGame.PieceOf(s).labelNext2 == Void
+                || TestGame.PieceOf(s).Label1 == Void && TestGame.PieceOf(s).Label2 == Void || GridHas(s, Void)) },
             // Continuous mode's attack is the one StageData.randomAttack names.
             { "EndlessGamePlayScreen", s => new Func<GamePlayScreen, bool>[] { Coal, Lightning, SandRow, t => GridHas(t, Ice1), Wood }[StageData.randomAttack](s) },
             // Challenge 1 raises a sand row every 10 s of play; Challenge 2 burns blocks to coal
@@ -112,7 +112,7 @@ namespace Acupwnture.Tests
             TestGame game = new TestGame();
             GamePlayScreen screen = game.StartPractice(1, 0, 0, 6);
             Assert.Equal("WaterWoodGamePlayScreen", screen.GetType().Name);
-            Piece piece = PieceOf(screen);
+            Piece piece = TestGame.PieceOf(screen);
 
             screen.EnemyTimer = FirstTier - 0.5f;
             int played = PlayUntil(game, screen, 0, () => TestGame.Field<bool>(screen, "attackTriggered1"));
@@ -214,7 +214,7 @@ namespace Acupwnture.Tests
         /// </summary>
         static void PlayPiece(TestGame game, GamePlayScreen screen, int n, bool hardDrop)
         {
-            Piece piece = PieceOf(screen);
+            Piece piece = TestGame.PieceOf(screen);
             WaitForFallingPiece(game, screen);
             float row = piece.positionRow;
             game.Step(30);
@@ -245,14 +245,9 @@ namespace Acupwnture.Tests
 
         static void WaitForFallingPiece(TestGame game, GamePlayScreen screen)
         {
-            Piece piece = PieceOf(screen);
+            Piece piece = TestGame.PieceOf(screen);
             game.StepUntil(() => GamePlayScreen.AnimationState == Animation.None && screen.IsActive && piece.State != 4,
                 600, "a falling piece");
-        }
-
-        static Piece PieceOf(GamePlayScreen screen)
-        {
-            return TestGame.Field<Piece>(screen, "piece");
         }
 
         static int FirstAttack(GamePlayScreen screen)

@@ -176,12 +176,48 @@ namespace Acupwnture.Tests
             return Screen<GamePlayScreen>();
         }
 
+        public static Piece PieceOf(GamePlayScreen screen)
+        {
+            return Field<Piece>(screen, "piece");
+        }
+
+        public static int[,] GridOf(GamePlayScreen screen)
+        {
+            return Field<int[,]>(screen, "gridSize");
+        }
+
+        /// <summary>
+        /// Waits until the next piece is in at the spawn position.
+        /// </summary>
+        public void WaitForNextPiece(Piece piece)
+        {
+            StepUntil(() => piece.State == 0 && piece.positionRow < 0.5f, 600, "the next piece");
+        }
+
+        /// <summary>
+        /// The path of a save file of the game's container in this test run's folder.
+        /// </summary>
+        public static string SaveFile(string name)
+        {
+            return Path.Combine(SaveFolder, SaveState.SaveGameContainerName, name);
+        }
+
+        /// <summary>
+        /// Deletes a save file, so that what other tests wrote is gone; gives its path.
+        /// </summary>
+        public static string DeleteSave(string name)
+        {
+            string path = SaveFile(name);
+            File.Delete(path);
+            return path;
+        }
+
         /// <summary>
         /// The stage's grid, a row a line: '.' for empty, else the cell code in hex.
         /// </summary>
         public static string Grid(GamePlayScreen screen)
         {
-            int[,] grid = Field<int[,]>(screen, "gridSize");
+            int[,] grid = GridOf(screen);
             System.Text.StringBuilder text = new System.Text.StringBuilder();
             for (int r = 0; r < grid.GetLength(0); r++)
             {
