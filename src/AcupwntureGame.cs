@@ -10,11 +10,6 @@ namespace Acupwnture
         GraphicsDeviceManager graphics;
         ScreenManager screenManager;
 
-        public ScreenManager ScreenManager
-        {
-            get { return screenManager; }
-        }
-
         public AcupwntureGame()
         {
             graphics = new GraphicsDeviceManager(this);

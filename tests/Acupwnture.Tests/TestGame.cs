@@ -53,6 +53,11 @@ namespace Acupwnture.Tests
             get { return Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "SavedGames"); }
         }
 
+        public ScreenManager ScreenManager
+        {
+            get { return Components.OfType<ScreenManager>().Single(); }
+        }
+
         public GameScreen[] Screens
         {
             get { return ScreenManager.GetScreens(); }
