@@ -62,10 +62,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// <returns>A connected storage device.</returns>
         public static StorageDevice EndShowStorageDeviceSelector(IAsyncResult result)
         {
-            if (result == null)
-            {
-                throw new ArgumentNullException("result");
-            }
             return new StorageDevice();
         }
 
@@ -75,7 +71,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         sealed class CompletedResult : IAsyncResult
         {
             readonly object asyncState;
-            ManualResetEvent waitHandle;
+            readonly ManualResetEvent waitHandle = new ManualResetEvent(true);
 
             public CompletedResult(object asyncState)
             {
@@ -89,14 +85,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
             public WaitHandle AsyncWaitHandle
             {
-                get
-                {
-                    if (waitHandle == null)
-                    {
-                        waitHandle = new ManualResetEvent(true);
-                    }
-                    return waitHandle;
-                }
+                get { return waitHandle; }
             }
 
             public bool CompletedSynchronously

@@ -27,10 +27,6 @@ namespace Microsoft.Xna.Framework.Storage
         /// <returns>The opened container.</returns>
         public StorageContainer OpenContainer(string titleName)
         {
-            if (string.IsNullOrEmpty(titleName))
-            {
-                throw new ArgumentNullException("titleName");
-            }
             return new StorageContainer(titleName);
         }
     }
