@@ -213,7 +213,8 @@ namespace Acupwnture.Tests
         public static string DeleteSave(string name)
         {
             string path = SaveFile(name);
-            File.Delete(path);
+            if (File.Exists(path))
+                File.Delete(path);
             return path;
         }
 
