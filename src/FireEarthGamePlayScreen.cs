@@ -136,7 +136,7 @@ namespace Acupwnture
                 }
             }
 
-            // With ten or fewer candidates, every non-empty, non-gem cell burns and no random draw
+            // With ten or fewer candidates, every candidate cell burns and no random draw
             // is needed.
             if (counter <= 10)
             {
@@ -144,7 +144,7 @@ namespace Acupwnture
                 {
                     for (int j = 0; j < GridWidth; j++)
                     {
-                        if (gridSize[i, j] != -1 && gemState[i, j] == 0)
+                        if (gridSize[i, j] != -1 && gemState[i, j] == 0 && gridSize[i, j] != 7)
                         {
                             fireAnimationGrid[i, j] = 1;
                         }
