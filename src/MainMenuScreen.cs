@@ -929,9 +929,16 @@ namespace Acupwnture
                         {
                             SaveState.LoadEndless();
                             // The found flag is read after the load call and cleared before
-                            // leaving, so a later visit must find the data again. If nothing is
-                            // found, the screen stays in place and the same load is attempted
-                            // again on the next frame while load stays true.
+                            // leaving, so a later visit must find the data again. While a
+                            // storage device is still being chosen (tryLoad), the load is tried
+                            // again once it is chosen; if the device read nothing, the menu is
+                            // replaced by a fresh main menu and load is cleared.
+                            if (endlessFound == false && tryLoad == false)
+                            {
+                                load = false;
+                                ExitScreen();
+                                ScreenManager.AddScreen(new MainMenuScreen());
+                            }
                             if (endlessFound == true)
                             {
                                 endlessFound = false;
@@ -943,6 +950,12 @@ namespace Acupwnture
                         else if (highChallengeOne == true)
                         {
                             SaveState.LoadChallengeOne();
+                            if (challengeOneFound == false && tryLoad == false)
+                            {
+                                load = false;
+                                ExitScreen();
+                                ScreenManager.AddScreen(new MainMenuScreen());
+                            }
                             if (challengeOneFound == true)
                             {
                                 challengeOneFound = false;
@@ -953,6 +966,12 @@ namespace Acupwnture
                         else if (highChallengeTwo == true)
                         {
                             SaveState.LoadChallengeTwo();
+                            if (challengeTwoFound == false && tryLoad == false)
+                            {
+                                load = false;
+                                ExitScreen();
+                                ScreenManager.AddScreen(new MainMenuScreen());
+                            }
                             if (challengeTwoFound == true)
                             {
                                 challengeTwoFound = false;
@@ -963,6 +982,12 @@ namespace Acupwnture
                         else if (highChallengeThree == true)
                         {
                             SaveState.LoadChallengeThree();
+                            if (challengeThreeFound == false && tryLoad == false)
+                            {
+                                load = false;
+                                ExitScreen();
+                                ScreenManager.AddScreen(new MainMenuScreen());
+                            }
                             if (challengeThreeFound == true)
                             {
                                 challengeThreeFound = false;
@@ -973,6 +998,12 @@ namespace Acupwnture
                         else if (highChallengeFour == true)
                         {
                             SaveState.LoadChallengeFour();
+                            if (challengeFourFound == false && tryLoad == false)
+                            {
+                                load = false;
+                                ExitScreen();
+                                ScreenManager.AddScreen(new MainMenuScreen());
+                            }
                             if (challengeFourFound == true)
                             {
                                 challengeFourFound = false;
@@ -983,6 +1014,12 @@ namespace Acupwnture
                         else if (highChallengeFive == true)
                         {
                             SaveState.LoadChallengeFive();
+                            if (challengeFiveFound == false && tryLoad == false)
+                            {
+                                load = false;
+                                ExitScreen();
+                                ScreenManager.AddScreen(new MainMenuScreen());
+                            }
                             if (challengeFiveFound == true)
                             {
                                 challengeFiveFound = false;
