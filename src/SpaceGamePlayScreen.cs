@@ -287,6 +287,10 @@ namespace Acupwnture
 
                             if (animatePiece == true || animateGem == true)
                             {
+                                if (AnimationState == Animation.Space)
+                                {
+                                    attackTriggered1 = false;
+                                }
                                 AnimationState = Animation.Piece;
                             }
                             else
