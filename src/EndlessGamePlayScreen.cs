@@ -1085,7 +1085,7 @@ namespace Acupwnture
                                 WriteSand();
                             }
                         }
-                        if (tierOne && tierTwo && !tierThree)
+                        if (tierOne && tierTwo)
                         {
                             if (rowCounter < 2)
                             {

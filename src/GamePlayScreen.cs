@@ -494,7 +494,8 @@ namespace Acupwnture
 
         /// <summary>
         /// The particle systems are sized per effect (32, 16, 9 and 14). The static gameOver,
-        /// spacePiece and timerGrid are reset here because they outlive a single screen.
+        /// spacePiece, AnimationState and timerGrid are reset here because they outlive a single
+        /// screen.
         /// </summary>
         public GamePlayScreen()
         {
@@ -552,6 +553,7 @@ namespace Acupwnture
             sandPlayed = false;
 
             spacePiece = false;
+            AnimationState = Animation.None;
 
             randomizer = new Random(); 
             piece = new Piece();            

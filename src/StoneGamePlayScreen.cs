@@ -210,7 +210,7 @@ namespace Acupwnture
                             }
                         }
                         // Tier 3 attack needs two cycles ot push pieces downard then drop
-                        else if (tierOne && tierTwo && !tierThree)
+                        else if (tierOne && tierTwo)
                         {
                             // After two rows rowCounter goes back to 0 so a later attack starts
                             // counting from scratch.

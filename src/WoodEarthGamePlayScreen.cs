@@ -847,7 +847,7 @@ namespace Acupwnture
                                 sandOn = true;
                             }
                         }
-                        else if (tierOne && tierTwo && !tierThree)
+                        else if (tierOne && tierTwo)
                         {
                             if (rowCounter < 2)
                             {
