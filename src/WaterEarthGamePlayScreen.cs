@@ -256,7 +256,7 @@ namespace Acupwnture
         /// </summary>
         private void IceExplode()
         {
-            for (int row = 0; row < GridHeight - 1; row++)
+            for (int row = 1; row < GridHeight - 1; row++)
             {
                 for (int column = 0; column < GridWidth; column++)
                 {
@@ -274,7 +274,7 @@ namespace Acupwnture
 
             skipIceCrack1:
 
-            for (int row = 0; row < GridHeight - 1; row++)
+            for (int row = 1; row < GridHeight - 1; row++)
             {
                 for (int column = 0; column < GridWidth; column++)
                 {
