@@ -1296,10 +1296,11 @@ namespace Acupwnture
                             woodCurrentFrame++;
 
                             // After the last frame of the wood-up animation, play goes back to
-                            // normal. woodCurrentFrame stays at 24, and the retract animation
-                            // counts down from there.
+                            // normal. woodCurrentFrame stays at the last frame, and the retract
+                            // animation counts down from there.
                             if (woodCurrentFrame > (woodFrameCount2 - 1))
                             {
+                                woodCurrentFrame = woodFrameCount2 - 1;
                                 //Back to not animation state
                                 GamePlayScreen.AnimationState = Animation.None;
                                 ResetGems();
