@@ -225,8 +225,7 @@ namespace Acupwnture
             if (MainMenuScreen.gameMode == GameMode.Endless)
             {
                 // The text is formatted before the counter advances, so it shows the previous
-                // frame's value; the finished display relies on the counter being final on an
-                // earlier frame.
+                // frame's value; the final value is formatted when the stage ends.
                 sTime = rollingTime.ToString("#0000.0");
             }
             else
@@ -274,6 +273,8 @@ namespace Acupwnture
 
             if (rollingTime >= gameTimer)
             {
+                rollingTime = gameTimer;
+                sTime = rollingTime.ToString(MainMenuScreen.gameMode == GameMode.Endless ? "#0000.0" : "#000.0");
                 animateTime = false;
                 animateExplosion = true;
             }
