@@ -111,6 +111,29 @@ namespace Acupwnture.Tests
         }
 
         [Fact]
+        public void AHighScoreFileThatCannotBeReadGivesBackAFreshMainMenu()
+        {
+            TestGame game = new TestGame(paid: true);
+            string path = TestGame.DeleteSave("endless.sav");
+            MainMenuScreen menu = game.ToMainMenu();
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, "");
+            try
+            {
+                game.Choose(5);
+                game.StepUntil(() => Entries(menu)[0].Text == "Continuous", 120, "high score list");
+                game.Choose(0);
+                game.StepUntil(() => game.Screen<MainMenuScreen>() != menu, 300, "a fresh main menu");
+                Assert.Single(game.Screens);
+                Assert.Equal(8, Entries(game.Screen<MainMenuScreen>()).Count);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void LoadGameWithoutASaveFileSaysSo()
         {
             TestGame game = new TestGame(paid: true);

@@ -11,6 +11,7 @@ namespace Acupwnture.Tests
         // challenges and Continuous mode have no difficulty, which counts as not Beginner).
         const float FirstTier = 60f;
         const float SecondTier = 120f;
+        const float ThirdTier = 180f;
 
         const int Void = 5;
         const int Sand = 7;
@@ -153,6 +154,53 @@ namespace Acupwnture.Tests
             Assert.False(GridHas(screen, Ice2), "the broken ice is still on the grid:\n" + TestGame.Grid(screen));
             Assert.Equal(Animation.None, GamePlayScreen.AnimationState);
             Assert.Null(game.Screen<GamePlayCleanUpScreen>());
+        }
+
+        [Theory]
+        [InlineData(4, "StoneGamePlayScreen")]
+        [InlineData(12, "WoodEarthGamePlayScreen")]
+        public void SandThatRisesAfterTheThirdTierStillEndsAndTheStageIsLost(int stage, string screenName)
+        {
+            TestGame game = new TestGame();
+            GamePlayScreen screen = game.StartPractice(1, 0, 0, stage);
+            Assert.Equal(screenName, screen.GetType().Name);
+
+            // The enemy's third tier comes before its first attack has fired: the attack still
+            // runs as the piece lands, then the third tier loses the stage.
+            WaitForFallingPiece(game, screen);
+            screen.EnemyTimer = ThirdTier;
+            game.Press(Keys.Up);
+            GamePlayCleanUpScreen cleanUp = game.WaitFor<GamePlayCleanUpScreen>(1800);
+            Assert.True(GamePlayScreen.gameOver);
+            Assert.True(SandRow(screen), "no sand rose:\n" + TestGame.Grid(screen));
+
+            // Retried, the stage plays again from the start.
+            game.StepUntil(() => TestGame.Field<bool>(cleanUp, "transitionOff"), 120, "banner");
+            game.Press(Keys.Enter);
+            RetryScreen retry = game.WaitFor<RetryScreen>(60);
+            game.StepUntil(() => TestGame.Field<int>(retry, "alpha") == 255, 300, "retry menu");
+            game.Press(Keys.Enter);
+            WaitForFallingPiece(game, game.WaitForPlay());
+        }
+
+        [Fact]
+        public void WaterEarthIceThatLandsHighAndIsLiftedToTheTopRowEndsTheStage()
+        {
+            TestGame game = new TestGame();
+            GamePlayScreen screen = game.StartPractice(1, 0, 0, 14);
+            Assert.Equal("WaterEarthGamePlayScreen", screen.GetType().Name);
+
+            // Stone columns up to row 1 at both edges, so the ice lands on row 1 on either side
+            // and the sand then lifts it into the top row.
+            WaitForFallingPiece(game, screen);
+            int[,] grid = TestGame.GridOf(screen);
+            for (int r = 1; r < GamePlayScreen.GridHeight; r++)
+                grid[r, 0] = grid[r, GamePlayScreen.GridWidth - 1] = (int)Element.Earth;
+            screen.EnemyTimer = FirstTier - 0.5f;
+            game.Press(Keys.Up);
+            game.WaitFor<GamePlayCleanUpScreen>(1800);
+            Assert.True(GamePlayScreen.gameOver);
+            Assert.True(SandRow(screen) && GridHas(screen, Ice1), "no ice or sand came:\n" + TestGame.Grid(screen));
         }
 
         /// <summary>
