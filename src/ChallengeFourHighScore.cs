@@ -31,7 +31,7 @@ namespace Acupwnture
                 // behind the name.
                 spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.PlayerName4[i],
                                    new Vector2(299, 179 + i * 80),
-                                   new Color(0, 0, 0, (int)alpha),
+                                   new Color(0, 0, 0, alpha),
                                    0,
                                    Vector2.Zero,
                                    0.3888889f,
@@ -40,7 +40,7 @@ namespace Acupwnture
 
                 spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.PlayerName4[i],
                                   new Vector2(301, 181 + i * 80),
-                                  new Color(0, 0, 0, (int)alpha),
+                                  new Color(0, 0, 0, alpha),
                                   0,
                                   Vector2.Zero,
                                   0.3888889f,
@@ -53,7 +53,7 @@ namespace Acupwnture
                 {
                     spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.PlayerName4[i],
                                        new Vector2(301 + e, 181 + e + i * 80),
-                                       new Color(64, 64, 64, (int)(alpha / 2)),
+                                       new Color(64, 64, 64, alpha / 2),
                                        0,
                                        Vector2.Zero,
                                        0.3888889f,
@@ -64,7 +64,7 @@ namespace Acupwnture
                 // Main white text at the base position, drawn after every shadow layer.
                 spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.PlayerName4[i],
                                    new Vector2(300, 180 + i * 80),
-                                   new Color(255, 255, 255, (int)alpha),
+                                   new Color(255, 255, 255, alpha),
                                    0,
                                    Vector2.Zero,
                                    0.3888889f,
@@ -88,7 +88,7 @@ namespace Acupwnture
                 // 7.25 shows as "007.3sec".
                 spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.Time4[i].ToString("#000.0") + "sec",
                     new Vector2(699, 179 + i * 80),
-                    new Color(0, 0, 0, (int)alpha),
+                    new Color(0, 0, 0, alpha),
                     0,
                     Vector2.Zero,
                     0.3888889f,
@@ -97,7 +97,7 @@ namespace Acupwnture
 
                 spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.Time4[i].ToString("#000.0") + "sec",
                  new Vector2(701, 181 + i * 80),
-                 new Color(0, 0, 0, (int)alpha),
+                 new Color(0, 0, 0, alpha),
                  0,
                  Vector2.Zero,
                  0.3888889f,
@@ -108,7 +108,7 @@ namespace Acupwnture
                 {
                     spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.Time4[i].ToString("#000.0") + "sec",
                                        new Vector2(701 + e, 181 + e + i * 80),
-                                       new Color(64, 64, 64, (int)(alpha/2)),
+                                       new Color(64, 64, 64, alpha / 2),
                                        0,
                                        Vector2.Zero,
                                        0.3888889f,
@@ -118,7 +118,7 @@ namespace Acupwnture
 
                 spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.Time4[i].ToString("#000.0") + "sec",
                                    new Vector2(700, 180 + i * 80),
-                                   new Color(255, 255, 255, (int)alpha),
+                                   new Color(255, 255, 255, alpha),
                                    0,
                                    Vector2.Zero,
                                    0.3888889f,

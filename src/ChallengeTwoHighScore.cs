@@ -35,7 +35,7 @@ namespace Acupwnture
 
                 for (int j = 1; j <= 8; j++)
                 {
-                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.PlayerName2[i], new Vector2(301 + j, (181 + j) + (i * 80)), new Color(64, 64, 64, (int)(alpha / 2)), 0, Vector2.Zero, .3888889f, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.PlayerName2[i], new Vector2(301 + j, (181 + j) + (i * 80)), new Color(64, 64, 64, alpha / 2), 0, Vector2.Zero, .3888889f, SpriteEffects.None, 0);
                 }
 
                 spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.PlayerName2[i], new Vector2(300, 180 + (i * 80)), new Color(255, 255, 255, alpha), 0, Vector2.Zero, .3888889f, SpriteEffects.None, 0);
@@ -49,7 +49,7 @@ namespace Acupwnture
 
                 for (int j = 1; j <= 8; j++)
                 {
-                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.Time2[i].ToString("#000.0") + "sec", new Vector2(701 + j, (181 + j) + (i * 80)), new Color(64, 64, 64, (int)(alpha / 2)), 0, Vector2.Zero, .3888889f, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.Time2[i].ToString("#000.0") + "sec", new Vector2(701 + j, (181 + j) + (i * 80)), new Color(64, 64, 64, alpha / 2), 0, Vector2.Zero, .3888889f, SpriteEffects.None, 0);
                 }
 
                 spriteBatch.DrawString(Fonts.WinScreenFontWhite, StageData.Time2[i].ToString("#000.0") + "sec", new Vector2(700, 180 + (i * 80)), new Color(255, 255, 255, alpha), 0, Vector2.Zero, .3888889f, SpriteEffects.None, 0);

@@ -844,7 +844,7 @@ namespace Acupwnture
                                 }
                                 else
                                 {
-                                    pieceHold = pieceHold + (float)secondPassed;
+                                    pieceHold = pieceHold + secondPassed;
                                 }
                             }
                             else
@@ -877,7 +877,7 @@ namespace Acupwnture
                             }
                         }
 
-                        dropTime = dropTime + (float)secondPassed;
+                        dropTime = dropTime + secondPassed;
 
                         // Grid physics, clearing and scoring step every 1/12 second, not every
                         // frame.

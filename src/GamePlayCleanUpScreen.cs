@@ -65,16 +65,16 @@ namespace Acupwnture
 
             // Example: requirements totalling 100 and a score of 4000 give 4000 / 100 / 4 = 10. A
             // zero total makes this division infinite or NaN.
-            scoreMod = screen.Score / (float)totalRequirements / 4f;
+            scoreMod = screen.Score / totalRequirements / 4f;
             // Chains grow fast. A max chain of 4 adds 64, and a chain of 5 adds 125.
             chainCalc = Math.Pow(screen.MaxChain, 3);
             biggestExplode = screen.BiggestExplosion * 2;
             // Finishing before EnemyTimer reaches 180 adds points scaled by the requirement total.
             // Example: timer 80 with total 100 gives 100 * 100 / 100 = 100. A timer past 180
             // subtracts.
-            enemymod = (180 - (float)screen.EnemyTimer) * (float)totalRequirements / 100;
+            enemymod = (180 - screen.EnemyTimer) * totalRequirements / 100;
             // Example: 10 + 64 + 2 * 15 + 100 = 204, which ranks "Noble".
-            rankModifier = scoreMod + (float)chainCalc + (float)biggestExplode + (float)enemymod;
+            rankModifier = scoreMod + (float)chainCalc + (float)biggestExplode + enemymod;
 
             if (rankModifier < 100)
             {

@@ -162,26 +162,26 @@ namespace Acupwnture
             // layer shows.
             if (MainMenuScreen.highContin == false)
             {
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, name, new Vector2(299, 79), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, name, new Vector2(301, 81), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, name, new Vector2(299, 79), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, name, new Vector2(301, 81), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 for (int i = 1; i <= 8; i++)
                 {
-                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, name, new Vector2(301 + i, 81 + i), new Color(64, 64, 64, (int)(alpha / 2)), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, name, new Vector2(301 + i, 81 + i), new Color(64, 64, 64, alpha / 2), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 }
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, name, new Vector2(300, 80), new Color(255, 255, 255, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, name, new Vector2(300, 80), new Color(255, 255, 255, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 spriteBatch.DrawString(Fonts.WinScreenFont, name, new Vector2(300, 80), new Color(255, 255, 255, (int)(alpha / 2.5f)), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
             }
             else if (MainMenuScreen.highContin == true)
             {
                 // Endless layout: Name moves 50 pixels left to make room for the extra Level
                 // column.
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, name, new Vector2(249, 79), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, name, new Vector2(251, 81), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, name, new Vector2(249, 79), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, name, new Vector2(251, 81), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 for (int i = 1; i <= 8; i++)
                 {
-                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, name, new Vector2(251 + i, 81 + i), new Color(64, 64, 64, (int)(alpha / 2)), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, name, new Vector2(251 + i, 81 + i), new Color(64, 64, 64, alpha / 2), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 }
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, name, new Vector2(250, 80), new Color(255, 255, 255, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, name, new Vector2(250, 80), new Color(255, 255, 255, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 spriteBatch.DrawString(Fonts.WinScreenFont, name, new Vector2(250, 80), new Color(255, 255, 255, (int)(alpha / 2.5f)), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
             }
 
@@ -190,36 +190,36 @@ namespace Acupwnture
                 score = "Score";
                 level = "Level";
 
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, score, new Vector2(799, 79), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, score, new Vector2(801, 81), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, score, new Vector2(799, 79), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, score, new Vector2(801, 81), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 for (int i = 1; i <= 8; i++)
                 {
-                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, score, new Vector2(801 + i, 81 + i), new Color(64, 64, 64, (int)(alpha / 2)), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, score, new Vector2(801 + i, 81 + i), new Color(64, 64, 64, alpha / 2), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 }
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, score, new Vector2(800, 80), new Color(255, 255, 255, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, score, new Vector2(800, 80), new Color(255, 255, 255, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 spriteBatch.DrawString(Fonts.WinScreenFont, score, new Vector2(800, 80), new Color(255, 255, 255, (int)(alpha / 2.5f)), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
 
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, level, new Vector2(649, 79), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, level, new Vector2(651, 81), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, level, new Vector2(649, 79), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, level, new Vector2(651, 81), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 for (int i = 1; i <= 8; i++)
                 {
-                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, level, new Vector2(651 + i, 81 + i), new Color(64, 64, 64, (int)(alpha / 2)), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, level, new Vector2(651 + i, 81 + i), new Color(64, 64, 64, alpha / 2), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 }
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, level, new Vector2(650, 80), new Color(255, 255, 255, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, level, new Vector2(650, 80), new Color(255, 255, 255, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 spriteBatch.DrawString(Fonts.WinScreenFont, level, new Vector2(650, 80), new Color(255, 255, 255, (int)(alpha / 2.5f)), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
 
                 // Back label uses a shorter five-step shadow. Its icon is drawn at half scale, 50
                 // pixels to the left of the text, and fades with the same alpha.
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Back", new Vector2(899, 579), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Back", new Vector2(901, 579), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Back", new Vector2(899, 579), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Back", new Vector2(901, 579), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 for (int i = 1; i < 6; i++)
                 {
-                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Back", new Vector2(901 + i, 581 + i), new Color(64, 64, 64, (int)(alpha / 2)), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Back", new Vector2(901 + i, 581 + i), new Color(64, 64, 64, alpha / 2), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 }
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Back", new Vector2(900, 580), new Color(255, 255, 255, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Back", new Vector2(900, 580), new Color(255, 255, 255, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 spriteBatch.DrawString(Fonts.WinScreenFont, "Back", new Vector2(900, 580), new Color(255, 255, 255, (int)(alpha / 2.5f)), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
 
-                spriteBatch.Draw(buttonB, new Vector2(850, 585), null, new Color(255, 255, 255, (int)alpha), 0f, Vector2.Zero, 0.5f, SpriteEffects.None, 0);
+                spriteBatch.Draw(buttonB, new Vector2(850, 585), null, new Color(255, 255, 255, alpha), 0f, Vector2.Zero, 0.5f, SpriteEffects.None, 0);
             }
 
             else 
@@ -228,25 +228,25 @@ namespace Acupwnture
                 // pixels further left than in the endless layout.
                 time = "Time";
 
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, time, new Vector2(699, 79), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, time, new Vector2(701, 81), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, time, new Vector2(699, 79), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, time, new Vector2(701, 81), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 for (int i = 1; i <= 8; i++)
                 {
-                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, time, new Vector2(701 + i, 81 + i), new Color(64, 64, 64, (int)(alpha / 2)), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, time, new Vector2(701 + i, 81 + i), new Color(64, 64, 64, alpha / 2), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 }
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, time, new Vector2(700, 80), new Color(255, 255, 255, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, time, new Vector2(700, 80), new Color(255, 255, 255, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 spriteBatch.DrawString(Fonts.WinScreenFont, time, new Vector2(700, 80), new Color(255, 255, 255, (int)(alpha / 2.5f)), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
 
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Back", new Vector2(869, 579), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Back", new Vector2(871, 579), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Back", new Vector2(869, 579), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Back", new Vector2(871, 579), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 for (int i = 1; i < 6; i++)
                 {
-                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Back", new Vector2(871 + i, 581 + i), new Color(64, 64, 64, (int)(alpha / 2)), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Back", new Vector2(871 + i, 581 + i), new Color(64, 64, 64, alpha / 2), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 }
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Back", new Vector2(870, 580), new Color(255, 255, 255, (int)alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Back", new Vector2(870, 580), new Color(255, 255, 255, alpha), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
                 spriteBatch.DrawString(Fonts.WinScreenFont, "Back", new Vector2(870, 580), new Color(255, 255, 255, (int)(alpha / 2.5f)), 0, Vector2.Zero, 7 / 18f, SpriteEffects.None, 0);
 
-                spriteBatch.Draw(buttonB, new Vector2(820, 585), null, new Color(255, 255, 255, (int)alpha), 0f, Vector2.Zero, 0.5f, SpriteEffects.None, 0);
+                spriteBatch.Draw(buttonB, new Vector2(820, 585), null, new Color(255, 255, 255, alpha), 0f, Vector2.Zero, 0.5f, SpriteEffects.None, 0);
             }
             spriteBatch.End();
         }

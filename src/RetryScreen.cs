@@ -624,21 +624,21 @@ namespace Acupwnture
             titlesize.X = titlesize.X * 0.6666667f;
             // Two black copies offset by one pixel diagonally give the title a thin outline. They
             // share the title's alpha so they fade in together with it.
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Try Again?", new Vector2((1280 - titlesize.X) / 2 - 1, (720) / 2 - 110 - 59), new Color(0, 0, 0, (int)alpha), 0,
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Try Again?", new Vector2((1280 - titlesize.X) / 2 - 1, (720) / 2 - 110 - 59), new Color(0, 0, 0, alpha), 0,
             Vector2.Zero, 0.6666667f, SpriteEffects.None, 0);
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Try Again?", new Vector2((1280 - titlesize.X) / 2 + 1, (720) / 2 - 110 - 61), new Color(0, 0, 0, (int)alpha), 0,
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Try Again?", new Vector2((1280 - titlesize.X) / 2 + 1, (720) / 2 - 110 - 61), new Color(0, 0, 0, alpha), 0,
             Vector2.Zero, 0.6666667f, SpriteEffects.None, 0);
 
             // Seven grey copies stepped 2 to 8 px down-right build a drop shadow. Their alpha is
             // half the title's, at most 127.
             for (int i = 2; i <= 8; ++i)
             {
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Try Again?", new Vector2((1280 - titlesize.X) / 2 + i, (720) / 2 - 110 - 60 + i), new Color(64, 64, 64, (int) (alpha/2)), 0,
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Try Again?", new Vector2((1280 - titlesize.X) / 2 + i, (720) / 2 - 110 - 60 + i), new Color(64, 64, 64, alpha / 2), 0,
                         Vector2.Zero, 0.6666667f, SpriteEffects.None, 0);
             }
 
             // The white title is drawn after the shadow and outline so it sits on top of them.
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Try Again?", new Vector2((1280 - titlesize.X) / 2, (720) / 2 - 110 - 60), new Color(255, 255, 255, (int)alpha), 0,
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Try Again?", new Vector2((1280 - titlesize.X) / 2, (720) / 2 - 110 - 60), new Color(255, 255, 255, alpha), 0,
                         Vector2.Zero, 0.6666667f, SpriteEffects.None, 0);
 
             // A second pass in the other font is laid over the white title at reduced opacity:
@@ -667,9 +667,9 @@ namespace Acupwnture
 
                 // Each entry repeats the title's look: a one-pixel black outline, then a grey
                 // stepped shadow, then the face text, all tied to alpha.
-                spriteBatch.DrawString(menuEntry.Font, menuEntry.Text, new Vector2(menuEntry.Position.X - 1, menuEntry.Position.Y - 1), new Color(0, 0, 0, (int)alpha), 0,
+                spriteBatch.DrawString(menuEntry.Font, menuEntry.Text, new Vector2(menuEntry.Position.X - 1, menuEntry.Position.Y - 1), new Color(0, 0, 0, alpha), 0,
                 Vector2.Zero, 0.6666667f, SpriteEffects.None, 0);
-                spriteBatch.DrawString(menuEntry.Font, menuEntry.Text, new Vector2(menuEntry.Position.X + 1, menuEntry.Position.Y + 1), new Color(0, 0, 0, (int)alpha), 0,
+                spriteBatch.DrawString(menuEntry.Font, menuEntry.Text, new Vector2(menuEntry.Position.X + 1, menuEntry.Position.Y + 1), new Color(0, 0, 0, alpha), 0,
                 Vector2.Zero, 0.6666667f, SpriteEffects.None, 0);
 
                 
@@ -677,15 +677,15 @@ namespace Acupwnture
                 {
                     // The shadow always uses the white font whatever the selection, so only the
                     // face text changes with the highlight.
-                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, menuEntry.Text, new Vector2(menuEntry.Position.X + j, menuEntry.Position.Y + j), new Color(64, 64, 64, (int)(alpha / 2)), 0,
+                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, menuEntry.Text, new Vector2(menuEntry.Position.X + j, menuEntry.Position.Y + j), new Color(64, 64, 64, alpha / 2), 0,
                         Vector2.Zero, 0.6666667f, SpriteEffects.None, 0);
 
                 }
 
-                spriteBatch.DrawString(menuEntry.Font, menuEntry.Text, menuEntry.Position, new Color(255, 255, 255, (int)alpha), 0,
+                spriteBatch.DrawString(menuEntry.Font, menuEntry.Text, menuEntry.Position, new Color(255, 255, 255, alpha), 0,
                 Vector2.Zero, 0.6666667f, SpriteEffects.None, 0);
 
-                spriteBatch.DrawString(menuEntry.Font, menuEntry.Text, menuEntry.Position, new Color(255, 255, 255, (int)alpha), 0,
+                spriteBatch.DrawString(menuEntry.Font, menuEntry.Text, menuEntry.Position, new Color(255, 255, 255, alpha), 0,
                 Vector2.Zero, 0.6666667f, SpriteEffects.None, 0);
             }
 

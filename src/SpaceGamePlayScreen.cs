@@ -496,7 +496,7 @@ namespace Acupwnture
                                                     pieceCounter[j]--;
                                                     // Recomputes the fill fraction; for example, 30
                                                     // pieces against a requirement of 60 gives 0.5.
-                                                    barPercentageFull[j] = (float)pieceCounter[j] / (float)bars.stageRequirements[j];
+                                                    barPercentageFull[j] = pieceCounter[j] / bars.stageRequirements[j];
                                                     spaceCounter--;
                                                     timeCounter = 0;
                                                 }

@@ -82,13 +82,13 @@ namespace Acupwnture
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);
 
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Press", new Vector2(450, 620), new Color(255, 255, 255, (int)confirmAlpha),
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Press", new Vector2(450, 620), new Color(255, 255, 255, confirmAlpha),
                 0f, Vector2.Zero, 0.35f / 0.9f, SpriteEffects.None, 0f);
 
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "to Continue", new Vector2(630, 620), new Color(255, 255, 255, (int)confirmAlpha),
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "to Continue", new Vector2(630, 620), new Color(255, 255, 255, confirmAlpha),
                 0f, Vector2.Zero, 0.35f / 0.9f, SpriteEffects.None, 0f);
 
-            spriteBatch.Draw(buttonATexture, new Vector2(555, 620), null, new Color(255, 255, 255, (int)confirmAlpha),
+            spriteBatch.Draw(buttonATexture, new Vector2(555, 620), null, new Color(255, 255, 255, confirmAlpha),
                 0f, Vector2.Zero, 0.75f, SpriteEffects.None, 0f);
 
 

@@ -261,12 +261,12 @@ namespace Acupwnture
                         // If freeze is not enabled enemy timer (explosion timer) updates
                         if (timerFreeze == 0)
                         {
-                            enemyTimer += (float)t;
+                            enemyTimer += t;
                         }
                         // If freeze is enabled, a per second count down on freeze until it reaches 0
                         else if (timerFreeze > 0)
                         {
-                            second += (float)t;
+                            second += t;
                             // Freeze counts down in whole seconds; leftover time beyond one second
                             // is dropped when second is reset to 0.
                             if (second >= 1.0f)
@@ -279,7 +279,7 @@ namespace Acupwnture
 
 
                         #region Failsafe-related code
-                        failSafe.FailsafeTimer += (float)t;
+                        failSafe.FailsafeTimer += t;
                         // The cooldown builds up to 15 seconds while triggered; at that point, or
                         // when no trigger is pending, it resets to 0.
                         if (failSafe.TriggerCooldown && failSafe.FailsafeCooldown < 15.0f)
@@ -355,7 +355,7 @@ namespace Acupwnture
 
 
                         // Timers that drive the dropping of pieces above 0 into an open spot and writes gems to the grid
-                        dropTime += (float)t;
+                        dropTime += t;
                         // Drop and swap logic runs about every 5/60 second (roughly every 5 frames
                         // at 60 FPS), not every frame.
                         if (dropTime > (5.0f / 60.0f))

@@ -530,18 +530,18 @@ namespace Acupwnture
             spriteBatch.Draw(boxTexture, new Vector2(boxPosition.X + boxIncrement, boxPosition.Y), Color.White);
 
             //Score
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Score", new Vector2(419, 119), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Score", new Vector2(419, 119), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
             // Each text is drawn as black outlines offset by one pixel up-left and down-right,
             // then a stack of diagonal grey copies as a drop shadow, then white, then a
             // translucent pass in the second font on top. The 14/36 scale shrinks the font to the
             // panel size.
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Score", new Vector2(421, 121), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Score", new Vector2(421, 121), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
 
             for (int i = 1; i <= 8; i++)
             {
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Score", new Vector2(421 + i, 121 + i), new Color(64, 64, 64, (int)(alpha / 2)), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Score", new Vector2(421 + i, 121 + i), new Color(64, 64, 64, alpha / 2), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
             }
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Score", new Vector2(420, 120), new Color(255, 255, 255, (int)alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Score", new Vector2(420, 120), new Color(255, 255, 255, alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
             spriteBatch.DrawString(Fonts.WinScreenFont, "Score", new Vector2(420, 120), new Color(255, 255, 255, (int)(alpha / 2.5f)), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
 
             spriteBatch.DrawString(Fonts.WinScreenFontWhite, sScore, new Vector2(699, 119), Color.Black, 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
@@ -554,14 +554,14 @@ namespace Acupwnture
             spriteBatch.DrawString(Fonts.WinScreenFont, sScore, new Vector2(700, 120), new Color(255, 255, 255, 102), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
 
             //Time
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Time", new Vector2(419, 219), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Time", new Vector2(421, 221), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Time", new Vector2(419, 219), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Time", new Vector2(421, 221), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
             // The label shadows run i = 0..7 here, while the Score label and all values run 1..8.
             for (int i = 0; i < 8; i++)
             {
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Time", new Vector2(421 + i, 221 + i), new Color(64, 64, 64, (int)(alpha/2)), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Time", new Vector2(421 + i, 221 + i), new Color(64, 64, 64, alpha / 2), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
             }
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Time", new Vector2(420, 220), new Color(255, 255, 255, (int)alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Time", new Vector2(420, 220), new Color(255, 255, 255, alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
             spriteBatch.DrawString(Fonts.WinScreenFont, "Time", new Vector2(420, 220), new Color(255, 255, 255, (int)(alpha / 2.5f)), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
 
 
@@ -575,13 +575,13 @@ namespace Acupwnture
             spriteBatch.DrawString(Fonts.WinScreenFont, sTime + sSec, new Vector2(700, 220), new Color(255, 255, 255, 102), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
 
             //BiggestExplosion
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Max Explosion", new Vector2(419, 319), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Max Explosion", new Vector2(421, 321), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Max Explosion", new Vector2(419, 319), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Max Explosion", new Vector2(421, 321), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
             for (int i = 0; i < 8; i++)
             {
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Max Explosion", new Vector2(421 + i, 321 + i), new Color(64, 64, 64, (int)(alpha / 2)), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Max Explosion", new Vector2(421 + i, 321 + i), new Color(64, 64, 64, alpha / 2), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
             }
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Max Explosion", new Vector2(420, 320), new Color(255, 255, 255, (int)alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Max Explosion", new Vector2(420, 320), new Color(255, 255, 255, alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
             spriteBatch.DrawString(Fonts.WinScreenFont, "Max Explosion", new Vector2(420, 320), new Color(255, 255, 255, (int)(alpha / 2.5f)), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
 
             spriteBatch.DrawString(Fonts.WinScreenFontWhite, sBiggestExplosion, new Vector2(699, 319), Color.Black, 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
@@ -595,16 +595,16 @@ namespace Acupwnture
 
             // biggestExplosionElement indexes the piece texture array directly, so it must be a
             // valid piece index.
-            spriteBatch.Draw(GamePlayScreen.pieceTextures[biggestExplosionElement], new Vector2(800, 330), new Color(255, 255, 255, (int)pieceAlpha));
+            spriteBatch.Draw(GamePlayScreen.pieceTextures[biggestExplosionElement], new Vector2(800, 330), new Color(255, 255, 255, pieceAlpha));
 
             //MaxChain
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Max Chain", new Vector2(419, 419), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Max Chain", new Vector2(421, 421), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Max Chain", new Vector2(419, 419), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Max Chain", new Vector2(421, 421), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
             for (int i = 0; i < 8; i++)
             {
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Max Chain", new Vector2(421 + i, 421 + i), new Color(64, 64, 64, (int)(alpha / 2)), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Max Chain", new Vector2(421 + i, 421 + i), new Color(64, 64, 64, alpha / 2), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
             }
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Max Chain", new Vector2(420, 420), new Color(255, 255, 255, (int)alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Max Chain", new Vector2(420, 420), new Color(255, 255, 255, alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
             spriteBatch.DrawString(Fonts.WinScreenFont, "Max Chain", new Vector2(420, 420), new Color(255, 255, 255, (int)(alpha / 2.5f)), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
 
             spriteBatch.DrawString(Fonts.WinScreenFontWhite, sMaxChain, new Vector2(699, 419), Color.Black, 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
@@ -619,13 +619,13 @@ namespace Acupwnture
             //Rank
             if (MainMenuScreen.gameMode == GameMode.Standard || MainMenuScreen.gameMode == GameMode.Practice)
             {
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Rank", new Vector2(419, 519), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Rank", new Vector2(421, 521), new Color(0, 0, 0, (int)alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Rank", new Vector2(419, 519), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Rank", new Vector2(421, 521), new Color(0, 0, 0, alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
                 for (int i = 0; i < 8; i++)
                 {
-                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Rank", new Vector2(421 + i, 521 + i), new Color(64, 64, 64, (int)(alpha / 2)), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Rank", new Vector2(421 + i, 521 + i), new Color(64, 64, 64, alpha / 2), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
                 }
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Rank", new Vector2(420, 520), new Color(255, 255, 255, (int)alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, "Rank", new Vector2(420, 520), new Color(255, 255, 255, alpha), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
                 spriteBatch.DrawString(Fonts.WinScreenFont, "Rank", new Vector2(420, 520), new Color(255, 255, 255, (int)(alpha / 2.5f)), 0, Vector2.Zero, 14 / 36f, SpriteEffects.None, 0);
             }
 

@@ -1214,7 +1214,7 @@ namespace Acupwnture
                         }
 
                         sourceRect = new Rectangle(sandCurrentFrame * spriteWidth, 
-                                               (int)0,
+                                               0,
                                                spriteWidth, 
                                                spriteHeight);
 

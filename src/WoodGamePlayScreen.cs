@@ -276,7 +276,7 @@ namespace Acupwnture
                                 // square does not restart it.
                                 if (GamePlayScreen.timerGrid[i, j] == -1)
                                 {
-                                    GamePlayScreen.timerGrid[i, j] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i, j] = timerDefault;
                                 }
                             }
 
@@ -285,7 +285,7 @@ namespace Acupwnture
                                 gemState[i, j + 1] = 1;
                                 if (GamePlayScreen.timerGrid[i, j + 1] == -1)
                                 {
-                                    GamePlayScreen.timerGrid[i, j + 1] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i, j + 1] = timerDefault;
                                 }
                             }
 
@@ -294,7 +294,7 @@ namespace Acupwnture
                                 gemState[i + 1, j] = 1;
                                 if (GamePlayScreen.timerGrid[i + 1, j] == -1)
                                 {
-                                    GamePlayScreen.timerGrid[i + 1, j] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i + 1, j] = timerDefault;
                                 }
                             }
 
@@ -303,7 +303,7 @@ namespace Acupwnture
                                 gemState[i + 1, j + 1] = 1;
                                 if (GamePlayScreen.timerGrid[i + 1, j + 1] == -1)
                                 {
-                                    GamePlayScreen.timerGrid[i + 1, j + 1] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i + 1, j + 1] = timerDefault;
                                 }
                             }
                         }
@@ -326,7 +326,7 @@ namespace Acupwnture
                                 gemState[i, j] = 1;
                                 if (GamePlayScreen.timerGrid[i, j] == -1)
                                 {
-                                    GamePlayScreen.timerGrid[i, j] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i, j] = timerDefault;
                                 }
                             }
 
@@ -335,7 +335,7 @@ namespace Acupwnture
                                 gemState[i, j - 1] = 1;
                                 if (GamePlayScreen.timerGrid[i, j - 1] == -1)
                                 {
-                                    GamePlayScreen.timerGrid[i, j - 1] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i, j - 1] = timerDefault;
                                 }
                             }
 
@@ -345,7 +345,7 @@ namespace Acupwnture
                                 gemState[i + 1, j] = 1;
                                 if (GamePlayScreen.timerGrid[i + 1, j] == -1)
                                 {
-                                    GamePlayScreen.timerGrid[i + 1, j] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i + 1, j] = timerDefault;
                                 }
                             }
 
@@ -354,7 +354,7 @@ namespace Acupwnture
                                 gemState[i + 1, j - 1] = 1;
                                 if (GamePlayScreen.timerGrid[i + 1, j - 1] == -1)
                                 {
-                                    GamePlayScreen.timerGrid[i + 1, j - 1] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i + 1, j - 1] = timerDefault;
                                 }
                             }
                         }
@@ -377,7 +377,7 @@ namespace Acupwnture
                                 gemState[i, j] = 1;
                                 if (GamePlayScreen.timerGrid[i, j] == -1)
                                 {
-                                    GamePlayScreen.timerGrid[i, j] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i, j] = timerDefault;
                                 }
                             }
 
@@ -386,7 +386,7 @@ namespace Acupwnture
                                 gemState[i, j + 1] = 1;
                                 if (GamePlayScreen.timerGrid[i, j + 1] == -1)
                                 {
-                                    GamePlayScreen.timerGrid[i, j + 1] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i, j + 1] = timerDefault;
                                 }
                             }
 
@@ -396,7 +396,7 @@ namespace Acupwnture
                                 gemState[i - 1, j] = 1;
                                 if (GamePlayScreen.timerGrid[i - 1, j] == -1)
                                 {
-                                    GamePlayScreen.timerGrid[i - 1, j] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i - 1, j] = timerDefault;
                                 }
                             }
 
@@ -405,7 +405,7 @@ namespace Acupwnture
                                 gemState[i - 1, j + 1] = 1;
                                 if (GamePlayScreen.timerGrid[i - 1, j + 1] == -1)
                                 {
-                                    GamePlayScreen.timerGrid[i - 1, j + 1] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i - 1, j + 1] = timerDefault;
                                 }
                             }
                         }
@@ -427,7 +427,7 @@ namespace Acupwnture
                                 gemState[i, j] = 1;
                                 if (GamePlayScreen.timerGrid[i, j] == -1)
                                 {
-                                    GamePlayScreen.timerGrid[i, j] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i, j] = timerDefault;
                                 }
                             }
 
@@ -436,7 +436,7 @@ namespace Acupwnture
                                 gemState[i, j - 1] = 1;
                                 if (GamePlayScreen.timerGrid[i, j - 1] == -1)
                                 {
-                                    GamePlayScreen.timerGrid[i, j - 1] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i, j - 1] = timerDefault;
                                 }
                             }
 
@@ -446,7 +446,7 @@ namespace Acupwnture
                                 gemState[i - 1, j] = 1;
                                 if (GamePlayScreen.timerGrid[i - 1, j] == -1)
                                 {
-                                    GamePlayScreen.timerGrid[i - 1, j] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i - 1, j] = timerDefault;
                                 }
                             }
 
@@ -455,7 +455,7 @@ namespace Acupwnture
                                 gemState[i - 1, j - 1] = 1;
                                 if (GamePlayScreen.timerGrid[i - 1, j - 1] == -1)
                                 {
-                                    GamePlayScreen.timerGrid[i - 1, j - 1] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i - 1, j - 1] = timerDefault;
                                 }
                             }
                         }
@@ -477,8 +477,6 @@ namespace Acupwnture
             {
                 for (int j = 0; j < GamePlayScreen.GridWidth - 1; j++)
                 {
-                    // timerDefault is a float and the grid holds ints. The comparison only matches
-                    // when timerDefault has a whole value, such as the 0, 5 or 6 set here.
                     if (GamePlayScreen.timerGrid[i, j] == timerDefault)
                     {
                         if (gridSize[i, j] == gridSize[i + 1, j] && gridSize[i, j] == gridSize[i, j + 1] && gridSize[i, j] == gridSize[i + 1, j + 1])
@@ -487,9 +485,9 @@ namespace Acupwnture
                             {
                                 if (gemState[i, j] == 1)
                                 {
-                                    GamePlayScreen.timerGrid[i + 1, j] = (int)timerDefault;
-                                    GamePlayScreen.timerGrid[i, j + 1] = (int)timerDefault;
-                                    GamePlayScreen.timerGrid[i + 1, j + 1] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i + 1, j] = timerDefault;
+                                    GamePlayScreen.timerGrid[i, j + 1] = timerDefault;
+                                    GamePlayScreen.timerGrid[i + 1, j + 1] = timerDefault;
                                 }
                             }
                         }
@@ -510,9 +508,9 @@ namespace Acupwnture
                             {
                                 if (gemState[i, j] == 1)
                                 {
-                                    GamePlayScreen.timerGrid[i + 1, j] = (int)timerDefault;
-                                    GamePlayScreen.timerGrid[i, j - 1] = (int)timerDefault;
-                                    GamePlayScreen.timerGrid[i + 1, j - 1] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i + 1, j] = timerDefault;
+                                    GamePlayScreen.timerGrid[i, j - 1] = timerDefault;
+                                    GamePlayScreen.timerGrid[i + 1, j - 1] = timerDefault;
                                 }
                             }
                         }
@@ -533,9 +531,9 @@ namespace Acupwnture
                             {
                                 if (gemState[i, j] == 1)
                                 {
-                                    GamePlayScreen.timerGrid[i - 1, j] = (int)timerDefault;
-                                    GamePlayScreen.timerGrid[i, j + 1] = (int)timerDefault;
-                                    GamePlayScreen.timerGrid[i - 1, j + 1] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i - 1, j] = timerDefault;
+                                    GamePlayScreen.timerGrid[i, j + 1] = timerDefault;
+                                    GamePlayScreen.timerGrid[i - 1, j + 1] = timerDefault;
                                 }
                             }
                         }
@@ -556,9 +554,9 @@ namespace Acupwnture
                             {
                                 if (gemState[i, j] == 1)
                                 {
-                                    GamePlayScreen.timerGrid[i - 1, j] = (int)timerDefault;
-                                    GamePlayScreen.timerGrid[i, j - 1] = (int)timerDefault;
-                                    GamePlayScreen.timerGrid[i - 1, j - 1] = (int)timerDefault;
+                                    GamePlayScreen.timerGrid[i - 1, j] = timerDefault;
+                                    GamePlayScreen.timerGrid[i, j - 1] = timerDefault;
+                                    GamePlayScreen.timerGrid[i - 1, j - 1] = timerDefault;
                                 }
                             }
                         }
@@ -874,7 +872,7 @@ namespace Acupwnture
                                 }
                                 else
                                 {
-                                    pieceHold += (float)elapsed;
+                                    pieceHold += elapsed;
                                 }
                             }
                             else
@@ -1374,10 +1372,10 @@ namespace Acupwnture
 
             //chain amount counter display
             Vector2 size = Fonts.WinScreenFontWhite.MeasureString(chainAmount) * .07f / 0.12f;
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((float)(1280 - size.X) / 2 - 1, 599), Color.Black, 0.0f, Vector2.Zero, .07f / 0.12f, SpriteEffects.None, 0);
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((float)(1280 - size.X) / 2 + 1, 601), Color.Black, 0.0f, Vector2.Zero, .07f / 0.12f, SpriteEffects.None, 0);
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((float)(1280 - size.X) / 2, 600), Color.White, 0.0f, Vector2.Zero, .07f / 0.12f, SpriteEffects.None, 0);
-            spriteBatch.DrawString(Fonts.WinScreenFont, chainAmount, new Vector2((float)(1280 - size.X) / 2, 600), new Color(Byte.MaxValue, Byte.MaxValue, Byte.MaxValue, (byte)128), 0.0f, Vector2.Zero, .07f / 0.12f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((1280 - size.X) / 2 - 1, 599), Color.Black, 0.0f, Vector2.Zero, .07f / 0.12f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((1280 - size.X) / 2 + 1, 601), Color.Black, 0.0f, Vector2.Zero, .07f / 0.12f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((1280 - size.X) / 2, 600), Color.White, 0.0f, Vector2.Zero, .07f / 0.12f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFont, chainAmount, new Vector2((1280 - size.X) / 2, 600), new Color(Byte.MaxValue, Byte.MaxValue, Byte.MaxValue, (byte)128), 0.0f, Vector2.Zero, .07f / 0.12f, SpriteEffects.None, 0);
 
             spriteBatch.End();
         }
