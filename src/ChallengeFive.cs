@@ -223,8 +223,7 @@ namespace Acupwnture
                                 {
                                     gemDropped = false;
                                     Gem();
-                                    int gemToDrop = FindMaxValue();
-                                    DropGem(gemToDrop);
+                                    DropGem(FindMaxValue());
 
                                     // check to see if there are any swaps
                                     if (!gemDropped)

@@ -292,9 +292,8 @@ namespace Acupwnture
 
                                     Gem();
 
-                                    int gemNumber = FindMaxValue();
 
-                                    DropGem(gemNumber);
+                                    DropGem(FindMaxValue());
 
                                     // A follow-up swap after an explosion counts as a chain: each
                                     // link multiplies the score multiplier by 1.5, so three links

@@ -245,8 +245,7 @@ namespace Acupwnture
                                 {
                                     gemDropped = false;
                                     Gem();
-                                    int max = FindMaxValue();
-                                    DropGem(max);
+                                    DropGem(FindMaxValue());
                                     if (!gemDropped)
                                     {
                                         CheckSwap();

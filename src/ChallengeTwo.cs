@@ -863,8 +863,7 @@ namespace Acupwnture
                                     // Each chain that swaps into a new explosion multiplies the
                                     // score multiplier by 1.5; after three links it is 1 * 1.5 *
                                     // 1.5 * 1.5 = 3.375.
-                                    int maxValue = FindMaxValue();
-                                    DropGem(maxValue);
+                                    DropGem(FindMaxValue());
                                     if (gemDropped == false)
                                     {
                                         CheckSwap();

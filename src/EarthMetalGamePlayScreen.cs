@@ -648,8 +648,7 @@ namespace Acupwnture
                             {
                                 gemDropped = false;
                                 Gem();
-                                int gemY = FindMaxValue();
-                                DropGem(gemY);
+                                DropGem(FindMaxValue());
                                 if (!gemDropped)
                                 {
                                     CheckSwap();

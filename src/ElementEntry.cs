@@ -81,8 +81,7 @@ namespace Acupwnture
         public virtual void Draw(ElementScreen screen, bool isSelected,
                                  GameTime gameTime)
         {
-            ScreenManager screenManager = screen.ScreenManager;
-            SpriteBatch spriteBatch = screenManager.SpriteBatch;
+            SpriteBatch spriteBatch = screen.ScreenManager.SpriteBatch;
 
             // When an enty is selected, add some wobbly scaling animation. 
             if (isSelected)

@@ -1265,12 +1265,11 @@ namespace Acupwnture
                                     gemDropped = false;
 
                                     Gem();
-                                    int maxValue = FindMaxValue();
                                     // DropGem moves whole gem groups that have empty space under
                                     // every cell. If nothing moved and the grid is settled, a new
                                     // chain step starts with a 1.5x multiplier, for example 1,
                                     // 1.5, 2.25.
-                                    DropGem(maxValue);
+                                    DropGem(FindMaxValue());
 
                                     if (!gemDropped)
                                     {
@@ -1308,8 +1307,7 @@ namespace Acupwnture
                                     gemDropped = false;
 
                                     Gem();
-                                    int maxValue = FindMaxValue();
-                                    DropGem(maxValue);
+                                    DropGem(FindMaxValue());
 
                                     if (!gemDropped)
                                     {

@@ -117,8 +117,7 @@ namespace Acupwnture
         {
             // Get the spriteBatch.
 
-            ScreenManager manager = screen.ScreenManager;
-            SpriteBatch spriteBatch = manager.SpriteBatch;
+            SpriteBatch spriteBatch = screen.ScreenManager.SpriteBatch;
 
             // A count of zero or less draws nothing.
             for (int i = 0; i < failsafeCount; i++)

@@ -469,8 +469,7 @@ namespace Acupwnture
                                 gemDropped = false;
 
                                 Gem();
-                                int j = FindMaxValue();
-                                DropGem(j);
+                                DropGem(FindMaxValue());
 
                                 if (!gemDropped)
                                 {

@@ -431,8 +431,7 @@ namespace Acupwnture
                                 {
                                     gemDropped = false;
                                     Gem();
-                                    int max = FindMaxValue();
-                                    DropGem(max);
+                                    DropGem(FindMaxValue());
 
                                     // A swap after an explosion with nothing left to drop counts
                                     // as another link in the chain.
@@ -645,8 +644,7 @@ namespace Acupwnture
                 for (int j = 0; j < GridWidth; j++)
                     if (gridSize[i, j] != -1 && gemState[i, j] == 0 && timerGrid[i, j] != 0)
                     {
-                        Vector2 temp = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
-                        spriteBatch.Draw(pieceTextures[gridSize[i, j]], temp, Color.White);
+                        spriteBatch.Draw(pieceTextures[gridSize[i, j]], Piece.startingPiecePosition + Piece.GridCoordinates(i, j), Color.White);
                     }
 
             GemAnimation(gameTime, spriteBatch);

@@ -940,8 +940,7 @@ namespace Acupwnture
                             {
                                 gemDropped = false;
                                 Gem();
-                                int maxValue = FindMaxValue();
-                                DropGem(maxValue);
+                                DropGem(FindMaxValue());
                                 if (!gemDropped)
                                 {
                                     CheckSwap();

@@ -1173,10 +1173,9 @@ namespace Acupwnture
 
 
             //Draw Chain Amount
-            Vector2 ChainAmountMeasure = Fonts.WinScreenFontWhite.MeasureString(chainAmount);
             // The text is scaled to 0.5833333 (7/12), so its measured width is scaled the same way
             // to center it on the 1280-pixel screen.
-            Vector2 ChainAmountMeasureShadow = ChainAmountMeasure * 0.5833333f;
+            Vector2 ChainAmountMeasureShadow = Fonts.WinScreenFontWhite.MeasureString(chainAmount) * 0.5833333f;
             // Two black copies, offset one pixel up-left and one pixel down-right, make a shadow
             // under the white text.
             spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, 

@@ -788,9 +788,7 @@ namespace Acupwnture
                     }
                     if (AnimationState == Animation.None)
                     {
-                        GameTime time = gameTime;
-
-                        float secondPassed = (float)time.ElapsedGameTime.TotalSeconds;
+                        float secondPassed = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
                         ConvertFreeze();
 

@@ -3019,8 +3019,7 @@ namespace Acupwnture
             {                 
                 for (PlayerIndex player = 0; player <= PlayerIndex.Four; player++)
                 {
-                    GamePadState CurrentGamePadState = GamePad.GetState(player);                    
-                    if (!CurrentGamePadState.IsConnected && player == SplashScreen.playerIndex)
+                    if (!GamePad.GetState(player).IsConnected && player == SplashScreen.playerIndex)
                     {
                         disconnectedController = true;
                         break;

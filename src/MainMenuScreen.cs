@@ -264,8 +264,7 @@ namespace Acupwnture
                         // trial-locked modes are skipped when moving up.
                         for (int a = (MenuEntries.Count - 1); a >= 0; a--)
                         {
-                            MenuEntry temp = MenuEntries[selectedEntry];
-                            if (temp.Active == false)
+                            if (MenuEntries[selectedEntry].Active == false)
                             {
                                 selectedEntry -= 1;
                             }
@@ -289,8 +288,7 @@ namespace Acupwnture
                         // wrapped back to 0 if it ran past the end.
                         for (int a = selectedEntry; a < MenuEntries.Count; a++)
                         {
-                            MenuEntry temp = MenuEntries[selectedEntry];
-                            if (temp.Active == false)
+                            if (MenuEntries[selectedEntry].Active == false)
                             {
                                 selectedEntry += 1;
                             }
@@ -556,8 +554,7 @@ namespace Acupwnture
                     //Remove the current entries from the Main Menu
                     for (int i = (MenuEntries.Count - 1); i >= 0; i--)
                     {
-                        MenuEntry current = MenuEntries[i];
-                        MenuEntries.Remove(current);
+                        MenuEntries.RemoveAt(i);
                     }
                     //Create Difficulty Levels
                     MenuEntry beginnerMenuEntry = new MenuEntry("Beginner");
@@ -608,8 +605,7 @@ namespace Acupwnture
                     //Remove the current entries from the Main Menu
                     for (int i = (MenuEntries.Count - 1); i >= 0; i--)
                     {
-                        MenuEntry current = MenuEntries[i];
-                        MenuEntries.Remove(current);
+                        MenuEntries.RemoveAt(i);
                     }
                     //Create Challenges
                     MenuEntry challengeOneMenuEntry = new MenuEntry("Challenge 1");
@@ -673,8 +669,7 @@ namespace Acupwnture
                     //Remove the current entries from the Main Menu
                     for (int i = (MenuEntries.Count - 1); i >= 0; i--)
                     {
-                        MenuEntry current = MenuEntries[i];
-                        MenuEntries.Remove(current);
+                        MenuEntries.RemoveAt(i);
                     }
                     MenuEntry highestScore = new MenuEntry("Continuous");
                     highestScore.Description = "Continuous Mode High Scores";
@@ -884,8 +879,7 @@ namespace Acupwnture
                         //Remove the current entries from the Main Menu
                         for (int i = (MenuEntries.Count - 1); i >= 0; i--)
                         {
-                            MenuEntry current = MenuEntries[i];
-                            MenuEntries.Remove(current);
+                            MenuEntries.RemoveAt(i);
                         }
                         //Create Practice Tiers
                         MenuEntry tierOneMenuEntry = new MenuEntry("Tier One");

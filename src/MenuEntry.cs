@@ -46,8 +46,7 @@ namespace Acupwnture
 /// Draws the menu entry. This can be overridden to customize the appearance.
 public virtual void Draw(MenuScreen screen, bool isSelected, GameTime gameTime, Color color)
         {
-            ScreenManager screenManager = screen.ScreenManager;
-            SpriteBatch spriteBatch = screenManager.SpriteBatch;
+            SpriteBatch spriteBatch = screen.ScreenManager.SpriteBatch;
             if (texture!=null)
             {
                 // With a texture the label is centred on it and Scale is not applied.

@@ -550,14 +550,6 @@ namespace Acupwnture
                 #endregion
 
 
-                    #region character selection state
-
-                    TimeSpan spanCharacter;
-
-
-
-                    #endregion
-
                     switch (GamePlayScreen.AnimationState)
                     {
                         #region case-0 game running
@@ -565,8 +557,7 @@ namespace Acupwnture
 
 
                             #region timer/collision code
-                            spanCharacter = gameTime.ElapsedGameTime;
-                            float secondCharacter = (float)spanCharacter.TotalSeconds;
+                            float secondCharacter = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
 
                             //if freeze is over account time
@@ -719,8 +710,7 @@ namespace Acupwnture
                                     {
                                         gemDropped = false;
                                         Gem();
-                                        int maxGemGrid = FindMaxValue();
-                                        DropGem(maxGemGrid);
+                                        DropGem(FindMaxValue());
                                         //test if it is connected to a gem
                                         if (gemDropped == false)
                                         {

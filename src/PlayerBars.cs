@@ -21,9 +21,7 @@ namespace Acupwnture
         public void Draw(GamePlayScreen screen, GameTime gametime)
         {
 
-            ScreenManager screenManager = screen.ScreenManager;
-
-            SpriteBatch spriteBatch = screenManager.SpriteBatch;
+            SpriteBatch spriteBatch = screen.ScreenManager.SpriteBatch;
 
 
             Vector2 pos = new Vector2(124, 179);

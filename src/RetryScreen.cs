@@ -207,8 +207,7 @@ namespace Acupwnture
         /// </summary>
         public void SelectStage()
         {
-            int element = StageData.selectedElement;
-            switch (element)
+            switch (StageData.selectedElement)
             {
                 // Each case passes a new game-play screen plus a set-up screen to the loader.
                 // Fresh instances mean the retry does not reuse any state from the lost round.

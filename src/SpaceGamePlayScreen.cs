@@ -306,8 +306,7 @@ namespace Acupwnture
 
                                     Gem();
 
-                                    int chosenBlock = this.FindMaxValue();
-                                    DropGem(chosenBlock);
+                                    DropGem(FindMaxValue());
                                     if (gemDropped == false)
                                     {
                                         CheckSwap();
@@ -345,8 +344,7 @@ namespace Acupwnture
 
                                     Gem();
 
-                                    int chosenBlock = this.FindMaxValue();
-                                    DropGem(chosenBlock);
+                                    DropGem(FindMaxValue());
                                     if (gemDropped == false)
                                     {
                                         CheckSwap();

@@ -426,8 +426,7 @@ namespace Acupwnture
                                     Gem();
 
                                     // This needs to be done every loop, gets the max value on the grid and assigns a single gem with that value with data from adjacent gems
-                                    int max = FindMaxValue();
-                                    DropGem(max);
+                                    DropGem(FindMaxValue());
 
 
                                     if (!gemDropped)

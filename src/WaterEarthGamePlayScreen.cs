@@ -739,11 +739,10 @@ namespace Acupwnture
                                 {
                                     gemDropped = false;
                                     Gem();
-                                    int maxVal = FindMaxValue();
                                     // Drops groups numbered 1 to the largest group id; when
                                     // nothing falls and a swap happened, the explosion is counted
                                     // as the next link in the chain.
-                                    DropGem(maxVal);
+                                    DropGem(FindMaxValue());
 
                                     if (!gemDropped)
                                     {

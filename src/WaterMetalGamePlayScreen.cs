@@ -809,8 +809,7 @@ namespace Acupwnture
                                 {
                                     gemDropped = false;
                                     Gem();
-                                    int gemDropOrder = FindMaxValue();
-                                    DropGem(gemDropOrder);
+                                    DropGem(FindMaxValue());
 
                                     // A chain link happens once the fallen gems have settled.
                                     // timerDefault is set to 0 so that new squares pop at once.

@@ -1069,10 +1069,9 @@ namespace Acupwnture
                                     Gem();
 
                                     //find highest number in each chain
-                                    int countGems = FindMaxValue();
 
                                     //drop the other gems
-                                    DropGem(countGems);
+                                    DropGem(FindMaxValue());
                                     // A chain counts only once the exploded gems have stopped
                                     // falling and the board has settled. Each step multiplies
                                     // chainMult by 1.5: 1, 1.5, 2.25 and so on.

@@ -1026,8 +1026,7 @@ namespace Acupwnture
                             {
                                 gemDropped = false;
                                 Gem();
-                                int num = FindMaxValue();
-                                DropGem(num);
+                                DropGem(FindMaxValue());
 
                                 if (gemDropped == false)
                                 {

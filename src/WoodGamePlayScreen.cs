@@ -954,8 +954,7 @@ namespace Acupwnture
                             {
                                 gemDropped = false;
                                 Gem();
-                                int result = FindMaxValue();
-                                DropGem(result);
+                                DropGem(FindMaxValue());
                                 if (gemDropped == false)
                                 {
                                     CheckSwap();
