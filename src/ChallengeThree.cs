@@ -91,7 +91,7 @@ namespace Acupwnture
                     //Detect CW direction
                     int cwState = ((piece.State + 1) % 4);
 
-                    if (Piece.PieceData[cwState, i, j] == 1)
+                    if (Piece.PieceData[cwState, i, j] == (int)Piece.PieceValues.Center)
                     {
                         int row = (int)piece.positionRow + i;
                         int col = (int)piece.positionCol + j;
@@ -135,7 +135,7 @@ namespace Acupwnture
 
                     int ccwState = ((piece.State + 3) % 4);
 
-                    if (Piece.PieceData[ccwState, i, j] == 1)
+                    if (Piece.PieceData[ccwState, i, j] == (int)Piece.PieceValues.Center)
                     {
                         int row = (int)piece.positionRow + i;
                         int col = (int)piece.positionCol + j;
@@ -171,7 +171,7 @@ namespace Acupwnture
 
                     // Bottom and side collisions count cells marked 1 or 2 in the current state,
                     // but rotation checks use only cells marked 1.
-                    if (Piece.PieceData[piece.State, i, j] == 1 || Piece.PieceData[piece.State, i, j] == 2)
+                    if (Piece.PieceData[piece.State, i, j] == (int)Piece.PieceValues.Center || Piece.PieceData[piece.State, i, j] == (int)Piece.PieceValues.Attached)
                     {
                         int row = (int)piece.positionRow + i;
                         int col = (int)piece.positionCol + j;

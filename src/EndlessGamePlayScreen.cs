@@ -845,7 +845,7 @@ namespace Acupwnture
                     // counter-clockwise one, which wraps, for example state 0 to 3.
                     int cwState = (piece.State + 1) % 4;
 
-                    if (Piece.PieceData[cwState, i, j] == 1)
+                    if (Piece.PieceData[cwState, i, j] == (int)Piece.PieceValues.Center)
                     {
                         int row = (int)piece.positionRow + i;
                         int col = (int)piece.positionCol + j;
@@ -881,7 +881,7 @@ namespace Acupwnture
 
                     int ccwState = (piece.State + 3) % 4;
 
-                    if (Piece.PieceData[ccwState, i, j] == 1)
+                    if (Piece.PieceData[ccwState, i, j] == (int)Piece.PieceValues.Center)
                     {
                         int row = (int)piece.positionRow + i;
                         int col = (int)piece.positionCol + j;
@@ -914,7 +914,7 @@ namespace Acupwnture
 
                     // Shape cells with value 1 or 2 both count for the current state, but only
                     // value 1 is checked for rotations.
-                    if (Piece.PieceData[piece.State, i, j] == 1 || Piece.PieceData[(piece.State), i, j] == 2)
+                    if (Piece.PieceData[piece.State, i, j] == (int)Piece.PieceValues.Center || Piece.PieceData[(piece.State), i, j] == (int)Piece.PieceValues.Attached)
                     {
                         // The 0.1 margin lets a piece that is less than a tenth of a row into the
                         // next row still slide sideways. For example, at row offset 0.05 the lower
@@ -1111,9 +1111,8 @@ namespace Acupwnture
                         }
                         pieceIncrement++;
                     }
-                    // Enum value 0 is taken to be the idle (None) state. The main logic runs only
-                    // when no attack or piece animation holds the screen.
-                    if ((int)GamePlayScreen.AnimationState == 0)
+                    // The main logic runs only when no attack or piece animation holds the screen.
+                    if (GamePlayScreen.AnimationState == Animation.None)
                     {
                         float timeElapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
                         bool interrupted = false;
@@ -1900,7 +1899,7 @@ namespace Acupwnture
             spriteBatch.Draw(backgroundTexture, new Rectangle(500, 0, 280, 24), new Rectangle(500, 0, 280, 24), Color.White);
             spriteBatch.Draw(gridTexture, new Rectangle(500, 24, 280, 16), new Rectangle(16, 0, 280, 16), Color.White);
 
-            if ((int)GamePlayScreen.AnimationState == 0 || GamePlayScreen.AnimationState == Animation.Piece)
+            if (GamePlayScreen.AnimationState == Animation.None || GamePlayScreen.AnimationState == Animation.Piece)
             {
                 for (int i = 0; i < GamePlayScreen.GridHeight; i++)
                 {
@@ -2160,7 +2159,7 @@ namespace Acupwnture
 
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
-            if ((int)GamePlayScreen.AnimationState == 0 || GamePlayScreen.AnimationState == Animation.Piece)
+            if (GamePlayScreen.AnimationState == Animation.None || GamePlayScreen.AnimationState == Animation.Piece)
             {
                 if (StageData.randomAttack == 4 && woodCurrentFrame != 0)
                 {

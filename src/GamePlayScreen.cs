@@ -391,11 +391,11 @@ namespace Acupwnture
                     {
                         timerGrid[i,j] = 0;
                     }
-                    if(gridSize[i,j] == 8)
+                    if(gridSize[i,j] == (int)ElementState.FireSpecial)
                     {
                         gridSize[i,j] = -1;
                     }
-                    if(gridSize[i,j] == 9 || gridSize[i,j] == 10)
+                    if(gridSize[i,j] == (int)ElementState.Ice1 || gridSize[i,j] == (int)ElementState.Ice2)
                     {
                         gridSize[i, j] = -1;
                         gemState[i, j] = 0;
@@ -1061,11 +1061,11 @@ namespace Acupwnture
             {
                 for (int j = 0; j < 3; j++)
                 {
-                    if (Piece.PieceData[piece.State, i, j] == 1)
+                    if (Piece.PieceData[piece.State, i, j] == (int)Piece.PieceValues.Center)
                     {
                         gridSize[(int)(piece.positionRow + i), (int)piece.positionCol + j] = piece.Label1;                        
                     }
-                    if(Piece.PieceData[piece.State, i, j] == 2)
+                    if(Piece.PieceData[piece.State, i, j] == (int)Piece.PieceValues.Attached)
                     {
                         gridSize[(int)(piece.positionRow + i), (int)piece.positionCol + j] = piece.Label2;
                     }
@@ -2529,7 +2529,7 @@ namespace Acupwnture
                 for (int c = 0; c < 3; c++)
                 {
                     int tempCwState = (piece.State + 1) % 4;
-                    if (Piece.PieceData[tempCwState, r, c] == 1)
+                    if (Piece.PieceData[tempCwState, r, c] == (int)Piece.PieceValues.Center)
                     {
                         int tempRow = (int)piece.positionRow + r;
                         int tempCol = (int)piece.positionCol + c;
@@ -2559,7 +2559,7 @@ namespace Acupwnture
                     }
 
                     int tempCcwState = (piece.State + 3) % 4;
-                    if (Piece.PieceData[tempCcwState, r, c] == 1)
+                    if (Piece.PieceData[tempCcwState, r, c] == (int)Piece.PieceValues.Center)
                     {
                         int tempRow = (int)piece.positionRow + r;
                         int tempCol = (int)piece.positionCol + c;
@@ -2586,7 +2586,7 @@ namespace Acupwnture
                         }
                     }
 
-                    if (Piece.PieceData[piece.State, r, c] == 1 || Piece.PieceData[piece.State, r, c] == 2)
+                    if (Piece.PieceData[piece.State, r, c] == (int)Piece.PieceValues.Center || Piece.PieceData[piece.State, r, c] == (int)Piece.PieceValues.Attached)
                     {
                         int tempRow = (int)piece.positionRow + r;
                         int tempCol = (int)piece.positionCol + c;

@@ -103,7 +103,7 @@ namespace Acupwnture
         {
             switch (selectedElement)
             {
-                case 0:
+                case (int)Element.Fire:
                     {
                         switch (stage)
                         {
@@ -161,7 +161,7 @@ namespace Acupwnture
                         }
                     } break;
 
-                case 1:
+                case (int)Element.Metal:
                     {
                         switch (stage)
                         {
@@ -219,7 +219,7 @@ namespace Acupwnture
                         }
                     } break;
 
-                case 2:
+                case (int)Element.Earth:
                     {
                         switch (stage)
                         {
@@ -277,7 +277,7 @@ namespace Acupwnture
                         }
                     } break;
 
-                case 3:
+                case (int)Element.Water:
                     {
                         switch (stage)
                         {
@@ -335,7 +335,7 @@ namespace Acupwnture
                         }
                     } break;
 
-                case 4:
+                case (int)Element.Wood:
                     {
                         switch (stage)
                         {
@@ -399,7 +399,7 @@ namespace Acupwnture
         {
             switch (selectedElement)
             {
-                case 0:
+                case (int)Element.Fire:
                     {
                         switch (stage)
                         {
@@ -464,7 +464,7 @@ namespace Acupwnture
                         }
                     } break;
 
-                case 1:
+                case (int)Element.Metal:
                     {
                         switch (stage)
                         {
@@ -529,7 +529,7 @@ namespace Acupwnture
                         }
                     } break;
 
-                case 2:
+                case (int)Element.Earth:
                     {
                         switch (stage)
                         {
@@ -594,7 +594,7 @@ namespace Acupwnture
                         }
                     } break;
 
-                case 3:
+                case (int)Element.Water:
                     {
                         switch (stage)
                         {
@@ -659,7 +659,7 @@ namespace Acupwnture
                         }
                     } break;
 
-                case 4:
+                case (int)Element.Wood:
                     {
                         switch (stage)
                         {
@@ -728,7 +728,7 @@ namespace Acupwnture
 
         private void CalculateSymbols()
         {
-            if (selectedElement == 0)
+            if (selectedElement == (int)Element.Fire)
             {
                 singleSymbol[0] = 4;
                 singleSymbol[1] = 1;
@@ -767,7 +767,7 @@ namespace Acupwnture
                 doubleSymbol1[9] = 3;
                 doubleSymbol2[9] = 2;
             }
-            else if (selectedElement == 1)
+            else if (selectedElement == (int)Element.Metal)
             {
                 singleSymbol[0] = 2;
                 singleSymbol[1] = 4;
@@ -806,7 +806,7 @@ namespace Acupwnture
                 doubleSymbol1[9] = 0;
                 doubleSymbol2[9] = 3;
             }
-            else if (selectedElement == 2)
+            else if (selectedElement == (int)Element.Earth)
             {
                 singleSymbol[0] = 0;
                 singleSymbol[1] = 3;
@@ -845,7 +845,7 @@ namespace Acupwnture
                 doubleSymbol1[9] = 4;
                 doubleSymbol2[9] = 1;
             }
-            else if (selectedElement == 3)
+            else if (selectedElement == (int)Element.Water)
             {
                 singleSymbol[0] = 1;
                 singleSymbol[1] = 0;
@@ -884,7 +884,7 @@ namespace Acupwnture
                 doubleSymbol1[9] = 4;
                 doubleSymbol2[9] = 2;
             }
-            else if (selectedElement == 4)
+            else if (selectedElement == (int)Element.Wood)
             {
                 singleSymbol[0] = 3;
                 singleSymbol[1] = 2;

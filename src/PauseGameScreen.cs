@@ -254,7 +254,7 @@ namespace Acupwnture
         {
             switch (StageData.selectedElement)
             {
-                case 0:
+                case (int)Element.Fire:
                     if (StageData.stage == 0)
                     {
                         ScreenManager.AddScreen(new WoodGamePlayScreen());
@@ -320,7 +320,7 @@ namespace Acupwnture
                         ScreenManager.AddScreen(new SpaceGamePlayScreen());
                     }
                     break;
-                case 1:
+                case (int)Element.Metal:
                     if (StageData.stage == 0)
                     {
                         ScreenManager.AddScreen(new StoneGamePlayScreen());
@@ -386,7 +386,7 @@ namespace Acupwnture
                         ScreenManager.AddScreen(new SpaceGamePlayScreen());
                     }
                     break;
-                case 2:
+                case (int)Element.Earth:
                     if (StageData.stage == 0)
                     {
                         ScreenManager.AddScreen(new FireGamePlayScreen());
@@ -452,7 +452,7 @@ namespace Acupwnture
                         ScreenManager.AddScreen(new SpaceGamePlayScreen());
                     }
                     break;
-                case 3:
+                case (int)Element.Water:
                     if (StageData.stage == 0)
                     {
                         ScreenManager.AddScreen(new MetalGamePlayScreen());
@@ -518,7 +518,7 @@ namespace Acupwnture
                         ScreenManager.AddScreen(new SpaceGamePlayScreen());
                     }
                     break;
-                case 4:
+                case (int)Element.Wood:
                     if (StageData.stage == 0)
                     {
                         ScreenManager.AddScreen(new WaterGamePlayScreen());

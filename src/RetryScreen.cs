@@ -211,7 +211,7 @@ namespace Acupwnture
             {
                 // Each case passes a new game-play screen plus a set-up screen to the loader.
                 // Fresh instances mean the retry does not reuse any state from the lost round.
-                case 0:
+                case (int)Element.Fire:
                     if (StageData.stage == 0)
                     {
                         LoadingScreen.Load(ScreenManager, true, new WoodGamePlayScreen(), new GamePlaySetUpScreen());
@@ -277,7 +277,7 @@ namespace Acupwnture
                         LoadingScreen.Load(ScreenManager, true, new SpaceGamePlayScreen(), new GamePlaySetUpScreen());
                     }
                     break;
-                case 1:
+                case (int)Element.Metal:
                     if (StageData.stage == 0)
                     {
                         LoadingScreen.Load(ScreenManager, true, new StoneGamePlayScreen(), new GamePlaySetUpScreen());
@@ -343,7 +343,7 @@ namespace Acupwnture
                         LoadingScreen.Load(ScreenManager, true, new SpaceGamePlayScreen(), new GamePlaySetUpScreen());
                     }
                     break;
-                case 2:
+                case (int)Element.Earth:
                     if (StageData.stage == 0)
                     {
                         LoadingScreen.Load(ScreenManager, true, new FireGamePlayScreen(), new GamePlaySetUpScreen());
@@ -409,7 +409,7 @@ namespace Acupwnture
                         LoadingScreen.Load(ScreenManager, true, new SpaceGamePlayScreen(), new GamePlaySetUpScreen());
                     }
                     break;
-                case 3:
+                case (int)Element.Water:
                     if (StageData.stage == 0)
                     {
                         LoadingScreen.Load(ScreenManager, true, new MetalGamePlayScreen(), new GamePlaySetUpScreen());
@@ -475,7 +475,7 @@ namespace Acupwnture
                         LoadingScreen.Load(ScreenManager, true, new SpaceGamePlayScreen(), new GamePlaySetUpScreen());
                     }
                     break;
-                case 4:
+                case (int)Element.Wood:
                     if (StageData.stage == 0)
                     {
                         LoadingScreen.Load(ScreenManager, true, new WaterGamePlayScreen(), new GamePlaySetUpScreen());

@@ -963,8 +963,8 @@ namespace Acupwnture
 
             #region Draw Background Wipes
             // draws the background with sections removed to give the highlighted area effect
-            spriteBatch.Draw(backgroundTexture, new Rectangle(500, 0 * 1, 40 * 7, 3 * 8), new Rectangle(500, 0 * 1, 40 * 7, 3 * 8), Color.White);
-            spriteBatch.Draw(gridTexture, new Rectangle(500, 24, 40 * 7, 2 * 8), new Rectangle(2 * 8, 0 * 1, 40 * 7, 2 * 8), Color.White);
+            spriteBatch.Draw(backgroundTexture, new Rectangle(500, 0 * 1, 40 * GridWidth, 3 * 8), new Rectangle(500, 0 * 1, 40 * GridWidth, 3 * 8), Color.White);
+            spriteBatch.Draw(gridTexture, new Rectangle(500, 24, 40 * GridWidth, 2 * 8), new Rectangle(2 * 8, 0 * 1, 40 * GridWidth, 2 * 8), Color.White);
 
             #endregion
 
@@ -1062,8 +1062,8 @@ namespace Acupwnture
             #region Slime Border on Top
             // redraws the top strip of background and grid over the falling attacks
 
-            spriteBatch.Draw(backgroundTexture, new Rectangle(500, 0 * 1, 40 * 7, 3 * 8), new Rectangle(500, 0 * 1, 40 * 7, 3 * 8), Color.White);
-            spriteBatch.Draw(gridTexture, new Rectangle(500, 24, 40 * 7, 2 * 8), new Rectangle(2 * 8, 0 * 1, 40 * 7, 2 * 8), Color.White);
+            spriteBatch.Draw(backgroundTexture, new Rectangle(500, 0 * 1, 40 * GridWidth, 3 * 8), new Rectangle(500, 0 * 1, 40 * GridWidth, 3 * 8), Color.White);
+            spriteBatch.Draw(gridTexture, new Rectangle(500, 24, 40 * GridWidth, 2 * 8), new Rectangle(2 * 8, 0 * 1, 40 * GridWidth, 2 * 8), Color.White);
 
 
             #endregion

@@ -131,7 +131,7 @@ namespace Acupwnture
                     #region CW Rotation Detection
                     //Check rotated CW part of the local array
                     int ccw = ((piece.State + 1) % 4);
-                    if (Piece.PieceData[ccw, k, i] == 1)
+                    if (Piece.PieceData[ccw, k, i] == (int)Piece.PieceValues.Center)
                     {
                         //Convert the index of the local array cell to its equivalent grid array
                         int gridCol = (int)piece.positionRow + k;
@@ -167,7 +167,7 @@ namespace Acupwnture
                     #region CCW Rotation Detection
                     //Check the part of the piece data that will be rotated CCW
                     int cw = ((piece.State + 3) % 4);
-                    if (Piece.PieceData[cw, k, i] == 1)
+                    if (Piece.PieceData[cw, k, i] == (int)Piece.PieceValues.Center)
                     {
                         //Convert the index of the local array cell to its equivalent grid array
                         int gridCol = (int)piece.positionRow + k;
@@ -203,7 +203,7 @@ namespace Acupwnture
                     #region Gravity Detection
                     //check the actual piece
                     //if the current piece state has a 1 or 2 at this cell
-                    if (Piece.PieceData[piece.State, k, i] == 1 || Piece.PieceData[piece.State, k, i] == 2)
+                    if (Piece.PieceData[piece.State, k, i] == (int)Piece.PieceValues.Center || Piece.PieceData[piece.State, k, i] == (int)Piece.PieceValues.Attached)
                     {
                         int gridRow = (int)piece.positionRow + k;
                         int gridCol = (int)piece.positionCol + i;

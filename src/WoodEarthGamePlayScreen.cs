@@ -129,7 +129,7 @@ namespace Acupwnture
                     int cwState = (piece.State + 1) % 4;
 
                     // If the clockwise rotation is a 1 indicating an empty space...
-                    if (Piece.PieceData[cwState, row, col] == 1)
+                    if (Piece.PieceData[cwState, row, col] == (int)Piece.PieceValues.Center)
                     {
                         int gridRow = (int)piece.positionRow + row;
                         int gridCol = (int)piece.positionCol + col;
@@ -170,7 +170,7 @@ namespace Acupwnture
                     int ccwState = (piece.State + 3) % 4;
 
                     // If the counter-clockwise rotation is a 1 indicating an empty space...
-                    if (Piece.PieceData[ccwState, row, col] == 1)
+                    if (Piece.PieceData[ccwState, row, col] == (int)Piece.PieceValues.Center)
                     {
                         int gridRow = (int)piece.positionRow + row;
                         int gridCol = (int)piece.positionCol + col;
@@ -204,7 +204,7 @@ namespace Acupwnture
                     }
 
                     // If the object is not sitting on an empty space; perform bottom, left and right collision
-                    if (Piece.PieceData[piece.State, row, col] == 1 || Piece.PieceData[piece.State, row, col] == 2)
+                    if (Piece.PieceData[piece.State, row, col] == (int)Piece.PieceValues.Center || Piece.PieceData[piece.State, row, col] == (int)Piece.PieceValues.Attached)
                     {
                         int gridRow = (int)piece.positionRow + row;
                         int gridCol = (int)piece.positionCol + col;

@@ -105,7 +105,7 @@ namespace Acupwnture
                     // as blocked.
                     int state = (piece.State + 1) % 4;
 
-                    if (Piece.PieceData[state, i, j] == 1)
+                    if (Piece.PieceData[state, i, j] == (int)Piece.PieceValues.Center)
                     {
                         int PiecePositionRow = (int)piece.positionRow + i;
                         int PiecePositionCol = (int)piece.positionCol + j;
@@ -142,7 +142,7 @@ namespace Acupwnture
                     //Same as above, but rotated the other way
                     state = (piece.State + 3) % 4;
 
-                    if (Piece.PieceData[state, i, j] == 1)
+                    if (Piece.PieceData[state, i, j] == (int)Piece.PieceValues.Center)
                     {
                         int PiecePositionRow = (int)piece.positionRow + i;
                         int PiecePositionCol = (int)piece.positionCol + j;
@@ -175,7 +175,7 @@ namespace Acupwnture
 
                     // Cells marked 1 or 2 in the current state both count as solid for movement
                     // collisions.
-                    if (Piece.PieceData[piece.State, i, j] == 1 || Piece.PieceData[piece.State, i, j] == 2)
+                    if (Piece.PieceData[piece.State, i, j] == (int)Piece.PieceValues.Center || Piece.PieceData[piece.State, i, j] == (int)Piece.PieceValues.Attached)
                     {
                         int PiecePositionRow = (int)piece.positionRow + i;
                         int PiecePositionCol = (int)piece.positionCol + j;

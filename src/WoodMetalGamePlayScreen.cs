@@ -92,7 +92,7 @@ namespace Acupwnture
                     int newStateCw = (piece.State + 1) % 4;
                     int pieceWCw, pieceHCw;
                     float crCw;
-                    if (Piece.PieceData[newStateCw, r, c] == 1)
+                    if (Piece.PieceData[newStateCw, r, c] == (int)Piece.PieceValues.Center)
                     {
                         pieceHCw = (int)piece.positionRow + r;
                         pieceWCw = (int)piece.positionCol + c;
@@ -135,7 +135,7 @@ namespace Acupwnture
                     int newStateCcw = (piece.State + 3) % 4;
                     int pieceWCcw, pieceHCcw;
                     float crCcw;
-                    if (Piece.PieceData[newStateCcw, r, c] == 1)
+                    if (Piece.PieceData[newStateCcw, r, c] == (int)Piece.PieceValues.Center)
                     {
                         pieceHCcw = (int)piece.positionRow + r;
                         pieceWCcw = (int)piece.positionCol + c;
@@ -169,7 +169,7 @@ namespace Acupwnture
 
 
                     //Normal Collision Detection
-                    if (Piece.PieceData[piece.State, r, c] == 1 || Piece.PieceData[piece.State, r, c] == 2)
+                    if (Piece.PieceData[piece.State, r, c] == (int)Piece.PieceValues.Center || Piece.PieceData[piece.State, r, c] == (int)Piece.PieceValues.Attached)
                     {
                         int pieceH = (int)piece.positionRow + r;
                         int pieceW = (int)piece.positionCol + c;
