@@ -31,9 +31,9 @@ namespace Acupwnture
         private int selectedElement;
         private bool transitionOff;
         private int transitionAlpha;
-        private bool newLocation;
-        private bool confirmDown;
-        private bool confirmUp;
+        private bool turnFinished;
+        private bool turningDown;
+        private bool turningUp;
         private int counter;
 
         /// <summary>
@@ -152,11 +152,11 @@ namespace Acupwnture
                 {
                     // Only one direction flag is set at a time, so Update turns the wheel one way
                     // only.
-                    confirmDown = true;
-                    confirmUp = false;
-                    // Resetting counter and newLocation starts a new 30-frame turn in Update.
+                    turningDown = true;
+                    turningUp = false;
+                    // Resetting counter and turnFinished starts a new 30-frame turn in Update.
                     counter = 0;
-                    newLocation = false;
+                    turnFinished = false;
                     AudioManager.PlayCue("ElementRotate");
                 }
             }
@@ -165,10 +165,10 @@ namespace Acupwnture
             {
                 if (counter == 0 || counter == 30)
                 {
-                    confirmUp = true;
-                    confirmDown = false;
+                    turningUp = true;
+                    turningDown = false;
                     counter = 0;
-                    newLocation = false;
+                    turnFinished = false;
                     AudioManager.PlayCue("ElementRotate");
                 }
             }
@@ -596,9 +596,9 @@ namespace Acupwnture
         {
             // Each frame of a turn adds 2.4°. After 30 frames that makes 72°, which is exactly one
             // slot spacing, so the entries come to rest on the positions the next entries held.
-            if (!newLocation)
+            if (!turnFinished)
             {
-                if (confirmDown)
+                if (turningDown)
                 {
                     
                     rotation += MathHelper.ToRadians(2.4f);
@@ -619,17 +619,17 @@ namespace Acupwnture
                     // press.
                     if (counter == 30)
                     {
-                        newLocation = true;
+                        turnFinished = true;
                     }
 
                 }
             }
 
             // This block is the opposite turn with the same 30 × 2.4° = 72° step. It checks
-            // newLocation again, so a turn that has just finished above is not carried on here.
-            if (!newLocation)
+            // turnFinished again, so a turn that has just finished above is not carried on here.
+            if (!turnFinished)
             {
-                if (confirmUp)
+                if (turningUp)
                 {
                     
                     rotation -= MathHelper.ToRadians(2.4f);
@@ -646,7 +646,7 @@ namespace Acupwnture
                     counter++;
                     if (counter == 30)
                     {
-                        newLocation = true;
+                        turnFinished = true;
                     }
 
                 }

@@ -17,7 +17,7 @@ namespace Acupwnture
         Texture2D backgroundTexture;
         Vector2 backgroundPosition;
         int backgroundIncrement;
-        bool levelOne;
+        bool scrollDone;
 
         Texture2D[] symbols;
         Texture2D[] glow;
@@ -31,7 +31,7 @@ namespace Acupwnture
         int elementAlpha;
         int tierAlpha;
 
-        bool calculateSingle;
+        bool stringsCalculated;
         int[] singleSymbol;
         int[] doubleSymbol1;
         int[] doubleSymbol2;
@@ -49,7 +49,7 @@ namespace Acupwnture
             this.selectedElement = selectedElement;
             this.stage = stage;
 
-            calculateSingle = false;
+            stringsCalculated = false;
 
             elementAlpha = 0;
             tierAlpha = 0;
@@ -64,7 +64,7 @@ namespace Acupwnture
 
             timer = 0;
 
-            levelOne = false;
+            scrollDone = false;
             cycle = "";
             cycle2 = "";
         }
@@ -927,12 +927,12 @@ namespace Acupwnture
 
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
-            if (!calculateSingle)
+            if (!stringsCalculated)
             {
                 CalculateString();
                 CalculateSymbols();
 
-                calculateSingle = true;
+                stringsCalculated = true;
             }
 
 
@@ -964,9 +964,9 @@ namespace Acupwnture
                     if (backgroundIncrement < 200)
                         backgroundIncrement += 2;
                     else
-                        levelOne = true;
+                        scrollDone = true;
 
-                    if (levelOne && tierAlpha < 255)
+                    if (scrollDone && tierAlpha < 255)
                         tierAlpha += 5;
                 }
                 else
@@ -985,9 +985,9 @@ namespace Acupwnture
                     if (backgroundIncrement >= 200 && backgroundIncrement < 440)
                         backgroundIncrement += 2;
                     else
-                        levelOne = true;
+                        scrollDone = true;
 
-                    if (levelOne && tierAlpha < 255)
+                    if (scrollDone && tierAlpha < 255)
                         tierAlpha += 5;
                 }
                 else
@@ -1006,9 +1006,9 @@ namespace Acupwnture
                     if (backgroundIncrement >= 440 && backgroundIncrement < 720)
                         backgroundIncrement += 2;
                     else
-                        levelOne = true;
+                        scrollDone = true;
 
-                    if (levelOne && tierAlpha < 255)
+                    if (scrollDone && tierAlpha < 255)
                         tierAlpha += 5;
                 }
                 else
@@ -1022,10 +1022,10 @@ namespace Acupwnture
                 if (backgroundIncrement < 720)
                 {
                     backgroundIncrement = 720;
-                    levelOne = true;
+                    scrollDone = true;
                 }
 
-                if (levelOne && tierAlpha < 255)
+                if (scrollDone && tierAlpha < 255)
                     tierAlpha += 5;
             }
 

@@ -671,12 +671,12 @@ namespace Acupwnture
                     {
                         MenuEntries.RemoveAt(i);
                     }
-                    MenuEntry highestScore = new MenuEntry("Continuous");
-                    highestScore.Description = "Continuous Mode High Scores";
-                    highestScore.Font = Fonts.MainMenuFont;
-                    highestScore.Position = new Vector2(555f, 0f);
-                    highestScore.Active = true;
-                    highestScore.Scale = 1f;
+                    MenuEntry continuousHighScore = new MenuEntry("Continuous");
+                    continuousHighScore.Description = "Continuous Mode High Scores";
+                    continuousHighScore.Font = Fonts.MainMenuFont;
+                    continuousHighScore.Position = new Vector2(555f, 0f);
+                    continuousHighScore.Active = true;
+                    continuousHighScore.Scale = 1f;
                     MenuEntry challenge_One_HighScore = new MenuEntry("Challenge 1");
                     challenge_One_HighScore.Description = "Challenge 1 Best Times";
                     challenge_One_HighScore.Font = Fonts.MainMenuFont;
@@ -709,14 +709,14 @@ namespace Acupwnture
                     challenge_Five_HighScore.Scale = 1f;
                     // Hook up menu event handlers.
                     
-                    highestScore.Selected += HighEndlessSelected;
+                    continuousHighScore.Selected += HighEndlessSelected;
                     challenge_One_HighScore.Selected += HighChallenge1Selected;
                     challenge_Two_HighScore.Selected += HighChallenge2Selected;
                     challenge_Three_HighScore.Selected += HighChallenge3Selected;
                     challenge_Four_HighScore.Selected += HighChallenge4Selected;
                     challenge_Five_HighScore.Selected += HighChallenge5Selected;
                     // Add entries to the menu.                    
-                    MenuEntries.Add(highestScore);
+                    MenuEntries.Add(continuousHighScore);
                     MenuEntries.Add(challenge_One_HighScore);
                     MenuEntries.Add(challenge_Two_HighScore);
                     MenuEntries.Add(challenge_Three_HighScore);

@@ -81,7 +81,7 @@ namespace Acupwnture
                 retryStageMenuEntry.Scale = 1;
                 // Retry does not use OnCancel; it tears down the stage and rebuilds it instead of
                 // simply closing the popup.
-                retryStageMenuEntry.Selected += OnCancelRetry;
+                retryStageMenuEntry.Selected += RetryStageMenuEntrySelected;
                 MenuEntries.Add(retryStageMenuEntry);
             }
             MenuEntry quitGameMenuEntry = new MenuEntry("Quit Game");
@@ -197,7 +197,7 @@ namespace Acupwnture
         /// <summary>
         /// Event handler for when the Retry Stage menu entry is selected.
         /// </summary>
-        protected void OnCancelRetry(object sender, EventArgs e)
+        protected void RetryStageMenuEntrySelected(object sender, EventArgs e)
         {
             AudioManager.StopMusic();
             ExitScreen();

@@ -29,11 +29,10 @@ namespace Acupwnture
         int boxIncrement;
 
         /// <summary>
-        /// These flags mark that the previous slide has finished. Despite the name, each one starts
-        /// the next phase rather than hiding anything.
+        /// These flags mark that the previous slide has finished; each one starts the next phase.
         /// </summary>
-        bool backgroundTransitionOff;
-        bool boxTransitionOff;
+        bool backgroundSlideDone;
+        bool boxSlideDone;
 
         /// <summary>
         /// Shared fade level from 0 to 255 for the title and the entries. Input stays locked until
@@ -55,8 +54,8 @@ namespace Acupwnture
             backgroundIncrement = 0;
             boxIncrement = 0;
 
-            backgroundTransitionOff = false;
-            boxTransitionOff = false;
+            backgroundSlideDone = false;
+            boxSlideDone = false;
 
             // Create our menu entries.
             yes = new MenuEntry("Yes");
@@ -565,26 +564,26 @@ namespace Acupwnture
                 // the flag never turns on and the later phases never start.
                 if (backgroundIncrement == 720)
                 {
-                    backgroundTransitionOff = true;
+                    backgroundSlideDone = true;
                 }
             }
 
-            if (backgroundTransitionOff)
+            if (backgroundSlideDone)
             {
                 if (boxIncrement < 900)
                 {
                     boxIncrement += 20;
                     // Same rule as the background phase: 900 must be a multiple of the 20 px step.
-                    // Otherwise boxTransitionOff stays false, alpha stays 0 and the menu never
+                    // Otherwise boxSlideDone stays false, alpha stays 0 and the menu never
                     // accepts input.
                     if (boxIncrement == 900)
                     {
-                        boxTransitionOff = true;
+                        boxSlideDone = true;
                     }
                 }
             }
 
-            if (boxTransitionOff == true)
+            if (boxSlideDone == true)
             {
                 // 255 is 51 steps of 5, so alpha lands exactly on 255. HandleInput tests for
                 // equality with 255, so the step must keep dividing 255, or input is never

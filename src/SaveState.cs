@@ -437,7 +437,7 @@ namespace Acupwnture
                             // cast the result into the correct game type
                             XmlSerializer serializer =
                                 new XmlSerializer(typeof(ChallengeOne));
-                            ChallengeOne endlessData =
+                            ChallengeOne challengeData =
                                  (ChallengeOne)serializer.Deserialize(stream);
 
                             //Returns loaded game data to Game, loads preferences to settings page
@@ -445,8 +445,8 @@ namespace Acupwnture
                             {
                                 // The challenge tables use their own StageData arrays, the
                                 // numbered suffix matching the challenge and its file name.
-                                StageData.PlayerName1[i] = endlessData.PlayerName[i];
-                                StageData.Time1[i] = endlessData.Time[i];
+                                StageData.PlayerName1[i] = challengeData.PlayerName[i];
+                                StageData.Time1[i] = challengeData.Time[i];
 
                             }
                             MainMenuScreen.challengeOneFound = true;
@@ -569,14 +569,14 @@ namespace Acupwnture
                             // cast the result into the correct game type
                             XmlSerializer serializer =
                                 new XmlSerializer(typeof(ChallengeTwo));
-                            ChallengeTwo endlessData =
+                            ChallengeTwo challengeData =
                                  (ChallengeTwo)serializer.Deserialize(stream);
 
                             //Returns loaded game data to Game, loads preferences to settings page
                             for (int i = 0; i < 5; i++)
                             {
-                                StageData.PlayerName2[i] = endlessData.PlayerName[i];
-                                StageData.Time2[i] = endlessData.Time[i];
+                                StageData.PlayerName2[i] = challengeData.PlayerName[i];
+                                StageData.Time2[i] = challengeData.Time[i];
                             }
                             MainMenuScreen.challengeTwoFound = true;
 
@@ -697,14 +697,14 @@ namespace Acupwnture
                             // cast the result into the correct game type
                             XmlSerializer serializer =
                                 new XmlSerializer(typeof(ChallengeThree));
-                            ChallengeThree endlessData =
+                            ChallengeThree challengeData =
                                  (ChallengeThree)serializer.Deserialize(stream);
 
                             //Returns loaded game data to Game, loads preferences to settings page
                             for (int i = 0; i < 5; i++)
                             {
-                                StageData.PlayerName3[i] = endlessData.PlayerName[i];
-                                StageData.Time3[i] = endlessData.Time[i];
+                                StageData.PlayerName3[i] = challengeData.PlayerName[i];
+                                StageData.Time3[i] = challengeData.Time[i];
                             }
                             MainMenuScreen.challengeThreeFound = true;
                         }
@@ -824,14 +824,14 @@ namespace Acupwnture
                             // cast the result into the correct game type
                             XmlSerializer serializer =
                                 new XmlSerializer(typeof(ChallengeFour));
-                            ChallengeFour endlessData =
+                            ChallengeFour challengeData =
                                  (ChallengeFour)serializer.Deserialize(stream);
 
                             //Returns loaded game data to Game, loads preferences to settings page
                             for (int i = 0; i < 5; i++)
                             {
-                                StageData.PlayerName4[i] = endlessData.PlayerName[i];
-                                StageData.Time4[i] = endlessData.Time[i];
+                                StageData.PlayerName4[i] = challengeData.PlayerName[i];
+                                StageData.Time4[i] = challengeData.Time[i];
                             }
                             MainMenuScreen.challengeFourFound = true;
                         }
@@ -951,14 +951,14 @@ namespace Acupwnture
                             // cast the result into the correct game type
                             XmlSerializer serializer =
                                 new XmlSerializer(typeof(ChallengeFive));
-                            ChallengeFive endlessData =
+                            ChallengeFive challengeData =
                                  (ChallengeFive)serializer.Deserialize(stream);
 
                             //Returns loaded game data to Game, loads preferences to settings page
                             for (int i = 0; i < 5; i++)
                             {
-                                StageData.PlayerName5[i] = endlessData.PlayerName[i];
-                                StageData.Time5[i] = endlessData.Time[i];
+                                StageData.PlayerName5[i] = challengeData.PlayerName[i];
+                                StageData.Time5[i] = challengeData.Time[i];
                             }
                             MainMenuScreen.challengeFiveFound = true;
                         }

@@ -97,7 +97,7 @@ namespace Acupwnture
         }
 
         // true while any cell of the timer grid is still empty
-        bool TimerGridHasEmptyCell()
+        bool IsAnyTimerAtZero()
         {
             for (int i = 0; i < GridHeight; i++)
             {
@@ -362,13 +362,13 @@ namespace Acupwnture
                                 // settling have all finished and no timer cell is still empty.
                                 if (explosionFound == false && isSwapped == true && holdPiece == true && blackholeFound == false)
                                 {
-                                    bool timersPending = TimerGridHasEmptyCell();
+                                    bool timersPending = IsAnyTimerAtZero();
                                     if (timersPending == false && splitHold == false)
                                     {
                                         HoldGemOnSplit();
                                         if (splitHold == true)
                                         {
-                                            timersPending = TimerGridHasEmptyCell();
+                                            timersPending = IsAnyTimerAtZero();
                                         }
 
                                     }

@@ -132,7 +132,7 @@ namespace Acupwnture
         }
 
         // Checks whether any grid position still has no explosion timer
-        private bool HasEmptyTimer()
+        private bool IsAnyTimerAtZero()
         {
             for (int i = 0; i < GamePlayScreen.GridHeight; i++)
             {
@@ -469,12 +469,12 @@ namespace Acupwnture
                             {
                                 // HoldGemOnSplit can add cells with no timer yet, so the check is
                                 // repeated after it runs.
-                                bool timersPending = HasEmptyTimer();
+                                bool timersPending = IsAnyTimerAtZero();
                                 if (!timersPending && !splitHold)
                                 {
                                     HoldGemOnSplit();
                                     if (splitHold)
-                                        timersPending = HasEmptyTimer();
+                                        timersPending = IsAnyTimerAtZero();
                                 }
 
                                 if (!timersPending)

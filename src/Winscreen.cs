@@ -27,8 +27,8 @@ namespace Acupwnture
         /// </summary>
         int backgroundIncrement;
         int boxIncrement;
-        bool backgroundTransitionOff;
-        bool boxTransitionOff;
+        bool backgroundSlideDone;
+        bool boxSlideDone;
 
         /// <summary>
         /// Label fade, stepped by 5 up to 255; the count-up waits for exactly 255, so the step must
@@ -335,7 +335,7 @@ namespace Acupwnture
                 {
                     if (!animateDone)
                     {
-                        if (boxTransitionOff)
+                        if (boxSlideDone)
                         {
                             // Forcing the fade to 255 and each counter to its target lets each
                             // stage see its end condition on its next call. The stages still
@@ -369,11 +369,11 @@ namespace Acupwnture
 
                 if (backgroundIncrement == 720)
                 {
-                    backgroundTransitionOff = true;
+                    backgroundSlideDone = true;
                 }
             }
 
-            if (backgroundTransitionOff)
+            if (backgroundSlideDone)
             {
                 if (boxIncrement < 900)
                 {
@@ -381,12 +381,12 @@ namespace Acupwnture
 
                     if (boxIncrement == 900)
                     {
-                        boxTransitionOff = true;
+                        boxSlideDone = true;
                     }
                 }
             }
 
-            if (boxTransitionOff)
+            if (boxSlideDone)
             {
                 // animateScore is set while fading in, but RollingScore only runs once alpha
                 // reaches exactly 255.

@@ -75,7 +75,7 @@ namespace Acupwnture.Tests
         static void PassWinScreen(TestGame game)
         {
             WinScreen win = game.WaitFor<WinScreen>(60);
-            game.StepUntil(() => TestGame.Field<bool>(win, "boxTransitionOff"), 300, "win panel");
+            game.StepUntil(() => TestGame.Field<bool>(win, "boxSlideDone"), 300, "win panel");
             game.Press(Keys.Enter);
             game.StepUntil(() => TestGame.Field<bool>(win, "animateDone"), 300, "count-up");
             game.Press(Keys.Enter);
