@@ -132,19 +132,19 @@ namespace Acupwnture
                     }
                     if (AnimationState == Animation.None)
                     {
-                        float total;
-                        total = (float)gameTime.ElapsedGameTime.TotalSeconds;
+                        float elapsed;
+                        elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
                         ConvertFreeze();
                         // While a freeze is running, enemy and sand timers stop and the freeze
                         // counts down one unit per whole second.
                         if (timerFreeze == 0)
                         {
-                            enemyTimer += total;
-                            rowTimer += total;
+                            enemyTimer += elapsed;
+                            rowTimer += elapsed;
                         }
                         else if (timerFreeze > 0)
                         {
-                            second += total;
+                            second += elapsed;
                             if (second >= 1)
                             {
                                 timerFreeze--;
@@ -152,11 +152,11 @@ namespace Acupwnture
                                 second = 0f;
                             }
                         }
-                        failSafe.FailsafeTimer += total;
+                        failSafe.FailsafeTimer += elapsed;
                         // Failsafe cooldown runs up to 15 s after triggering, then clears.
                         if (failSafe.TriggerCooldown && failSafe.FailsafeCooldown < 15)
                         {
-                            failSafe.FailsafeCooldown += total;
+                            failSafe.FailsafeCooldown += elapsed;
                         }
                         else
                         {
@@ -179,7 +179,7 @@ namespace Acupwnture
                                 }
                                 else
                                 {
-                                    pieceHold += total;
+                                    pieceHold += elapsed;
                                 }
                             }
                             else
@@ -206,7 +206,7 @@ namespace Acupwnture
                             // With nothing below, the piece falls 1/60 of a row per frame.
                             piece.positionRow += (1.0f / 60.0f);
                         }
-                        dropTime += total;
+                        dropTime += elapsed;
                         // Grid logic runs in ticks of just over 5/60 s rather than every frame.
                         if (dropTime > (5.0f / 60.0f))
                         {

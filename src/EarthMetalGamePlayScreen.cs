@@ -525,17 +525,17 @@ namespace Acupwnture
                     if (AnimationState == Animation.None)
                     {
                         //Hold gameTime in float form for use in timing calculations
-                        float timer = (float)(gameTime.ElapsedGameTime.TotalSeconds);
+                        float elapsed = (float)(gameTime.ElapsedGameTime.TotalSeconds);
 
                         ConvertFreeze();
                         
                         // The enemy timer only advances while no freeze time is left; freeze time
                         // drains one whole second at a time.
                         if (timerFreeze == 0)
-                        { enemyTimer += timer; }
+                        { enemyTimer += elapsed; }
                         else if (timerFreeze > 0)
                         {
-                            second += timer;
+                            second += elapsed;
 
                             if (second >= 1)
                             {
@@ -545,12 +545,12 @@ namespace Acupwnture
                             }
                         }
 
-                        failSafe.FailsafeTimer += timer;
+                        failSafe.FailsafeTimer += elapsed;
                         
                         // The failsafe cooldown runs for 15 seconds after it is triggered, then
                         // resets.
                         if (failSafe.TriggerCooldown && failSafe.FailsafeCooldown < 15)
-                        { failSafe.FailsafeCooldown += timer; }
+                        { failSafe.FailsafeCooldown += elapsed; }
                         else
                         { 
                             failSafe.TriggerCooldown = false;
@@ -574,7 +574,7 @@ namespace Acupwnture
                                         { pieceHold = 0f; }
                                     }
                                     else
-                                    { pieceHold += timer; }
+                                    { pieceHold += elapsed; }
                                 }
                                 else
                                 {
@@ -607,7 +607,7 @@ namespace Acupwnture
                             }
                             
                         }
-                        dropTime += timer;
+                        dropTime += elapsed;
                         // Grid logic runs only every 5/60 s rather than every frame.
                         if (dropTime > 5f / 60f)
                         {

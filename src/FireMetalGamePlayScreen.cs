@@ -1168,11 +1168,11 @@ namespace Acupwnture
 
         // The chain text is scaled to 0.583 and centred on a 1280-pixel-wide screen. Two black
         // copies offset by one pixel outline it.
-        Vector2 chainLength = Fonts.WinScreenFontWhite.MeasureString(chainAmount) * 0.5833333f;
-        spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((1280 - chainLength.X) / 2 - 1, 599), Color.Black, 0, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
-        spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((1280 - chainLength.X) / 2 + 1, 601), Color.Black, 0, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
-        spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((1280 - chainLength.X) / 2, 600), Color.White, 0, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
-        spriteBatch.DrawString(Fonts.WinScreenFont, chainAmount, new Vector2((1280 - chainLength.X) / 2, 600), new Color(255, 255, 255, 128), 0, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
+        Vector2 chainTextSize = Fonts.WinScreenFontWhite.MeasureString(chainAmount) * 0.5833333f;
+        spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((1280 - chainTextSize.X) / 2 - 1, 599), Color.Black, 0, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
+        spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((1280 - chainTextSize.X) / 2 + 1, 601), Color.Black, 0, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
+        spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((1280 - chainTextSize.X) / 2, 600), Color.White, 0, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
+        spriteBatch.DrawString(Fonts.WinScreenFont, chainAmount, new Vector2((1280 - chainTextSize.X) / 2, 600), new Color(255, 255, 255, 128), 0, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
         spriteBatch.End();
         base.Draw(gameTime);
     }

@@ -690,10 +690,10 @@ namespace Acupwnture
                         }
                     }
 
-                    float timer;
+                    float elapsed;
                     if (AnimationState == Animation.None)
                     {
-                        timer = (float)gameTime.ElapsedGameTime.TotalSeconds;
+                        elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
                         ConvertFreeze();
 
@@ -702,11 +702,11 @@ namespace Acupwnture
                         // is set back to 0.
                         if (timerFreeze == 0)
                         {                            
-                            enemyTimer += timer;
+                            enemyTimer += elapsed;
                         }
                         else if (timerFreeze > 0)
                         {
-                            second += timer;
+                            second += elapsed;
                             if (second >= 1.0f)
                             {
                                 timerFreeze--;
@@ -717,12 +717,12 @@ namespace Acupwnture
                         }
                         
 
-                        failSafe.FailsafeTimer += timer;
+                        failSafe.FailsafeTimer += elapsed;
                         if (failSafe.TriggerCooldown == true)
                         {
                             if (failSafe.FailsafeCooldown < 15)
                             {
-                                failSafe.FailsafeCooldown += timer;
+                                failSafe.FailsafeCooldown += elapsed;
                             }
                             else
                             {
@@ -753,7 +753,7 @@ namespace Acupwnture
                                 }
                                 else
                                 {
-                                    pieceHold += timer;
+                                    pieceHold += elapsed;
                                 }
                             }
                             else
@@ -781,7 +781,7 @@ namespace Acupwnture
                             piece.positionRow += 0.01666666666f;
                         }
 
-                        dropTime += timer;
+                        dropTime += elapsed;
                         // Grid logic runs about 12 times a second, every 1/12 s, separate from the
                         // frame rate.
                         if (dropTime > .08333333333f)
@@ -1175,20 +1175,20 @@ namespace Acupwnture
             //Draw Chain Amount
             // The text is scaled to 0.5833333 (7/12), so its measured width is scaled the same way
             // to center it on the 1280-pixel screen.
-            Vector2 ChainAmountMeasureShadow = Fonts.WinScreenFontWhite.MeasureString(chainAmount) * 0.5833333f;
+            Vector2 chainTextSize = Fonts.WinScreenFontWhite.MeasureString(chainAmount) * 0.5833333f;
             // Two black copies, offset one pixel up-left and one pixel down-right, make a shadow
             // under the white text.
             spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, 
-                new Vector2((1280f - ChainAmountMeasureShadow.X) / 2 - 1, 599), Color.Black, 
+                new Vector2((1280f - chainTextSize.X) / 2 - 1, 599), Color.Black, 
                 0.0f, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
 
             spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, 
-                new Vector2((1280f - ChainAmountMeasureShadow.X) / 2 + 1, 601), Color.Black, 
+                new Vector2((1280f - chainTextSize.X) / 2 + 1, 601), Color.Black, 
                 0.0f, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
 
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((1280f - ChainAmountMeasureShadow.X) / 2, 600), Color.White, 
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((1280f - chainTextSize.X) / 2, 600), Color.White, 
                 0.0f, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
-            spriteBatch.DrawString(Fonts.WinScreenFont, chainAmount,new Vector2((1280f - ChainAmountMeasureShadow.X) / 2, 600),new Color(255, 255, 255, 128), 
+            spriteBatch.DrawString(Fonts.WinScreenFont, chainAmount,new Vector2((1280f - chainTextSize.X) / 2, 600),new Color(255, 255, 255, 128), 
                 0.0f, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
 
             spriteBatch.End();

@@ -1342,15 +1342,15 @@ namespace Acupwnture
             }
             // The scale 0.7 / 1.2 is about 0.583. The text is centred on a 1280-pixel width at y =
             // 600.
-            Vector2 scoreSize = Fonts.WinScreenFontWhite.MeasureString(chainAmount) * .7f / 1.2f;
+            Vector2 chainTextSize = Fonts.WinScreenFontWhite.MeasureString(chainAmount) * .7f / 1.2f;
 
 
             // Two black copies offset by 1 pixel up-left and down-right form an outline behind the
             // white text.
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((1280 - scoreSize.X) / 2 - 1, 599), Color.Black, 0f, Vector2.Zero, .7f / 1.2f, SpriteEffects.None, 0);
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((1280 - scoreSize.X) / 2 + 1, 601), Color.Black, 0f, Vector2.Zero, .7f / 1.2f, SpriteEffects.None, 0);
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((1280 - scoreSize.X) / 2, 600), Color.White, 0f, Vector2.Zero, .7f / 1.2f, SpriteEffects.None, 0);
-            spriteBatch.DrawString(Fonts.WinScreenFont, chainAmount, new Vector2((1280 - scoreSize.X) / 2, 600), new Color(255, 255, 255, 128), 0f, Vector2.Zero, .7f / 1.2f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((1280 - chainTextSize.X) / 2 - 1, 599), Color.Black, 0f, Vector2.Zero, .7f / 1.2f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((1280 - chainTextSize.X) / 2 + 1, 601), Color.Black, 0f, Vector2.Zero, .7f / 1.2f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, chainAmount, new Vector2((1280 - chainTextSize.X) / 2, 600), Color.White, 0f, Vector2.Zero, .7f / 1.2f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(Fonts.WinScreenFont, chainAmount, new Vector2((1280 - chainTextSize.X) / 2, 600), new Color(255, 255, 255, 128), 0f, Vector2.Zero, .7f / 1.2f, SpriteEffects.None, 0);
 
             spriteBatch.End();
         }

@@ -1866,7 +1866,7 @@ namespace Acupwnture
         //Drops a gem the specific amount of rows that the gem can drop
         protected virtual void DropGem(int numberOfGems)
         {
-            for (int test = 1; test <= numberOfGems; test++)
+            for (int gemLabel = 1; gemLabel <= numberOfGems; gemLabel++)
             {
                 // pieceHoles and pieceCount are reset for each gem label, so each gem is judged on
                 // its own cells only.
@@ -1876,7 +1876,7 @@ namespace Acupwnture
                 {
                     for (int c = 0; c < GridWidth; c++)
                     {
-                        if (gemDropGrid[r, c] == test)
+                        if (gemDropGrid[r, c] == gemLabel)
                         {
                             pieceCount++;
                             if (gemDropGrid[r + 1, c] == gemDropGrid[r, c] || gridSize[r + 1, c] == -1)
@@ -1902,7 +1902,7 @@ namespace Acupwnture
                 {
                     for (int c = GridWidth - 1; c >= 0; c--)
                     {
-                        if (gemDropGrid[r, c] == test && pieceHoles > 0 && pieceCount > 0 && pieceHoles == pieceCount)
+                        if (gemDropGrid[r, c] == gemLabel && pieceHoles > 0 && pieceCount > 0 && pieceHoles == pieceCount)
                         {
                             int swapGrid = gridSize[r, c];
                             gridSize[r, c] = gridSize[r + 1, c];
@@ -2269,7 +2269,7 @@ namespace Acupwnture
         /// </summary>
         protected int CalculateFreeze()
         {
-            float tempPiecesBroken = 0;
+            float totalPiecesBroken = 0;
             int timerFreeze = 0;
             for (int i = 0; i < piecesBroken.Length; i++)
             {
@@ -2280,11 +2280,11 @@ namespace Acupwnture
             }
             for (int i = 0; i < piecesBroken.Length; i++)
             {
-                tempPiecesBroken = tempPiecesBroken + piecesBroken[i];
+                totalPiecesBroken = totalPiecesBroken + piecesBroken[i];
             }
-            if (tempPiecesBroken >= 16)
+            if (totalPiecesBroken >= 16)
             {
-                timerFreeze = 1 + (int)((tempPiecesBroken - 16) / 8);
+                timerFreeze = 1 + (int)((totalPiecesBroken - 16) / 8);
             }
             else
             {
@@ -2300,7 +2300,7 @@ namespace Acupwnture
         protected void ConvertFreeze()
         {
                 int length = 3;
-                string temp = System.Convert.ToString(rollingFreeze);
+                string freezeText = System.Convert.ToString(rollingFreeze);
                 string zero = "";
                 if (rollingFreeze < timerFreeze)
                 {
@@ -2311,11 +2311,11 @@ namespace Acupwnture
                         freezeCounter = 0;
                     }
                 }
-                for (int i = 0; i < (length - temp.Length); i++)
+                for (int i = 0; i < (length - freezeText.Length); i++)
                 {
                     zero = zero + "0";
                 }
-                temp = zero + temp;
+                freezeText = zero + freezeText;
         }
 
         /// <summary>
@@ -3125,26 +3125,26 @@ namespace Acupwnture
 
             for (int j = 0; j < 5; j++)
             {
-                int weirdWidth = 0;
-                string tempRemaining = "";
+                int rightAlignOffset = 0;
+                string remainingText = "";
                double remaining = System.Math.Ceiling( bars.stageRequirements[j] - pieceCounter[j]);
-               tempRemaining = System.Convert.ToString(remaining);
+               remainingText = System.Convert.ToString(remaining);
                // Shifts the remaining-count text right 9 pixels for each missing digit, so counts
                // of 1-3 digits line up on the right.
-               if (tempRemaining.Length == 3)
+               if (remainingText.Length == 3)
                {
-                   weirdWidth = 0;
+                   rightAlignOffset = 0;
                }
-               else if (tempRemaining.Length == 2)
+               else if (remainingText.Length == 2)
                {
-                   weirdWidth = 9;
+                   rightAlignOffset = 9;
                }
-               else if (tempRemaining.Length == 1)
+               else if (remainingText.Length == 1)
                {
-                   weirdWidth = 18;
+                   rightAlignOffset = 18;
                }
                 spriteBatch.Draw(playerBarBox, new Vector2(112 + (j * 70), 470), Color.White);
-                spriteBatch.DrawString(Fonts.ScoreFont, tempRemaining, new Vector2(112 + (j * 70) + weirdWidth, 458), Color.White, 0, Vector2.Zero, .5f, SpriteEffects.None, 0);
+                spriteBatch.DrawString(Fonts.ScoreFont, remainingText, new Vector2(112 + (j * 70) + rightAlignOffset, 458), Color.White, 0, Vector2.Zero, .5f, SpriteEffects.None, 0);
             }
 
             if (!MainMenuScreen.challengeOne)

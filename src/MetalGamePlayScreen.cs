@@ -557,7 +557,7 @@ namespace Acupwnture
 
 
                             #region timer/collision code
-                            float secondCharacter = (float)gameTime.ElapsedGameTime.TotalSeconds;
+                            float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
 
                             //if freeze is over account time
@@ -567,11 +567,11 @@ namespace Acupwnture
                             // rollingFreeze, and the part second is dropped.
                             if (timerFreeze == 0)
                             {
-                                enemyTimer += secondCharacter;
+                                enemyTimer += elapsed;
                             }
                             else if (timerFreeze > 0)
                             {
-                                second += secondCharacter;
+                                second += elapsed;
                                 if (second >= 1f)
                                 {
                                     timerFreeze--;
@@ -581,11 +581,11 @@ namespace Acupwnture
                             }
 
                             //failsafe timer
-                            failSafe.FailsafeTimer += secondCharacter;
+                            failSafe.FailsafeTimer += elapsed;
                             //failsafe cooldown
                             if (failSafe.TriggerCooldown == true && failSafe.FailsafeCooldown < 15)
                             {
-                                failSafe.FailsafeCooldown += secondCharacter;
+                                failSafe.FailsafeCooldown += elapsed;
                             }
                             //resets cooldown after 15 seconds and can restart the timer
                             else
@@ -619,7 +619,7 @@ namespace Acupwnture
                                     }
                                     else
                                     {
-                                        pieceHold += secondCharacter;
+                                        pieceHold += elapsed;
                                     }
                                 }
                                 else
@@ -652,7 +652,7 @@ namespace Acupwnture
                                 piece.positionRow = piece.positionRow + 1f / 60f;
                             }
 
-                            dropTime += secondCharacter;
+                            dropTime += elapsed;
                             #endregion
 
                             #region collision methods

@@ -731,20 +731,20 @@ namespace Acupwnture
             #region Chain Amount-related code
 
             // Display chainAmount, the variable to track chains
-            Vector2 textPos = Fonts.WinScreenFontWhite.MeasureString(chainAmount) * 0.5833333f; // Determined by font sizes
+            Vector2 chainTextSize = Fonts.WinScreenFontWhite.MeasureString(chainAmount) * 0.5833333f; // Determined by font sizes
 
              // Font Shadow
              spritebatch.DrawString(Fonts.WinScreenFontWhite, chainAmount,
-                 new Vector2((1280 - textPos.X) / 2 - 1, 599), Color.Black, 0, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
+                 new Vector2((1280 - chainTextSize.X) / 2 - 1, 599), Color.Black, 0, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
              spritebatch.DrawString(Fonts.WinScreenFontWhite, chainAmount,
-                 new Vector2((1280 - textPos.X) / 2 + 1, 601), Color.Black, 0, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
+                 new Vector2((1280 - chainTextSize.X) / 2 + 1, 601), Color.Black, 0, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
 
              // Font
              spritebatch.DrawString(Fonts.WinScreenFontWhite, chainAmount,
-                 new Vector2((1280 - textPos.X) / 2, 600), Color.White, 0, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
+                 new Vector2((1280 - chainTextSize.X) / 2, 600), Color.White, 0, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
              // A half-transparent second font is drawn on top of the white text at the same spot.
              spritebatch.DrawString(Fonts.WinScreenFont, chainAmount,
-                 new Vector2((1280 - textPos.X) / 2, 600), new Color(255, 255, 255, 128), 0, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
+                 new Vector2((1280 - chainTextSize.X) / 2, 600), new Color(255, 255, 255, 128), 0, Vector2.Zero, 0.5833333f, SpriteEffects.None, 0);
             #endregion
 
             spritebatch.End();
