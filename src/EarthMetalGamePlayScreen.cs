@@ -1012,12 +1012,12 @@ namespace Acupwnture
                             // While sand rises a full sheet of sand tiles is drawn, 40 pixels
                             // apart, starting at 680 and moving up by pieceIncrement plus 40 for
                             // each row already raised.
-                            for (int rows = 0; rows < GamePlayScreen.GridWidth; rows++)
+                            for (int cols = 0; cols < GamePlayScreen.GridWidth; cols++)
                             {
-                                for (int cols = 0; cols < GamePlayScreen.GridHeight + 2; cols++)
+                                for (int rows = 0; rows < GamePlayScreen.GridHeight + 2; rows++)
                                 {
                                     destRect = new Rectangle(
-                                        500 + rows * 40, 680 - (pieceIncrement + 40 * rowCounter) + cols * 40,
+                                        500 + cols * 40, 680 - (pieceIncrement + 40 * rowCounter) + rows * 40,
                                         spriteWidth,
                                         spriteHeight);
 

@@ -1911,14 +1911,14 @@ namespace Acupwnture
                             // GemAnimation draws them.
                             if (gemState[i, j] == 0 && gridSize[i, j] != 7 && GamePlayScreen.timerGrid[i, j] != 0)
                             {
-                                Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
-                                spriteBatch.Draw(GamePlayScreen.pieceTextures[gridSize[i, j]], gridPosition, Color.White);
+                                Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
+                                spriteBatch.Draw(GamePlayScreen.pieceTextures[gridSize[i, j]], cellPosition, Color.White);
                             }
 
                             if (gridSize[i, j] == 7)
                             {
-                                Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
-                                destRect = new Rectangle((int)gridPosition.X, (int)gridPosition.Y, spriteWidth, spriteHeight);
+                                Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
+                                destRect = new Rectangle((int)cellPosition.X, (int)cellPosition.Y, spriteWidth, spriteHeight);
                                 if (sandDurationTimer > 0 && sandDurationTimer < 16f)
                                 {
                                     spriteBatch.Draw(GamePlayScreen.pieceTextures[gridSize[i, j]], destRect, sourceRect, Color.White);
@@ -1944,14 +1944,14 @@ namespace Acupwnture
                 {
                     if (tierOne && !tierTwo)
                     {
-                        Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(13, 2);
-                        destRect = new Rectangle((int)gridPosition.X, (int)gridPosition.Y, woodSpriteWidth1, woodSpriteHeight1);
+                        Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(13, 2);
+                        destRect = new Rectangle((int)cellPosition.X, (int)cellPosition.Y, woodSpriteWidth1, woodSpriteHeight1);
                         spriteBatch.Draw(woodSpriteSheet1, destRect, woodSourceRect, Color.White);
                     }
                     if (tierOne && tierTwo && !tierThree)
                     {
-                        Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(11, 0);
-                        destRect = new Rectangle((int)gridPosition.X, (int)gridPosition.Y, woodSpriteWidth2, woodSpriteHeight2);
+                        Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(11, 0);
+                        destRect = new Rectangle((int)cellPosition.X, (int)cellPosition.Y, woodSpriteWidth2, woodSpriteHeight2);
                         spriteBatch.Draw(woodSpriteSheet2, destRect, woodSourceRect, Color.White);
                     }
                 }
@@ -1967,8 +1967,8 @@ namespace Acupwnture
                         {
                             if (gemState[i, j] == 0 && gridSize[i, j] != 7)
                             {
-                                Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
-                                spriteBatch.Draw(GamePlayScreen.pieceTextures[gridSize[i, j]], new Vector2(gridPosition.X, gridPosition.Y - pieceIncrement), Color.White);
+                                Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
+                                spriteBatch.Draw(GamePlayScreen.pieceTextures[gridSize[i, j]], new Vector2(cellPosition.X, cellPosition.Y - pieceIncrement), Color.White);
                             }
 
                             for (int k = 0; k < GamePlayScreen.GridWidth; k++)
@@ -1996,8 +1996,8 @@ namespace Acupwnture
                     {
                         if (gridSize[i, j] != -1 && gemState[i, j] == 0)
                         {
-                            Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
-                            spriteBatch.Draw(GamePlayScreen.pieceTextures[gridSize[i, j]], gridPosition, Color.White);
+                            Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
+                            spriteBatch.Draw(GamePlayScreen.pieceTextures[gridSize[i, j]], cellPosition, Color.White);
                         }
                     }
                 }
@@ -2010,8 +2010,8 @@ namespace Acupwnture
                     {
                         if (fireAnimationGrid[i, j] == 1)
                         {
-                            Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
-                            destRect = new Rectangle((int)gridPosition.X, (int)gridPosition.Y, spriteWidth, spriteHeight);
+                            Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
+                            destRect = new Rectangle((int)cellPosition.X, (int)cellPosition.Y, spriteWidth, spriteHeight);
                             spriteBatch.Draw(fireSpriteSheet, destRect, sourceRect, Color.White);
                         }                      
                     }
@@ -2023,8 +2023,8 @@ namespace Acupwnture
                 {
                     if (lightningGrid[i, j] == 1)
                     {
-                        Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
-                        destRect = new Rectangle((int)gridPosition.X, (int)gridPosition.Y, spriteWidth, spriteHeight);
+                        Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
+                        destRect = new Rectangle((int)cellPosition.X, (int)cellPosition.Y, spriteWidth, spriteHeight);
                         if (lightningDurationTimer > 0 && lightningDurationTimer < 16)
                         {
                             spriteBatch.Draw(lightningSpriteSheet, destRect, sourceRect, Color.White);
@@ -2048,15 +2048,15 @@ namespace Acupwnture
                 {
                     if (gridSize[i, j] == 9 && breakCounter1 == 0)
                     {
-                        Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
-                        spriteBatch.Draw(iceAttack1a, gridPosition, Color.White);
+                        Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
+                        spriteBatch.Draw(iceAttack1a, cellPosition, Color.White);
                         iceDrawn = true;
                         break;
                     }
                     if (gridSize[i, j] == 9 && breakCounter1 == 1)
                     {
-                        Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
-                        spriteBatch.Draw(iceAttack1b, gridPosition, Color.White);
+                        Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
+                        spriteBatch.Draw(iceAttack1b, cellPosition, Color.White);
                         iceDrawn = true;
                         break;
                     }
@@ -2071,15 +2071,15 @@ namespace Acupwnture
                 {
                     if (gridSize[i, j] == 10 && breakCounter2 == 0)
                     {
-                        Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
-                        spriteBatch.Draw(iceAttack2a, gridPosition, Color.White);
+                        Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
+                        spriteBatch.Draw(iceAttack2a, cellPosition, Color.White);
                         iceDrawn = true;
                         break;
                     }
                     if (gridSize[i, j] == 10 && breakCounter2 == 1)
                     {
-                        Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
-                        spriteBatch.Draw(iceAttack2b, gridPosition, Color.White);
+                        Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
+                        spriteBatch.Draw(iceAttack2b, cellPosition, Color.White);
                         iceDrawn = true;
                         break;
                     }
@@ -2095,8 +2095,8 @@ namespace Acupwnture
                         // Values 9 and above are ice, drawn separately, so they are skipped here.
                         if (gridSize[i, j] != -1 && gridSize[i, j] < 9 && GamePlayScreen.timerGrid[i, j] != 0 && gemState[i, j] == 0)
                         {
-                            Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
-                            spriteBatch.Draw(GamePlayScreen.pieceTextures[gridSize[i, j]], gridPosition, Color.White);
+                            Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
+                            spriteBatch.Draw(GamePlayScreen.pieceTextures[gridSize[i, j]], cellPosition, Color.White);
                         }
                     }
                 }
@@ -2106,13 +2106,13 @@ namespace Acupwnture
 
                 if (tierOne && !tierTwo)
                 {
-                    Vector2 gridPosition = startingAttackPosition + new Vector2(endLocation.X, iceCounter);
-                    spriteBatch.Draw(iceAttack1a, gridPosition, Color.White);
+                    Vector2 cellPosition = startingAttackPosition + new Vector2(endLocation.X, iceCounter);
+                    spriteBatch.Draw(iceAttack1a, cellPosition, Color.White);
                 }
                 if (tierOne && tierTwo && !tierThree)
                 {
-                    Vector2 gridPosition = startingAttackPosition + new Vector2(endLocation.X, iceCounter);
-                    spriteBatch.Draw(iceAttack2a, gridPosition, Color.White);
+                    Vector2 cellPosition = startingAttackPosition + new Vector2(endLocation.X, iceCounter);
+                    spriteBatch.Draw(iceAttack2a, cellPosition, Color.White);
                 }
             }
 
@@ -2124,8 +2124,8 @@ namespace Acupwnture
                     {
                         if (gridSize[i, j] != -1 && gemState[i, j] == 0 && GamePlayScreen.timerGrid[i, j] != 0)
                         {
-                            Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
-                            spriteBatch.Draw(GamePlayScreen.pieceTextures[gridSize[i, j]], gridPosition, Color.White);
+                            Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
+                            spriteBatch.Draw(GamePlayScreen.pieceTextures[gridSize[i, j]], cellPosition, Color.White);
                         }
                     }
                 }
@@ -2134,14 +2134,14 @@ namespace Acupwnture
 
                 if (tierOne && !tierTwo)
                 {
-                    Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(13, 2);
-                    destRect = new Rectangle((int)gridPosition.X, (int)gridPosition.Y, woodSpriteWidth1, woodSpriteHeight1);
+                    Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(13, 2);
+                    destRect = new Rectangle((int)cellPosition.X, (int)cellPosition.Y, woodSpriteWidth1, woodSpriteHeight1);
                     spriteBatch.Draw(woodSpriteSheet1, destRect, woodSourceRect, Color.White);
                 }
                 if (tierOne && tierTwo)
                 { 
-                    Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(11, 0);
-                    destRect = new Rectangle((int)gridPosition.X, (int)gridPosition.Y, woodSpriteWidth2, woodSpriteHeight2);
+                    Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(11, 0);
+                    destRect = new Rectangle((int)cellPosition.X, (int)cellPosition.Y, woodSpriteWidth2, woodSpriteHeight2);
                     spriteBatch.Draw(woodSpriteSheet2, destRect, woodSourceRect, Color.White);
                 }
                 
@@ -2165,14 +2165,14 @@ namespace Acupwnture
                 {
                     if (tierOne && !tierTwo)
                     {
-                        Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(13, 2) + new Vector2(0, -10);
-                        destRect = new Rectangle((int)gridPosition.X, (int)gridPosition.Y, woodSpriteWidth1, woodSpriteHeight1);
+                        Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(13, 2) + new Vector2(0, -10);
+                        destRect = new Rectangle((int)cellPosition.X, (int)cellPosition.Y, woodSpriteWidth1, woodSpriteHeight1);
                         spriteBatch.Draw(woodSpriteSheet1, destRect, sourceRect, Color.White);
                     }
                     if (tierOne && tierTwo && !tierThree)
                     {
-                        Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(11, 0) + new Vector2(0, -15);
-                        destRect = new Rectangle((int)gridPosition.X, (int)gridPosition.Y, woodSpriteWidth2, woodSpriteHeight2);
+                        Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(11, 0) + new Vector2(0, -15);
+                        destRect = new Rectangle((int)cellPosition.X, (int)cellPosition.Y, woodSpriteWidth2, woodSpriteHeight2);
                         spriteBatch.Draw(woodSpriteSheet2, destRect, sourceRect, Color.White);
                     }
                 }
@@ -2182,14 +2182,14 @@ namespace Acupwnture
             {
                 if (tierOne && !tierTwo)
                 {
-                    Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(13, 2) + new Vector2(0, -10);
-                    destRect = new Rectangle((int)gridPosition.X, (int)gridPosition.Y, woodSpriteWidth1, woodSpriteHeight1);
+                    Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(13, 2) + new Vector2(0, -10);
+                    destRect = new Rectangle((int)cellPosition.X, (int)cellPosition.Y, woodSpriteWidth1, woodSpriteHeight1);
                     spriteBatch.Draw(woodSpriteSheet1, destRect, sourceRect, Color.White);
                 }
                 if (tierOne && tierTwo && !tierThree)
                 {
-                    Vector2 gridPosition = Piece.startingPiecePosition + Piece.GridCoordinates(11, 0) + new Vector2(0, -15);
-                    destRect = new Rectangle((int)gridPosition.X, (int)gridPosition.Y, woodSpriteWidth2, woodSpriteHeight2);
+                    Vector2 cellPosition = Piece.startingPiecePosition + Piece.GridCoordinates(11, 0) + new Vector2(0, -15);
+                    destRect = new Rectangle((int)cellPosition.X, (int)cellPosition.Y, woodSpriteWidth2, woodSpriteHeight2);
                     spriteBatch.Draw(woodSpriteSheet2, destRect, sourceRect, Color.White);
                 }
             }

@@ -1275,8 +1275,7 @@ namespace Acupwnture
                     // Cells with a timer of 0 are about to clear, so they are left out here.
                     if (gridSize[i, j] != -1 && gemState[i, j] == 0 && timerGrid[i, j] != 0)
                     {
-                        Vector2 gemPositions = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
-                        spriteBatch.Draw(pieceTextures[gridSize[i, j]], gemPositions, Color.White);
+                        spriteBatch.Draw(pieceTextures[gridSize[i, j]], Piece.startingPiecePosition + Piece.GridCoordinates(i, j), Color.White);
                     }
                 }
             }
@@ -1292,8 +1291,7 @@ namespace Acupwnture
                     {
                         if (gridSize[i, j] != -1 && gemState[i, j] == 0)
                         {
-                            Vector2 gemPositions = Piece.startingPiecePosition + Piece.GridCoordinates(i, j);
-                            spriteBatch.Draw(pieceTextures[gridSize[i, j]], gemPositions, Color.White);
+                            spriteBatch.Draw(pieceTextures[gridSize[i, j]], Piece.startingPiecePosition + Piece.GridCoordinates(i, j), Color.White);
                         }
                     }
                 }

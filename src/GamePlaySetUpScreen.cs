@@ -19,7 +19,7 @@ namespace Acupwnture
         /// </summary>
         private int levelHeight = -600;
 
-        private string stageScreen = null;
+        private string stageTitle = null;
         private string three = null;
         private string two = null;
         private string one = null;
@@ -312,22 +312,22 @@ namespace Acupwnture
             if (MainMenuScreen.gameMode == GameMode.Standard)
             {
                 // The stage index is zero-based, so stage 0 shows as "Level 1".
-                stageScreen = "Level " + (StageData.stage + 1);
+                stageTitle = "Level " + (StageData.stage + 1);
             }
 
             else if (MainMenuScreen.gameMode == GameMode.Endless)
             {
-                stageScreen = "Continuous";
+                stageTitle = "Continuous";
             }
 
             else if (MainMenuScreen.gameMode == GameMode.Practice)
             {
-                stageScreen = "Practice";
+                stageTitle = "Practice";
             }
 
             else if (MainMenuScreen.gameMode == GameMode.Challenge)
             {
-                stageScreen = "Challenge";
+                stageTitle = "Challenge";
             }
 
             three = "3";
@@ -335,7 +335,7 @@ namespace Acupwnture
             one = "1";
             go = "Go!!!";
 
-            Vector2 textSize = Fonts.WinScreenFont.MeasureString(stageScreen);
+            Vector2 textSize = Fonts.WinScreenFont.MeasureString(stageTitle);
             // Measured sizes are scaled the same way as the drawn text, so the glyph stays centred
             // while it grows. At scale 10 the size is half the font size.
             Vector2 textSize1 = Fonts.WinScreenFont.MeasureString(three) * new Vector2(threeScale / 20f, threeScale / 20f);
@@ -349,18 +349,18 @@ namespace Acupwnture
             for (int i = -6; i <= 6; i++)
             {
                 if (i < (-3) || i > 3)
-                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, stageScreen, new Vector2((1280 - textSize.X + i) / 2, (720 - textSize.Y + i) / 2 + levelHeight), new Color(64, 64, 64, (int)transitionAlpha));
+                    spriteBatch.DrawString(Fonts.WinScreenFontWhite, stageTitle, new Vector2((1280 - textSize.X + i) / 2, (720 - textSize.Y + i) / 2 + levelHeight), new Color(64, 64, 64, (int)transitionAlpha));
             }
 
             for (int i = -3; i <= 3; i++)
             {
-                spriteBatch.DrawString(Fonts.WinScreenFontWhite, stageScreen, new Vector2((1280 - textSize.X + i) / 2, (720 - textSize.Y + i) / 2 + levelHeight), new Color(0, 0, 0, (int)transitionAlpha));
+                spriteBatch.DrawString(Fonts.WinScreenFontWhite, stageTitle, new Vector2((1280 - textSize.X + i) / 2, (720 - textSize.Y + i) / 2 + levelHeight), new Color(0, 0, 0, (int)transitionAlpha));
             }
 
-            spriteBatch.DrawString(Fonts.WinScreenFontWhite, stageScreen, new Vector2((1280 - textSize.X) / 2, (720 - textSize.Y) / 2 + levelHeight), new Color(255, 255, 255, (int)transitionAlpha));
+            spriteBatch.DrawString(Fonts.WinScreenFontWhite, stageTitle, new Vector2((1280 - textSize.X) / 2, (720 - textSize.Y) / 2 + levelHeight), new Color(255, 255, 255, (int)transitionAlpha));
 
             // 0.549... is 140/255, so this overlay gets about 55% of the title's current alpha.
-            spriteBatch.DrawString(Fonts.WinScreenFont, stageScreen, new Vector2((1280 - textSize.X) / 2, (720 - textSize.Y) / 2 + levelHeight), new Color(255, 255, 255, (int)(0.54901960784313725490196078431373f * transitionAlpha)));
+            spriteBatch.DrawString(Fonts.WinScreenFont, stageTitle, new Vector2((1280 - textSize.X) / 2, (720 - textSize.Y) / 2 + levelHeight), new Color(255, 255, 255, (int)(0.54901960784313725490196078431373f * transitionAlpha)));
 
             for (int i = -6; i <= 6; i++)
             {

@@ -21,7 +21,7 @@ namespace Acupwnture
         protected Texture2D boxTexture;
         protected Texture2D boxTextureEndless;
         protected Vector2 boxPosition;
-        protected Vector2 boxPosition2;
+        protected Vector2 boxPositionEndless;
 
         protected int backgroundIncrement;
         protected int boxIncrement;
@@ -51,7 +51,7 @@ namespace Acupwnture
             // Starts off-screen to the left. Adding 1000 in Update ends it at x = 290. The endless
             // box starts at -800 and gets 1040, ending at x = 240.
             boxPosition = new Vector2(-710, (viewport.Height - boxTexture.Height) / 2);
-            boxPosition2 = new Vector2(-800, (viewport.Height - boxTextureEndless.Height) / 2);
+            boxPositionEndless = new Vector2(-800, (viewport.Height - boxTextureEndless.Height) / 2);
 
             //load buttons
             buttonB = content.Load<Texture2D>("Graphics/WinScreen/ButtonB");
@@ -150,7 +150,7 @@ namespace Acupwnture
             }
             else
             {
-                spriteBatch.Draw(boxTextureEndless, new Vector2(boxPosition2.X + boxIncrement, boxPosition2.Y), Color.White);
+                spriteBatch.Draw(boxTextureEndless, new Vector2(boxPositionEndless.X + boxIncrement, boxPositionEndless.Y), Color.White);
             }
 
             name = "Name";

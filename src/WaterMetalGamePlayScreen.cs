@@ -406,65 +406,65 @@ namespace Acupwnture
         /// </summary>
         private void FindLightningValues()
         {
-            // Random.Next excludes its upper bound, so setter1 is a column from 1 to 5. The bolt
+            // Random.Next excludes its upper bound, so boltColumn1 is a column from 1 to 5. The bolt
             // starts at row 9 and a second bolt starts at row 7.
-            int setter1 = randomizer.Next(1, 6);
-            int setter2 = 0;
-            lightningGrid[9, setter1] = 1;
+            int boltColumn1 = randomizer.Next(1, 6);
+            int boltColumn2 = 0;
+            lightningGrid[9, boltColumn1] = 1;
             
             // Each starting column pairs with a second column in a different part of the row. For
             // example, 1 pairs with 3 to 5, 2 with 5, 3 with 1, and 4 or 5 with 1 or 2.
-            if (setter1 == 1)
+            if (boltColumn1 == 1)
             {
-                setter2 = randomizer.Next(3, 6);
+                boltColumn2 = randomizer.Next(3, 6);
             }
-            if (setter1 == 2)
+            if (boltColumn1 == 2)
             {
-                setter2 = 5;
+                boltColumn2 = 5;
             }
-            if (setter1 == 3)
+            if (boltColumn1 == 3)
             {
-                setter2 = 1;
+                boltColumn2 = 1;
             }
-            if (setter1 == 4)
+            if (boltColumn1 == 4)
             {
-                setter2 = randomizer.Next(1, 3);
+                boltColumn2 = randomizer.Next(1, 3);
             }
-            if (setter1 == 5)
+            if (boltColumn1 == 5)
             {
-                setter2 = randomizer.Next(1, 3);
+                boltColumn2 = randomizer.Next(1, 3);
             }
-            lightningGrid[7, setter2] = 1;
+            lightningGrid[7, boltColumn2] = 1;
 
             // The bolt runs down one row at a time. It steps 0 or +1 columns from the start when
             // the start is above 2, and -1 or 0 otherwise, so it stays within one column of where
             // it began. It reaches row 16, so the grid needs at least 17 rows and 7 columns.
-            if (setter1 > 2)
+            if (boltColumn1 > 2)
             {
                 for (int i = 1; i < 8; i++)
                 {
-                    lightningGrid[9 + i, setter1 + randomizer.Next(0, 2)] = 1;
+                    lightningGrid[9 + i, boltColumn1 + randomizer.Next(0, 2)] = 1;
                 }
             }
-            else if (setter1 == 1 || setter1 == 2)
+            else if (boltColumn1 == 1 || boltColumn1 == 2)
             {
                 for (int i = 1; i < 8; i++)
                 {
-                    lightningGrid[9 + i, setter1 + randomizer.Next(-1, 1)] = 1;
+                    lightningGrid[9 + i, boltColumn1 + randomizer.Next(-1, 1)] = 1;
                 }
             }
-            if (setter2 > 2)
+            if (boltColumn2 > 2)
             {
                 for (int i = 1; i < 10; i++)
                 {
-                    lightningGrid[7 + i, setter2 + randomizer.Next(0, 2)] = 1;
+                    lightningGrid[7 + i, boltColumn2 + randomizer.Next(0, 2)] = 1;
                 }
             }
-            else if (setter2 == 1 || setter2 == 2)
+            else if (boltColumn2 == 1 || boltColumn2 == 2)
             {
                 for (int i = 1; i < 10; i++)
                 {
-                    lightningGrid[7 + i, setter2 + randomizer.Next(-1, 1)] = 1;
+                    lightningGrid[7 + i, boltColumn2 + randomizer.Next(-1, 1)] = 1;
                 }
             }
         }
@@ -541,13 +541,13 @@ namespace Acupwnture
         {
             // GridCoordinates is treated here as 40 pixels per cell. A location of (120, 520)
             // gives column 3 and row 13.
-            int DeltaX = (int)endLocation.X / 40;
-            int DeltaY = (int)endLocation.Y / 40;
+            int positionX = (int)endLocation.X / 40;
+            int positionY = (int)endLocation.Y / 40;
 
             // Fills a 4x4 block with ice (10). Each ice cell is marked and has an idle timer.
-            for (int row = DeltaY; row < DeltaY + 4; row++)
+            for (int row = positionY; row < positionY + 4; row++)
             {
-                for (int column = DeltaX; column < DeltaX + 4; column++)
+                for (int column = positionX; column < positionX + 4; column++)
                 {
                     gridSize[row, column] = 10;
                     gemState[row, column] = 1;

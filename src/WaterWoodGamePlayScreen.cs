@@ -10,8 +10,7 @@ namespace Acupwnture
     /// <summary>
     /// Level screen whose opponent alternates two attacks: a wooden barrier that blocks fixed grid
     /// cells and a 4x4 ice block that cracks after repeated hits. Grid cells are read as
-    /// gridSize[row, column] throughout, even where the loop variables are named the other way
-    /// round.
+    /// gridSize[row, column] throughout.
     /// </summary>
     class WaterWoodGamePlayScreen : GamePlayScreen
     {
@@ -130,25 +129,25 @@ namespace Acupwnture
                 {
                     #region CW Rotation Detection
                     //Check rotated CW part of the local array
-                    int ccw = ((piece.State + 1) % 4);
-                    if (Piece.PieceData[ccw, k, i] == (int)Piece.PieceValues.Center)
+                    int cwState = ((piece.State + 1) % 4);
+                    if (Piece.PieceData[cwState, k, i] == (int)Piece.PieceValues.Center)
                     {
                         //Convert the index of the local array cell to its equivalent grid array
-                        int gridCol = (int)piece.positionRow + k;
-                        int gridRow = (int)piece.positionCol + i;
+                        int gridRow = (int)piece.positionRow + k;
+                        int gridCol = (int)piece.positionCol + i;
                         float floatRow = piece.positionRow + k;
 
                         //Logic for CW rotation wall collision
-                        if (gridCol < 0 || gridCol >= GridHeight || gridRow < 0 || gridRow >= GridWidth)
+                        if (gridRow < 0 || gridRow >= GridHeight || gridCol < 0 || gridCol >= GridWidth)
                         {
                             piece.CwRotation = true;
                         }
                         else
                         {
                             //Logic for CW rotation set collision
-                            if (gridCol < GridHeight - 1 && (floatRow > (float)gridCol))
+                            if (gridRow < GridHeight - 1 && (floatRow > (float)gridRow))
                             {
-                                if (gridSize[gridCol + 1, gridRow] != -1 || woodGrid[gridCol + 1, gridRow] == 1)
+                                if (gridSize[gridRow + 1, gridCol] != -1 || woodGrid[gridRow + 1, gridCol] == 1)
                                 {
                                     piece.CwRotation = true;
                                 }
@@ -157,7 +156,7 @@ namespace Acupwnture
                             {
                                 piece.CwRotation = true;
                             }
-                            if (gridSize[gridCol, gridRow] != -1 || woodGrid[gridCol, gridRow] == 1)
+                            if (gridSize[gridRow, gridCol] != -1 || woodGrid[gridRow, gridCol] == 1)
                             {
                                 piece.CwRotation = true;
                             }
@@ -166,25 +165,25 @@ namespace Acupwnture
                     #endregion
                     #region CCW Rotation Detection
                     //Check the part of the piece data that will be rotated CCW
-                    int cw = ((piece.State + 3) % 4);
-                    if (Piece.PieceData[cw, k, i] == (int)Piece.PieceValues.Center)
+                    int ccwState = ((piece.State + 3) % 4);
+                    if (Piece.PieceData[ccwState, k, i] == (int)Piece.PieceValues.Center)
                     {
                         //Convert the index of the local array cell to its equivalent grid array
-                        int gridCol = (int)piece.positionRow + k;
-                        int gridRow = (int)piece.positionCol + i;
+                        int gridRow = (int)piece.positionRow + k;
+                        int gridCol = (int)piece.positionCol + i;
                         float floatRow = piece.positionRow + k;
 
                         //Logic for counter-clockwise rotation wall collision
-                        if (gridCol < 0 || gridCol >= GridHeight || gridRow < 0 || gridRow >= GridWidth)
+                        if (gridRow < 0 || gridRow >= GridHeight || gridCol < 0 || gridCol >= GridWidth)
                         {
                             piece.CcwRotation = true;
                         }
                         else
                         {
                             //check set collisions
-                            if (gridCol < GridHeight - 1 && (floatRow > (float)gridCol))
+                            if (gridRow < GridHeight - 1 && (floatRow > (float)gridRow))
                             {
-                                if (gridSize[gridCol + 1, gridRow] != -1 || woodGrid[gridCol + 1, gridRow] == 1)
+                                if (gridSize[gridRow + 1, gridCol] != -1 || woodGrid[gridRow + 1, gridCol] == 1)
                                 {
                                     piece.CcwRotation = true;
                                 }
@@ -193,7 +192,7 @@ namespace Acupwnture
                             {
                                 piece.CcwRotation = true;
                             }
-                            if (gridSize[gridCol, gridRow] != -1 || woodGrid[gridCol, gridRow] == 1)
+                            if (gridSize[gridRow, gridCol] != -1 || woodGrid[gridRow, gridCol] == 1)
                             {
                                 piece.CcwRotation = true;
                             }
@@ -272,43 +271,43 @@ namespace Acupwnture
         {
             #region BoxDetectionToDisplay
             //Check if there are 2x2 square matches
-            for (int gridCol = 0; gridCol < GridHeight - 1; gridCol++)
+            for (int gridRow = 0; gridRow < GridHeight - 1; gridRow++)
             {
-                for (int gridRow = 0; gridRow < GridWidth - 1; gridRow++)
+                for (int gridCol = 0; gridCol < GridWidth - 1; gridCol++)
                 {
                     // Values of 6 and above, such as 10 for ice, are not gem colors and never form
                     // a square.
-                    if (gridSize[gridCol, gridRow] != -1 && gridSize[gridCol, gridRow] < 6)
+                    if (gridSize[gridRow, gridCol] != -1 && gridSize[gridRow, gridCol] < 6)
                     {
-                        if (gridSize[gridCol, gridRow] == gridSize[gridCol, gridRow + 1] && gridSize[gridCol, gridRow] == gridSize[gridCol + 1, gridRow] && gridSize[gridCol, gridRow] == gridSize[gridCol + 1, gridRow + 1] && woodGrid[gridCol,gridRow] != 1 && woodGrid[gridCol,gridRow + 1] != 1 && woodGrid[gridCol + 1,gridRow] != 1 && woodGrid[gridCol + 1,gridRow + 1] != 1)
+                        if (gridSize[gridRow, gridCol] == gridSize[gridRow, gridCol + 1] && gridSize[gridRow, gridCol] == gridSize[gridRow + 1, gridCol] && gridSize[gridRow, gridCol] == gridSize[gridRow + 1, gridCol + 1] && woodGrid[gridRow,gridCol] != 1 && woodGrid[gridRow,gridCol + 1] != 1 && woodGrid[gridRow + 1,gridCol] != 1 && woodGrid[gridRow + 1,gridCol + 1] != 1)
                         {
                             // A cell already in state 1 keeps its timer, so squares that overlap
                             // do not restart each other.
-                            if (gemState[gridCol, gridRow] == 0)
+                            if (gemState[gridRow, gridCol] == 0)
                             {
-                                gemState[gridCol, gridRow] = 1;
+                                gemState[gridRow, gridCol] = 1;
                                 // Only a cell with no timer (-1) gets timerDefault; a running
                                 // countdown is left alone.
-                                if (timerGrid[gridCol, gridRow] == -1)
-                                    timerGrid[gridCol, gridRow] = timerDefault;
+                                if (timerGrid[gridRow, gridCol] == -1)
+                                    timerGrid[gridRow, gridCol] = timerDefault;
                             }
-                            if (gemState[gridCol, gridRow + 1] == 0)
+                            if (gemState[gridRow, gridCol + 1] == 0)
                             {
-                                gemState[gridCol, gridRow + 1] = 1;
-                                if (timerGrid[gridCol, gridRow + 1] == -1)
-                                    timerGrid[gridCol, gridRow + 1] = timerDefault;
+                                gemState[gridRow, gridCol + 1] = 1;
+                                if (timerGrid[gridRow, gridCol + 1] == -1)
+                                    timerGrid[gridRow, gridCol + 1] = timerDefault;
                             }
-                            if (gemState[gridCol + 1, gridRow] == 0)
+                            if (gemState[gridRow + 1, gridCol] == 0)
                             {
-                                gemState[gridCol + 1, gridRow] = 1;
-                                if (timerGrid[gridCol + 1, gridRow] == -1)
-                                    timerGrid[gridCol + 1, gridRow] = timerDefault;
+                                gemState[gridRow + 1, gridCol] = 1;
+                                if (timerGrid[gridRow + 1, gridCol] == -1)
+                                    timerGrid[gridRow + 1, gridCol] = timerDefault;
                             }
-                            if (gemState[gridCol + 1, gridRow + 1] == 0)
+                            if (gemState[gridRow + 1, gridCol + 1] == 0)
                             {
-                                gemState[gridCol + 1, gridRow + 1] = 1;
-                                if (timerGrid[gridCol + 1, gridRow + 1] == -1)
-                                    timerGrid[gridCol + 1, gridRow + 1] = timerDefault;
+                                gemState[gridRow + 1, gridCol + 1] = 1;
+                                if (timerGrid[gridRow + 1, gridCol + 1] == -1)
+                                    timerGrid[gridRow + 1, gridCol + 1] = timerDefault;
                             }
 
                         }
@@ -316,111 +315,111 @@ namespace Acupwnture
                 }
             }
             //Check if there are 2x2 square matches BOTTTOM LEFT
-            for (int gridCol = 0; gridCol < GridHeight - 1; gridCol++)
+            for (int gridRow = 0; gridRow < GridHeight - 1; gridRow++)
             {
-                for (int gridRow = GridWidth - 1; gridRow > 0; gridRow--)
+                for (int gridCol = GridWidth - 1; gridCol > 0; gridCol--)
                 {
-                    if (gridSize[gridCol, gridRow] != -1 && gridSize[gridCol, gridRow] < 6)
+                    if (gridSize[gridRow, gridCol] != -1 && gridSize[gridRow, gridCol] < 6)
                     {
-                        if (gridSize[gridCol, gridRow] == gridSize[gridCol, gridRow - 1] && gridSize[gridCol, gridRow] == gridSize[gridCol + 1, gridRow] && gridSize[gridCol, gridRow] == gridSize[gridCol + 1, gridRow - 1] && woodGrid[gridCol,gridRow] != 1 && woodGrid[gridCol,gridRow - 1] != 1 && woodGrid[gridCol + 1,gridRow] != 1 && woodGrid[gridCol + 1,gridRow - 1] != 1)
+                        if (gridSize[gridRow, gridCol] == gridSize[gridRow, gridCol - 1] && gridSize[gridRow, gridCol] == gridSize[gridRow + 1, gridCol] && gridSize[gridRow, gridCol] == gridSize[gridRow + 1, gridCol - 1] && woodGrid[gridRow,gridCol] != 1 && woodGrid[gridRow,gridCol - 1] != 1 && woodGrid[gridRow + 1,gridCol] != 1 && woodGrid[gridRow + 1,gridCol - 1] != 1)
                         {
-                            if (gemState[gridCol, gridRow] == 0)
+                            if (gemState[gridRow, gridCol] == 0)
                             {
-                                gemState[gridCol, gridRow] = 1;
-                                if (timerGrid[gridCol, gridRow] == -1)
-                                    timerGrid[gridCol, gridRow] = timerDefault;
+                                gemState[gridRow, gridCol] = 1;
+                                if (timerGrid[gridRow, gridCol] == -1)
+                                    timerGrid[gridRow, gridCol] = timerDefault;
                             }
-                            if (gemState[gridCol, gridRow - 1] == 0)
+                            if (gemState[gridRow, gridCol - 1] == 0)
                             {
-                                gemState[gridCol, gridRow - 1] = 1;
-                                if (timerGrid[gridCol, gridRow - 1] == -1)
-                                    timerGrid[gridCol, gridRow - 1] = timerDefault;
+                                gemState[gridRow, gridCol - 1] = 1;
+                                if (timerGrid[gridRow, gridCol - 1] == -1)
+                                    timerGrid[gridRow, gridCol - 1] = timerDefault;
                             }
-                            if (gemState[gridCol + 1, gridRow] == 0)
+                            if (gemState[gridRow + 1, gridCol] == 0)
                             {
-                                gemState[gridCol + 1, gridRow] = 1;
-                                if (timerGrid[gridCol + 1, gridRow] == -1)
-                                    timerGrid[gridCol + 1, gridRow] = timerDefault;
+                                gemState[gridRow + 1, gridCol] = 1;
+                                if (timerGrid[gridRow + 1, gridCol] == -1)
+                                    timerGrid[gridRow + 1, gridCol] = timerDefault;
                             }
-                            if (gemState[gridCol + 1, gridRow - 1] == 0)
+                            if (gemState[gridRow + 1, gridCol - 1] == 0)
                             {
-                                gemState[gridCol + 1, gridRow - 1] = 1;
-                                if (timerGrid[gridCol + 1, gridRow - 1] == -1)
-                                    timerGrid[gridCol + 1, gridRow - 1] = timerDefault;
+                                gemState[gridRow + 1, gridCol - 1] = 1;
+                                if (timerGrid[gridRow + 1, gridCol - 1] == -1)
+                                    timerGrid[gridRow + 1, gridCol - 1] = timerDefault;
                             }
                         }
                     }
                 }
             }
             //Check if there are 2x2 square matches BOTTOM RIGHT
-            for (int gridCol = GridHeight - 1; gridCol > 0; gridCol--)
+            for (int gridRow = GridHeight - 1; gridRow > 0; gridRow--)
             {
-                for (int gridRow = 0; gridRow < GridWidth - 1; gridRow++)
+                for (int gridCol = 0; gridCol < GridWidth - 1; gridCol++)
                 {
-                    if (gridSize[gridCol, gridRow] != -1 && gridSize[gridCol, gridRow] < 6)
+                    if (gridSize[gridRow, gridCol] != -1 && gridSize[gridRow, gridCol] < 6)
                     {
-                        if (gridSize[gridCol, gridRow] == gridSize[gridCol, gridRow + 1] && gridSize[gridCol, gridRow] == gridSize[gridCol - 1, gridRow] && gridSize[gridCol, gridRow] == gridSize[gridCol - 1, gridRow + 1] && woodGrid[gridCol,gridRow] != 1 && woodGrid[gridCol,gridRow + 1] != 1 && woodGrid[gridCol - 1,gridRow] != 1 && woodGrid[gridCol - 1,gridRow + 1] != 1)
+                        if (gridSize[gridRow, gridCol] == gridSize[gridRow, gridCol + 1] && gridSize[gridRow, gridCol] == gridSize[gridRow - 1, gridCol] && gridSize[gridRow, gridCol] == gridSize[gridRow - 1, gridCol + 1] && woodGrid[gridRow,gridCol] != 1 && woodGrid[gridRow,gridCol + 1] != 1 && woodGrid[gridRow - 1,gridCol] != 1 && woodGrid[gridRow - 1,gridCol + 1] != 1)
                         {
-                            if (gemState[gridCol, gridRow] == 0)
+                            if (gemState[gridRow, gridCol] == 0)
                             {
-                                gemState[gridCol, gridRow] = 1;
-                                if (timerGrid[gridCol, gridRow] == -1)
-                                    timerGrid[gridCol, gridRow] = timerDefault;
+                                gemState[gridRow, gridCol] = 1;
+                                if (timerGrid[gridRow, gridCol] == -1)
+                                    timerGrid[gridRow, gridCol] = timerDefault;
                             }
-                            if (gemState[gridCol, gridRow + 1] == 0)
+                            if (gemState[gridRow, gridCol + 1] == 0)
                             {
-                                gemState[gridCol, gridRow + 1] = 1;
-                                if (timerGrid[gridCol, gridRow + 1] == -1)
-                                    timerGrid[gridCol, gridRow + 1] = timerDefault;
+                                gemState[gridRow, gridCol + 1] = 1;
+                                if (timerGrid[gridRow, gridCol + 1] == -1)
+                                    timerGrid[gridRow, gridCol + 1] = timerDefault;
                             }
-                            if (gemState[gridCol - 1, gridRow] == 0)
+                            if (gemState[gridRow - 1, gridCol] == 0)
                             {
-                                gemState[gridCol - 1, gridRow] = 1;
-                                if (timerGrid[gridCol - 1, gridRow] == -1)
-                                    timerGrid[gridCol - 1, gridRow] = timerDefault;
+                                gemState[gridRow - 1, gridCol] = 1;
+                                if (timerGrid[gridRow - 1, gridCol] == -1)
+                                    timerGrid[gridRow - 1, gridCol] = timerDefault;
                             }
-                            if (gemState[gridCol - 1, gridRow + 1] == 0)
+                            if (gemState[gridRow - 1, gridCol + 1] == 0)
                             {
-                                gemState[gridCol - 1, gridRow + 1] = 1;
-                                if (timerGrid[gridCol - 1, gridRow + 1] == -1)
-                                    timerGrid[gridCol - 1, gridRow + 1] = timerDefault;
+                                gemState[gridRow - 1, gridCol + 1] = 1;
+                                if (timerGrid[gridRow - 1, gridCol + 1] == -1)
+                                    timerGrid[gridRow - 1, gridCol + 1] = timerDefault;
                             }
                         }
                     }
                 }
             }
             //Check if there are 2x2 square matches BOTTTOM RIGHT
-            for (int gridCol = GridHeight - 1; gridCol > 0; gridCol--)
+            for (int gridRow = GridHeight - 1; gridRow > 0; gridRow--)
             {
-                for (int gridRow = GridWidth - 1; gridRow > 0; gridRow--)
+                for (int gridCol = GridWidth - 1; gridCol > 0; gridCol--)
                 {
-                    if (gridSize[gridCol, gridRow] != -1 && gridSize[gridCol, gridRow] < 6)
+                    if (gridSize[gridRow, gridCol] != -1 && gridSize[gridRow, gridCol] < 6)
                     {
-                        if (gridSize[gridCol, gridRow] == gridSize[gridCol, gridRow - 1] && gridSize[gridCol, gridRow] == gridSize[gridCol - 1, gridRow] && gridSize[gridCol, gridRow] == gridSize[gridCol - 1, gridRow - 1] && woodGrid[gridCol,gridRow] != 1 && woodGrid[gridCol,gridRow - 1] != 1 && woodGrid[gridCol - 1,gridRow] != 1 && woodGrid[gridCol - 1,gridRow - 1] != 1)
+                        if (gridSize[gridRow, gridCol] == gridSize[gridRow, gridCol - 1] && gridSize[gridRow, gridCol] == gridSize[gridRow - 1, gridCol] && gridSize[gridRow, gridCol] == gridSize[gridRow - 1, gridCol - 1] && woodGrid[gridRow,gridCol] != 1 && woodGrid[gridRow,gridCol - 1] != 1 && woodGrid[gridRow - 1,gridCol] != 1 && woodGrid[gridRow - 1,gridCol - 1] != 1)
                         {
-                            if (gemState[gridCol, gridRow] == 0)
+                            if (gemState[gridRow, gridCol] == 0)
                             {
-                                gemState[gridCol, gridRow] = 1;
-                                if (timerGrid[gridCol, gridRow] == -1)
-                                    timerGrid[gridCol, gridRow] = timerDefault;
+                                gemState[gridRow, gridCol] = 1;
+                                if (timerGrid[gridRow, gridCol] == -1)
+                                    timerGrid[gridRow, gridCol] = timerDefault;
                             }
-                            if (gemState[gridCol, gridRow - 1] == 0)
+                            if (gemState[gridRow, gridCol - 1] == 0)
                             {
-                                gemState[gridCol, gridRow - 1] = 1;
-                                if (timerGrid[gridCol, gridRow - 1] == -1)
-                                    timerGrid[gridCol, gridRow - 1] = timerDefault;
+                                gemState[gridRow, gridCol - 1] = 1;
+                                if (timerGrid[gridRow, gridCol - 1] == -1)
+                                    timerGrid[gridRow, gridCol - 1] = timerDefault;
                             }
-                            if (gemState[gridCol - 1, gridRow] == 0)
+                            if (gemState[gridRow - 1, gridCol] == 0)
                             {
-                                gemState[gridCol - 1, gridRow] = 1;
-                                if (timerGrid[gridCol - 1, gridRow] == -1)
-                                    timerGrid[gridCol - 1, gridRow] = timerDefault;
+                                gemState[gridRow - 1, gridCol] = 1;
+                                if (timerGrid[gridRow - 1, gridCol] == -1)
+                                    timerGrid[gridRow - 1, gridCol] = timerDefault;
                             }
-                            if (gemState[gridCol - 1, gridRow - 1] == 0)
+                            if (gemState[gridRow - 1, gridCol - 1] == 0)
                             {
-                                gemState[gridCol - 1, gridRow - 1] = 1;
-                                if (timerGrid[gridCol - 1, gridRow - 1] == -1)
-                                    timerGrid[gridCol - 1, gridRow - 1] = timerDefault;
+                                gemState[gridRow - 1, gridCol - 1] = 1;
+                                if (timerGrid[gridRow - 1, gridCol - 1] == -1)
+                                    timerGrid[gridRow - 1, gridCol - 1] = timerDefault;
                             }
                         }
                     }
@@ -439,69 +438,69 @@ namespace Acupwnture
             #region ResetTimerOnSquares
             // The loop stops one row and one column short, so looking at +1 neighbors always stays
             // inside the grid.
-            for (int gridCol = 0; gridCol < GridHeight - 1; gridCol++)
+            for (int gridRow = 0; gridRow < GridHeight - 1; gridRow++)
             {
-                for (int gridRow = 0; gridRow < GridWidth - 1; gridRow++)
+                for (int gridCol = 0; gridCol < GridWidth - 1; gridCol++)
                 {
-                    if (timerGrid[gridCol, gridRow] == timerDefault)
+                    if (timerGrid[gridRow, gridCol] == timerDefault)
                     {
                         //Check for squares
-                        if (gridSize[gridCol, gridRow] == gridSize[gridCol + 1, gridRow] && gridSize[gridCol, gridRow] == gridSize[gridCol, gridRow + 1] && gridSize[gridCol, gridRow] == gridSize[gridCol + 1, gridRow + 1] && woodGrid[gridCol,gridRow] != 1 && woodGrid[gridCol + 1,gridRow] != 1 && woodGrid[gridCol,gridRow + 1] != 1 && woodGrid[gridCol + 1,gridRow + 1] != 1 && gemState[gridCol,gridRow] == 1)
+                        if (gridSize[gridRow, gridCol] == gridSize[gridRow + 1, gridCol] && gridSize[gridRow, gridCol] == gridSize[gridRow, gridCol + 1] && gridSize[gridRow, gridCol] == gridSize[gridRow + 1, gridCol + 1] && woodGrid[gridRow,gridCol] != 1 && woodGrid[gridRow + 1,gridCol] != 1 && woodGrid[gridRow,gridCol + 1] != 1 && woodGrid[gridRow + 1,gridCol + 1] != 1 && gemState[gridRow,gridCol] == 1)
                         {
-                            timerGrid[gridCol + 1, gridRow] = timerDefault;
-                            timerGrid[gridCol, gridRow + 1] = timerDefault;
-                            timerGrid[gridCol + 1, gridRow + 1] = timerDefault;
+                            timerGrid[gridRow + 1, gridCol] = timerDefault;
+                            timerGrid[gridRow, gridCol + 1] = timerDefault;
+                            timerGrid[gridRow + 1, gridCol + 1] = timerDefault;
                         }
                     }
                 }
             }
             //Check for squares BOTTOM LEFt
-            for (int gridCol = 0; gridCol < GridHeight - 1; gridCol++)
+            for (int gridRow = 0; gridRow < GridHeight - 1; gridRow++)
             {
-                for (int gridRow = GridWidth - 1; gridRow > 0; gridRow--)
+                for (int gridCol = GridWidth - 1; gridCol > 0; gridCol--)
                 {
-                    if (timerGrid[gridCol, gridRow] == timerDefault)
+                    if (timerGrid[gridRow, gridCol] == timerDefault)
                     {
                         //Check for squares
-                        if (gridSize[gridCol, gridRow] == gridSize[gridCol + 1, gridRow] && gridSize[gridCol, gridRow] == gridSize[gridCol, gridRow - 1] && gridSize[gridCol, gridRow] == gridSize[gridCol + 1, gridRow - 1] && woodGrid[gridCol,gridRow] != 1 && woodGrid[gridCol + 1,gridRow] != 1 && woodGrid[gridCol,gridRow - 1] != 1 && woodGrid[gridCol + 1,gridRow - 1] != 1 && gemState[gridCol,gridRow] == 1)
+                        if (gridSize[gridRow, gridCol] == gridSize[gridRow + 1, gridCol] && gridSize[gridRow, gridCol] == gridSize[gridRow, gridCol - 1] && gridSize[gridRow, gridCol] == gridSize[gridRow + 1, gridCol - 1] && woodGrid[gridRow,gridCol] != 1 && woodGrid[gridRow + 1,gridCol] != 1 && woodGrid[gridRow,gridCol - 1] != 1 && woodGrid[gridRow + 1,gridCol - 1] != 1 && gemState[gridRow,gridCol] == 1)
                         {
-                            timerGrid[gridCol + 1, gridRow] = timerDefault;
-                            timerGrid[gridCol, gridRow - 1] = timerDefault;
-                            timerGrid[gridCol + 1, gridRow - 1] = timerDefault;
+                            timerGrid[gridRow + 1, gridCol] = timerDefault;
+                            timerGrid[gridRow, gridCol - 1] = timerDefault;
+                            timerGrid[gridRow + 1, gridCol - 1] = timerDefault;
                         }
                     }
                 }
             }
             //Check for squares BOTTOM RIGHT
-            for (int gridCol = GridHeight - 1; gridCol > 0; gridCol--)
+            for (int gridRow = GridHeight - 1; gridRow > 0; gridRow--)
             {
-                for (int gridRow = 0; gridRow < GridWidth - 1; gridRow++)
+                for (int gridCol = 0; gridCol < GridWidth - 1; gridCol++)
                 {
-                    if (timerGrid[gridCol, gridRow] == timerDefault)
+                    if (timerGrid[gridRow, gridCol] == timerDefault)
                     {
                         //Check for squares
-                        if (gridSize[gridCol, gridRow] == gridSize[gridCol - 1, gridRow] && gridSize[gridCol, gridRow] == gridSize[gridCol, gridRow + 1] && gridSize[gridCol, gridRow] == gridSize[gridCol - 1, gridRow + 1] && woodGrid[gridCol,gridRow] != 1 && woodGrid[gridCol - 1,gridRow] != 1 && woodGrid[gridCol,gridRow + 1] != 1 && woodGrid[gridCol - 1,gridRow + 1] != 1 && gemState[gridCol,gridRow] == 1)
+                        if (gridSize[gridRow, gridCol] == gridSize[gridRow - 1, gridCol] && gridSize[gridRow, gridCol] == gridSize[gridRow, gridCol + 1] && gridSize[gridRow, gridCol] == gridSize[gridRow - 1, gridCol + 1] && woodGrid[gridRow,gridCol] != 1 && woodGrid[gridRow - 1,gridCol] != 1 && woodGrid[gridRow,gridCol + 1] != 1 && woodGrid[gridRow - 1,gridCol + 1] != 1 && gemState[gridRow,gridCol] == 1)
                         {
-                            timerGrid[gridCol - 1, gridRow] = timerDefault;
-                            timerGrid[gridCol, gridRow + 1] = timerDefault;
-                            timerGrid[gridCol - 1, gridRow + 1] = timerDefault;
+                            timerGrid[gridRow - 1, gridCol] = timerDefault;
+                            timerGrid[gridRow, gridCol + 1] = timerDefault;
+                            timerGrid[gridRow - 1, gridCol + 1] = timerDefault;
                         }
                     }
                 }
             }
             //Check for squares BOTTOM RIGHT
-            for (int gridCol = GridHeight - 1; gridCol > 0; gridCol--)
+            for (int gridRow = GridHeight - 1; gridRow > 0; gridRow--)
             {
-                for (int gridRow = GridWidth - 1; gridRow > 0; gridRow--)
+                for (int gridCol = GridWidth - 1; gridCol > 0; gridCol--)
                 {
-                    if (timerGrid[gridCol, gridRow] == timerDefault)
+                    if (timerGrid[gridRow, gridCol] == timerDefault)
                     {
                         //Check for squares
-                        if (gridSize[gridCol, gridRow] == gridSize[gridCol - 1, gridRow] && gridSize[gridCol, gridRow] == gridSize[gridCol, gridRow - 1] && gridSize[gridCol, gridRow] == gridSize[gridCol - 1, gridRow - 1] && woodGrid[gridCol,gridRow] != 1 && woodGrid[gridCol - 1,gridRow] != 1 && woodGrid[gridCol,gridRow - 1] != 1 && woodGrid[gridCol - 1,gridRow - 1] != 1 && gemState[gridCol,gridRow] == 1)
+                        if (gridSize[gridRow, gridCol] == gridSize[gridRow - 1, gridCol] && gridSize[gridRow, gridCol] == gridSize[gridRow, gridCol - 1] && gridSize[gridRow, gridCol] == gridSize[gridRow - 1, gridCol - 1] && woodGrid[gridRow,gridCol] != 1 && woodGrid[gridRow - 1,gridCol] != 1 && woodGrid[gridRow,gridCol - 1] != 1 && woodGrid[gridRow - 1,gridCol - 1] != 1 && gemState[gridRow,gridCol] == 1)
                         {
-                            timerGrid[gridCol - 1, gridRow] = timerDefault;
-                            timerGrid[gridCol, gridRow - 1] = timerDefault;
-                            timerGrid[gridCol - 1, gridRow - 1] = timerDefault;
+                            timerGrid[gridRow - 1, gridCol] = timerDefault;
+                            timerGrid[gridRow, gridCol - 1] = timerDefault;
+                            timerGrid[gridRow - 1, gridCol - 1] = timerDefault;
                         }
                     }
                 }
@@ -517,19 +516,19 @@ namespace Acupwnture
         protected override void DropPieces()
         {
             #region GravityDetection
-            for (int gridCol = GridHeight - 2; gridCol >= 0; gridCol--)
+            for (int gridRow = GridHeight - 2; gridRow >= 0; gridRow--)
             {
-                for (int gridRow = GridWidth - 1; gridRow >= 0; gridRow -= 1)
+                for (int gridCol = GridWidth - 1; gridCol >= 0; gridCol -= 1)
                 {
                     // Only the color value is swapped; the timer and state stay on the cell, which
                     // is fine because only gems in state 0 move.
-                    if (gridSize[gridCol, gridRow] != -1 && gemState[gridCol, gridRow] == 0) //first if/else(gem state)
+                    if (gridSize[gridRow, gridCol] != -1 && gemState[gridRow, gridCol] == 0) //first if/else(gem state)
                     {
-                        if (gridSize[gridCol + 1, gridRow] == -1 && woodGrid[gridCol + 1,gridRow] != 1) //second if/else(falling gem)
+                        if (gridSize[gridRow + 1, gridCol] == -1 && woodGrid[gridRow + 1,gridCol] != 1) //second if/else(falling gem)
                         {
-                            int temp = gridSize[gridCol, gridRow];
-                            gridSize[gridCol, gridRow] = gridSize[gridCol + 1, gridRow];
-                            gridSize[gridCol + 1, gridRow] = temp;
+                            int temp = gridSize[gridRow, gridCol];
+                            gridSize[gridRow, gridCol] = gridSize[gridRow + 1, gridCol];
+                            gridSize[gridRow + 1, gridCol] = temp;
                         }
                     }
                 }
@@ -547,13 +546,13 @@ namespace Acupwnture
             #region SwapDetection
             bool gemFalling = false;
             // The flag stops the outer loop early; the break alone only leaves the inner loop.
-            for (int gridCol = GridHeight - 2; gridCol >= 0 && !gemFalling; gridCol--)
+            for (int gridRow = GridHeight - 2; gridRow >= 0 && !gemFalling; gridRow--)
             {
-                for (int gridRow = GridWidth - 1; gridRow >= 0; gridRow -= 1)
+                for (int gridCol = GridWidth - 1; gridCol >= 0; gridCol -= 1)
                 {
-                    if (gridSize[gridCol, gridRow] != -1 && gemState[gridCol, gridRow] == 0) //first if/else(gem state)
+                    if (gridSize[gridRow, gridCol] != -1 && gemState[gridRow, gridCol] == 0) //first if/else(gem state)
                     {
-                        if (gridSize[gridCol + 1, gridRow] == -1 && woodGrid[gridCol + 1,gridRow] != 1) //second if/else(if swapped)
+                        if (gridSize[gridRow + 1, gridCol] == -1 && woodGrid[gridRow + 1,gridCol] != 1) //second if/else(if swapped)
                         {
                             isSwapped = false;
                             gemFalling = true;
@@ -584,15 +583,15 @@ namespace Acupwnture
         {
             if(splitHold == false)
             {
-                for (int gridCol = GridHeight - 2; gridCol >= 0; gridCol--)
+                for (int gridRow = GridHeight - 2; gridRow >= 0; gridRow--)
                 {
-                    for (int gridRow = GridWidth - 1; gridRow >= 0; gridRow -= 1)
+                    for (int gridCol = GridWidth - 1; gridCol >= 0; gridCol -= 1)
                     {
-                        if (gridSize[gridCol, gridRow] != -1 && gemState[gridCol, gridRow] == 0) //first if/else(gem state)
+                        if (gridSize[gridRow, gridCol] != -1 && gemState[gridRow, gridCol] == 0) //first if/else(gem state)
                         {
                             // This tests woodGrid == 0, while the other gravity checks use != 1,
                             // so a woodGrid value other than 0 or 1 counts differently here.
-                            if (gridSize[gridCol + 1, gridRow] == -1 && woodGrid[gridCol + 1, gridRow] == 0) //second if/else(if swapped)
+                            if (gridSize[gridRow + 1, gridCol] == -1 && woodGrid[gridRow + 1, gridCol] == 0) //second if/else(if swapped)
                             {
                                 timerDefault = 6;
                                 return;
@@ -621,23 +620,23 @@ namespace Acupwnture
                 int currentGemCounter = 0;
 
                 //Loop through the gridSize array ignoring the bottom row, to check if explosions should drop
-                for (int gridCol = 0; gridCol < GridHeight - 1; gridCol++)
+                for (int gridRow = 0; gridRow < GridHeight - 1; gridRow++)
                 {
-                    for (int gridRow = 0; gridRow < GridWidth; gridRow++)
+                    for (int gridCol = 0; gridCol < GridWidth; gridCol++)
                     {
                         // Counts the group's cells (currentGemCounter) and how many of them have
                         // room below (gemDropCounter); the two must be equal for the group to
                         // drop.
-                        if (gemDropGrid[gridCol, gridRow] == i)
+                        if (gemDropGrid[gridRow, gridCol] == i)
                         {
                             currentGemCounter++;
                             //if not empty space, not wood, not last row, and underneath is the same type, increment
-                            if (((gemDropGrid[gridCol + 1, gridRow] == gemDropGrid[gridCol, gridRow]) || gridSize[gridCol + 1, gridRow] == -1) && (woodGrid[gridCol + 1, gridRow] != 1 && gridCol != GridHeight - 2))
+                            if (((gemDropGrid[gridRow + 1, gridCol] == gemDropGrid[gridRow, gridCol]) || gridSize[gridRow + 1, gridCol] == -1) && (woodGrid[gridRow + 1, gridCol] != 1 && gridRow != GridHeight - 2))
                             {
                                 gemDropCounter++;
                             }
                             // if on the second to last row, underneat of bottom row is  empty, and no wood, increment
-                            else if (gridCol == GridHeight - 2 && gridSize[gridCol + 1, gridRow] == -1 && woodGrid[gridCol + 1, gridRow] != 1)
+                            else if (gridRow == GridHeight - 2 && gridSize[gridRow + 1, gridCol] == -1 && woodGrid[gridRow + 1, gridCol] != 1)
                             {
                                 gemDropCounter++;
                             }
@@ -645,35 +644,35 @@ namespace Acupwnture
                     }
                 }
                 //Loop trough the array, ignoring the last row, to for-real check if explosions should drop
-                for (int gridCol = GridHeight - 2; gridCol >= 0; gridCol -= 1)
+                for (int gridRow = GridHeight - 2; gridRow >= 0; gridRow -= 1)
                 {
-                    for (int gridRow = GridWidth - 1; gridRow >= 0; gridRow -= 1)
+                    for (int gridCol = GridWidth - 1; gridCol >= 0; gridCol -= 1)
                     {
                         //if not empty space, is the correct explsion number from gemDropGrid, and the gemCounter number does equal the gemDropCounter number
-                        if (gemDropGrid[gridCol, gridRow] == i && gemDropCounter != 0 && currentGemCounter != 0 && gemDropCounter == currentGemCounter)
+                        if (gemDropGrid[gridRow, gridCol] == i && gemDropCounter != 0 && currentGemCounter != 0 && gemDropCounter == currentGemCounter)
                         {
                             // An ice cell moved by an explosion group marks a crack, which is
                             // counted later at the end of the turn.
-                            if (gridSize[gridCol, gridRow] == 10)
+                            if (gridSize[gridRow, gridCol] == 10)
                                 checkIceDrop1 = true;
 
                             // Color, timer, drop group and state all move together, so the falling
                             // explosion keeps its countdown and its group.
-                            int temp = gridSize[gridCol, gridRow];
-                            gridSize[gridCol, gridRow] = gridSize[gridCol + 1, gridRow];
-                            gridSize[gridCol + 1, gridRow] = temp;
+                            int temp = gridSize[gridRow, gridCol];
+                            gridSize[gridRow, gridCol] = gridSize[gridRow + 1, gridCol];
+                            gridSize[gridRow + 1, gridCol] = temp;
 
-                            int temp2 = timerGrid[gridCol, gridRow];
-                            timerGrid[gridCol, gridRow] = timerGrid[gridCol + 1, gridRow];
-                            timerGrid[gridCol + 1, gridRow] = temp2;
+                            int tempTimerGrid = timerGrid[gridRow, gridCol];
+                            timerGrid[gridRow, gridCol] = timerGrid[gridRow + 1, gridCol];
+                            timerGrid[gridRow + 1, gridCol] = tempTimerGrid;
 
-                            int temp3 = gemDropGrid[gridCol, gridRow];
-                            gemDropGrid[gridCol, gridRow] = gemDropGrid[gridCol + 1, gridRow];
-                            gemDropGrid[gridCol + 1, gridRow] = temp3;
+                            int tempGemDrop = gemDropGrid[gridRow, gridCol];
+                            gemDropGrid[gridRow, gridCol] = gemDropGrid[gridRow + 1, gridCol];
+                            gemDropGrid[gridRow + 1, gridCol] = tempGemDrop;
 
-                            int temp4 = gemState[gridCol, gridRow];
-                            gemState[gridCol, gridRow] = gemState[gridCol + 1, gridRow];
-                            gemState[gridCol + 1, gridRow] = temp4;
+                            int tempGem = gemState[gridRow, gridCol];
+                            gemState[gridRow, gridCol] = gemState[gridRow + 1, gridCol];
+                            gemState[gridRow + 1, gridCol] = tempGem;
 
                             gemDropped = true;
                         }
@@ -708,13 +707,13 @@ namespace Acupwnture
         /// </summary>
         private void ResetAttackTimer()
         {
-            for (int gridCol = 0; gridCol < GridHeight; gridCol++)
+            for (int gridRow = 0; gridRow < GridHeight; gridRow++)
             {
-                for (int gridRow = 0; gridRow < GridWidth; gridRow++)
+                for (int gridCol = 0; gridCol < GridWidth; gridCol++)
                 {
-                    if (gemState[gridCol, gridRow] == 0)
+                    if (gemState[gridRow, gridCol] == 0)
                     {
-                        timerGrid[gridCol, gridRow] = -1;
+                        timerGrid[gridRow, gridCol] = -1;
                     }
                 }
             }
@@ -733,13 +732,13 @@ namespace Acupwnture
             if (attackLocation1 == 0)
             {
                 // The upper bound GridHeight - 4 leaves room for the 4-row ice block.
-                for (int gridCol = 1; gridCol < GridHeight - 4; gridCol++)
+                for (int gridRow = 1; gridRow < GridHeight - 4; gridRow++)
                 {
-                    for (int gridRow = 0; gridRow < 4; gridRow++)
+                    for (int gridCol = 0; gridCol < 4; gridCol++)
                     {
-                        if (gridSize[gridCol, gridRow] != -1)
+                        if (gridSize[gridRow, gridCol] != -1)
                         {
-                            endLocation = Piece.GridCoordinates(gridCol, 0);
+                            endLocation = Piece.GridCoordinates(gridRow, 0);
                             return;
                         }
                         // The fallback is only set while endLocation is still (0,0). A value left
@@ -755,15 +754,15 @@ namespace Acupwnture
             //Corrosponding to right side
             if (attackLocation1 == 1)
             {
-                for (int gridCol = 1; gridCol < GridHeight - 4; gridCol++)
+                for (int gridRow = 1; gridRow < GridHeight - 4; gridRow++)
                 {
                     // This band covers columns 3 up to GridWidth - 1, but the ice is always placed
                     // at column 3 and is four wide.
-                    for (int gridRow = 3; gridRow < GridWidth; gridRow++)
+                    for (int gridCol = 3; gridCol < GridWidth; gridCol++)
                     {
-                        if (gridSize[gridCol, gridRow] != -1)
+                        if (gridSize[gridRow, gridCol] != -1)
                         {
-                            endLocation = Piece.GridCoordinates(gridCol, 3);
+                            endLocation = Piece.GridCoordinates(gridRow, 3);
                             return;
                         }
                         if (endLocation.X == 0 && endLocation.Y == 0)
@@ -804,13 +803,13 @@ namespace Acupwnture
         private void IceExplode()
         {
             bool iceCracked = false;
-            // The row loop starts at 0, so it reads row gridCol - 1 = -1 whenever there is ice in
+            // The row loop starts at 0, so it reads row gridRow - 1 = -1 whenever there is ice in
             // the top row.
-            for (int gridCol = 0; gridCol < GridHeight - 1 && !iceCracked; gridCol++)
+            for (int gridRow = 0; gridRow < GridHeight - 1 && !iceCracked; gridRow++)
             {
-                for (int gridRow = 0; gridRow < GridWidth; gridRow++)
+                for (int gridCol = 0; gridCol < GridWidth; gridCol++)
                 {
-                    if (gridSize[gridCol, gridRow] == 10 && timerGrid[gridCol - 1, gridRow] == 0)
+                    if (gridSize[gridRow, gridCol] == 10 && timerGrid[gridRow - 1, gridCol] == 0)
                     {
                         breakCounter1 += 1;
                         AudioManager.PlayCue("IceCrack");
@@ -821,11 +820,11 @@ namespace Acupwnture
             }
             if (breakCounter1 >= breakCounterMax)
             {
-                for (int gridCol = 0; gridCol < GridHeight; gridCol++)
+                for (int gridRow = 0; gridRow < GridHeight; gridRow++)
                 {
-                    for (int gridRow = 0; gridRow < GridWidth; gridRow++)
+                    for (int gridCol = 0; gridCol < GridWidth; gridCol++)
                     {
-                        if (gridSize[gridCol, gridRow] == 10)
+                        if (gridSize[gridRow, gridCol] == 10)
                         {
                             animateIce2 = true;
                             AudioManager.PlayCue("IceXplode3");
@@ -841,25 +840,25 @@ namespace Acupwnture
         /// </summary>
         private void DropIce()
         {
-            for (int gridCol = 1; gridCol < GridHeight - 4; gridCol++)
+            for (int gridRow = 1; gridRow < GridHeight - 4; gridRow++)
             {
-                for (int gridRow = 0; gridRow < GridWidth - 1; gridRow += 3)
+                for (int gridCol = 0; gridCol < GridWidth - 1; gridCol += 3)
                 {
-                    if (gridSize[gridCol, gridRow] == 10)
+                    if (gridSize[gridRow, gridCol] == 10)
                     {
                         // Only the row directly below the block is checked, so the block moves as
                         // a whole or not at all.
-                        if (gridSize[gridCol + 4, gridRow] == -1 && gridSize[gridCol + 4, gridRow + 1] == -1 && gridSize[gridCol + 4, gridRow + 2] == -1 && gridSize[gridCol + 4, gridRow + 3] == -1)
+                        if (gridSize[gridRow + 4, gridCol] == -1 && gridSize[gridRow + 4, gridCol + 1] == -1 && gridSize[gridRow + 4, gridCol + 2] == -1 && gridSize[gridRow + 4, gridCol + 3] == -1)
                         {
-                            for (int i = gridRow; i < gridRow + 4; i++)
+                            for (int i = gridCol; i < gridCol + 4; i++)
                             {
-                                gridSize[gridCol, i] = -1;
-                                gemState[gridCol, i] = 0;
+                                gridSize[gridRow, i] = -1;
+                                gemState[gridRow, i] = 0;
                             }
-                            for (int i = gridRow; i < gridRow + 4; i++)
+                            for (int i = gridCol; i < gridCol + 4; i++)
                             {
-                                gridSize[gridCol + 4, i] = 10;
-                                gemState[gridCol + 4, i] = 1;
+                                gridSize[gridRow + 4, i] = 10;
+                                gemState[gridRow + 4, i] = 1;
                             }
                         }
                         else
@@ -1106,13 +1105,13 @@ namespace Acupwnture
                                 // nothing is exploding and the last piece has locked.
                                 if (explosionFound == false && isSwapped == true && holdPiece == true)
                                 {
-                                    for (int gridCol = 0; gridCol < GridHeight; gridCol++)
+                                    for (int gridRow = 0; gridRow < GridHeight; gridRow++)
                                     {
-                                        for (int gridRow = 0; gridRow < GridWidth; gridRow++)
+                                        for (int gridCol = 0; gridCol < GridWidth; gridCol++)
                                         {
                                             // A timer at 0 means an explosion is still due, so the
                                             // turn ends here until it has finished.
-                                            if (timerGrid[gridCol, gridRow] == 0)
+                                            if (timerGrid[gridRow, gridCol] == 0)
                                             {
                                                 goto gameUpdate;
                                             }
@@ -1123,11 +1122,11 @@ namespace Acupwnture
                                         HoldGemOnSplit();
                                         if (splitHold == true)
                                         {
-                                            for (int gridCol = 0; gridCol < GridHeight; gridCol++)
+                                            for (int gridRow = 0; gridRow < GridHeight; gridRow++)
                                             {
-                                                for (int gridRow = 0; gridRow < GridWidth; gridRow++)
+                                                for (int gridCol = 0; gridCol < GridWidth; gridCol++)
                                                 {
-                                                    if (timerGrid[gridCol, gridRow] == 0)
+                                                    if (timerGrid[gridRow, gridCol] == 0)
                                                         goto gameUpdate;
                                                 }
                                             }

@@ -123,7 +123,7 @@ namespace Acupwnture
         /// </summary>
         private void RollingScore()
         {
-            string digitTemp = "";
+            string zeroPadding = "";
             int digits = 7;
 
             // Rounds the score to a whole number so the exact equality check at the end can
@@ -200,12 +200,12 @@ namespace Acupwnture
             // numbers are shown unpadded.
             for (int i = 0; i < digits - sScore.Length; i++)
             {
-                digitTemp += "0";
+                zeroPadding += "0";
             }
 
-            sScore = digitTemp + sScore;
+            sScore = zeroPadding + sScore;
 
-            digitTemp = "";
+            zeroPadding = "";
 
             // Exact equality ends the stage; the stepping above only reaches the score when it is
             // a whole number.

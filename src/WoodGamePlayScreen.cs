@@ -686,17 +686,17 @@ namespace Acupwnture
                             gridSize[i, j] = gridSize[i + 1, j];
                             gridSize[i + 1, j] = temp;
 
-                            int temp2 = GamePlayScreen.timerGrid[i, j];
+                            int tempTimerGrid = GamePlayScreen.timerGrid[i, j];
                             GamePlayScreen.timerGrid[i, j] = GamePlayScreen.timerGrid[i + 1, j];
-                            GamePlayScreen.timerGrid[i + 1, j] = temp2;
+                            GamePlayScreen.timerGrid[i + 1, j] = tempTimerGrid;
 
-                            int temp3 = gemDropGrid[i, j];
+                            int tempGemDrop = gemDropGrid[i, j];
                             gemDropGrid[i, j] = gemDropGrid[i + 1, j];
-                            gemDropGrid[i + 1, j] = temp3;
+                            gemDropGrid[i + 1, j] = tempGemDrop;
 
-                            int temp4 = gemState[i, j];
+                            int tempGem = gemState[i, j];
                             gemState[i, j] = gemState[i + 1, j];
-                            gemState[i + 1, j] = temp4;
+                            gemState[i + 1, j] = tempGem;
 
                             gemDropped = true;
                         }

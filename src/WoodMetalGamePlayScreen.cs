@@ -504,19 +504,18 @@ namespace Acupwnture
         /// </summary>
         protected override void DropPieces()
         {
-            // Here col iterates over rows and row over columns. The scan starts at the
-            // second-to-last row and moves upward, so the lowest gems move first. Each call moves
-            // a gem down at most one cell.
-            for (int col = GridHeight - 2; col >= 0; col--)
+            // The scan starts at the second-to-last row and moves upward, so the lowest gems move
+            // first. Each call moves a gem down at most one cell.
+            for (int row = GridHeight - 2; row >= 0; row--)
             {
-                for (int row = GridWidth - 1; row >= 0; row--)
+                for (int col = GridWidth - 1; col >= 0; col--)
                 {
                     // Held gems stay in place, and a wood cell below acts like a solid floor.
-                    if (gridSize[col, row] != -1 && gemState[col, row] == 0 && gridSize[col + 1, row] == -1 && woodGrid[col + 1, row] != 1)
+                    if (gridSize[row, col] != -1 && gemState[row, col] == 0 && gridSize[row + 1, col] == -1 && woodGrid[row + 1, col] != 1)
                     {
-                        int val = gridSize[col, row];
-                        gridSize[col, row] = gridSize[col + 1, row];
-                        gridSize[col + 1, row] = val;
+                        int val = gridSize[row, col];
+                        gridSize[row, col] = gridSize[row + 1, col];
+                        gridSize[row + 1, col] = val;
                     }
                 }
             }
@@ -530,11 +529,11 @@ namespace Acupwnture
         {
             // Uses the same fall test as DropPieces. It returns as soon as one gem can still fall,
             // leaving isSwapped false.
-            for (int col = GridHeight - 2; col >= 0; col--)
+            for (int row = GridHeight - 2; row >= 0; row--)
             {
-                for (int row = GridWidth - 1; row >= 0; row--)
+                for (int col = GridWidth - 1; col >= 0; col--)
                 {
-                    if (gridSize[col, row] != -1 && gemState[col, row] == 0 && gridSize[col + 1, row] == -1 && woodGrid[col + 1, row] != 1)
+                    if (gridSize[row, col] != -1 && gemState[row, col] == 0 && gridSize[row + 1, col] == -1 && woodGrid[row + 1, col] != 1)
                     {
                         isSwapped = false;
                         return;
@@ -561,13 +560,13 @@ namespace Acupwnture
         {
             if (!splitHold)
             {
-                for (int col = GridHeight - 2; col >= 0; col--)
+                for (int row = GridHeight - 2; row >= 0; row--)
                 {
-                    for (int row = GridWidth - 1; row >= 0; row--)
+                    for (int col = GridWidth - 1; col >= 0; col--)
                     {
                         // Unlike CheckSwap, this test requires the wood cell below to be exactly
                         // 0, not just different from 1.
-                        if (gridSize[col, row] != -1 && gemState[col, row] == 0 && gridSize[col + 1, row] == -1 && woodGrid[col + 1, row] == 0)
+                        if (gridSize[row, col] != -1 && gemState[row, col] == 0 && gridSize[row + 1, col] == -1 && woodGrid[row + 1, col] == 0)
                         {
                             // While gems are still falling, newly formed squares get a timer of 6,
                             // which is held back one step. Once everything settles, the default
@@ -595,25 +594,25 @@ namespace Acupwnture
             {
                 int numberBelow = 0;
                 int totalDrops = 0;
-                for (int col = 0; col < GridHeight - 1; col++)
+                for (int row = 0; row < GridHeight - 1; row++)
                 {
-                    for (int row = 0; row < GridWidth; row++)
+                    for (int col = 0; col < GridWidth; col++)
                     {
-                        if (gemDropGrid[col, row] == gemDropCounter)
+                        if (gemDropGrid[row, col] == gemDropCounter)
                         {
                             totalDrops++;
                             // A cell counts as free if the space below is empty or belongs to the
                             // same group. The last grid row has its own check below, so that a
                             // group resting on the floor does not count as movable.
-                            if (gemDropGrid[col + 1, row] == gemDropGrid[col, row] || gridSize[col + 1, row] == -1)
+                            if (gemDropGrid[row + 1, col] == gemDropGrid[row, col] || gridSize[row + 1, col] == -1)
                             {
-                                if (woodGrid[col + 1, row] != 1 && col != GridHeight - 2)
+                                if (woodGrid[row + 1, col] != 1 && row != GridHeight - 2)
                                 {
                                     numberBelow++;
                                     continue;
                                 }
                             }
-                            if (col == GridHeight - 2 && gridSize[col + 1, row] == -1 && woodGrid[col + 1, row] != 1)
+                            if (row == GridHeight - 2 && gridSize[row + 1, col] == -1 && woodGrid[row + 1, col] != 1)
                             {
                                 numberBelow++;
                             }
@@ -621,32 +620,32 @@ namespace Acupwnture
                     }
                 }
 
-                for (int col = GridHeight - 2; col >= 0; col--)
+                for (int row = GridHeight - 2; row >= 0; row--)
                 {
-                    for (int row = GridWidth - 1; row >= 0; row--)
+                    for (int col = GridWidth - 1; col >= 0; col--)
                     {
                         // The whole group moves one row only if every one of its cells is free, so
                         // numberBelow must equal totalDrops. Moving from the bottom up keeps a
                         // cell from being moved twice in the same pass.
-                        if (gemDropGrid[col, row] == gemDropCounter && numberBelow > 0 && totalDrops > 0 && numberBelow == totalDrops)
+                        if (gemDropGrid[row, col] == gemDropCounter && numberBelow > 0 && totalDrops > 0 && numberBelow == totalDrops)
                         {
                             // All four parallel grids are swapped together so that size, timer,
                             // group and state stay aligned for each gem.
-                            int val = gridSize[col, row];
-                            gridSize[col, row] = gridSize[col + 1, row];
-                            gridSize[col + 1, row] = val;
+                            int val = gridSize[row, col];
+                            gridSize[row, col] = gridSize[row + 1, col];
+                            gridSize[row + 1, col] = val;
 
-                            int timer = timerGrid[col, row];
-                            timerGrid[col, row] = timerGrid[col + 1, row];
-                            timerGrid[col + 1, row] = timer;
+                            int timer = timerGrid[row, col];
+                            timerGrid[row, col] = timerGrid[row + 1, col];
+                            timerGrid[row + 1, col] = timer;
 
-                            int gemDrop = gemDropGrid[col, row];
-                            gemDropGrid[col, row] = gemDropGrid[col + 1, row];
-                            gemDropGrid[col + 1, row] = gemDrop;
+                            int gemDrop = gemDropGrid[row, col];
+                            gemDropGrid[row, col] = gemDropGrid[row + 1, col];
+                            gemDropGrid[row + 1, col] = gemDrop;
 
-                            int state = gemState[col, row];
-                            gemState[col, row] = gemState[col + 1, row];
-                            gemState[col + 1, row] = state;
+                            int state = gemState[row, col];
+                            gemState[row, col] = gemState[row + 1, col];
+                            gemState[row + 1, col] = state;
                             gemDropped = true;
                         }
                     }
