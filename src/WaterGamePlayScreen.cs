@@ -1048,14 +1048,12 @@ namespace Acupwnture
                 // The tier flags pick which ice texture is falling.
                 if (tierOne && !tierTwo)
                 {
-                    Vector2 collisionPosition1 = startingAttackPosition + new Vector2(endLocation.X, iceCounter);
-                    spriteBatch.Draw(iceAttack1a, collisionPosition1, Color.White);
+                    spriteBatch.Draw(iceAttack1a, startingAttackPosition + new Vector2(endLocation.X, iceCounter), Color.White);
                 }
 
                 if (tierOne && tierTwo && !tierThree)
                 {
-                    Vector2 collisionPosition2 = startingAttackPosition + new Vector2(endLocation.X, iceCounter);
-                    spriteBatch.Draw(iceAttack2a, collisionPosition2, Color.White);
+                    spriteBatch.Draw(iceAttack2a, startingAttackPosition + new Vector2(endLocation.X, iceCounter), Color.White);
                 }
             }
 
