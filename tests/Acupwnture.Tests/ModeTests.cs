@@ -61,15 +61,6 @@ namespace Acupwnture.Tests
         }
 
         /// <summary>
-        /// Confirms the win or lose banner once it has landed.
-        /// </summary>
-        static void ConfirmCleanUp(TestGame game, GamePlayCleanUpScreen cleanUp)
-        {
-            game.StepUntil(() => TestGame.Field<bool>(cleanUp, "transitionOff"), 120, "banner");
-            game.Press(Keys.Enter);
-        }
-
-        /// <summary>
         /// Enter once the panel is in (skips the count-up), Enter again when it is done.
         /// </summary>
         static void PassWinScreen(TestGame game)
@@ -113,7 +104,7 @@ namespace Acupwnture.Tests
             GamePlayScreen play = game.WaitForPlay(600);
             Assert.Equal(0, StageData.stage);
 
-            ConfirmCleanUp(game, WinWithLastGem(game, play, (int)Element.Fire));
+            game.ConfirmCleanUp(WinWithLastGem(game, play, (int)Element.Fire));
             PassWinScreen(game);
             game.WaitFor<SaveMessagebox>(120);
             game.Press(Keys.Enter);
@@ -144,7 +135,7 @@ namespace Acupwnture.Tests
             Assert.IsType<SpaceGamePlayScreen>(play);
             Assert.Equal(15, StageData.stage);
 
-            ConfirmCleanUp(game, WinWithLastGem(game, play, (int)Element.Fire));
+            game.ConfirmCleanUp(WinWithLastGem(game, play, (int)Element.Fire));
             PassWinScreen(game);
             game.WaitFor<CreditsScreen>(120);
             Assert.Null(game.Screen<SaveMessagebox>());
@@ -157,7 +148,7 @@ namespace Acupwnture.Tests
         {
             TestGame game = new TestGame();
             GamePlayScreen lost = game.StartPractice();
-            ConfirmCleanUp(game, LoseByStacking(game));
+            game.ConfirmCleanUp(LoseByStacking(game));
             RetryScreen retry = game.WaitFor<RetryScreen>(60);
             game.StepUntil(() => TestGame.Field<int>(retry, "alpha") == 255, 300, "retry menu");
             game.Press(Keys.Enter);
@@ -171,7 +162,7 @@ namespace Acupwnture.Tests
             Assert.DoesNotMatch("[0-9A-F]", TestGame.Grid(again));
             Assert.Same(again, game.WaitForPlay());
 
-            ConfirmCleanUp(game, LoseByStacking(game));
+            game.ConfirmCleanUp(LoseByStacking(game));
             retry = game.WaitFor<RetryScreen>(60);
             game.StepUntil(() => TestGame.Field<int>(retry, "alpha") == 255, 300, "retry menu");
             game.Choose(1);
@@ -209,7 +200,7 @@ namespace Acupwnture.Tests
             // (10200): the gem's 800 points take it over.
             StageData.stage = 29;
             TestGame.SetField(play, "score", 10000f);
-            ConfirmCleanUp(game, WinWithLastGem(game, play, (int)Element.Water));
+            game.ConfirmCleanUp(WinWithLastGem(game, play, (int)Element.Water));
             PassWinScreen(game);
             game.WaitFor<MainMenuScreen>(120);
 
@@ -233,7 +224,7 @@ namespace Acupwnture.Tests
             Assert.IsType<ChallengeOne>(play);
 
             // Challenge 1 asks only for the Stone bar.
-            ConfirmCleanUp(game, WinWithLastGem(game, play, (int)Element.Earth));
+            game.ConfirmCleanUp(WinWithLastGem(game, play, (int)Element.Earth));
             float time = play.GameTimer;
             PassWinScreen(game);
             game.WaitFor<MainMenuScreen>(120);

@@ -211,8 +211,7 @@ namespace Acupwnture.Tests
             // No new piece comes in.
             Assert.Equal(4, piece.State);
 
-            game.StepUntil(() => TestGame.Field<bool>(game.Screen<GamePlayCleanUpScreen>(), "transitionOff"), 120, "banner");
-            game.Press(Keys.Enter);
+            game.ConfirmCleanUp(game.Screen<GamePlayCleanUpScreen>());
             game.WaitFor<RetryScreen>();
         }
 

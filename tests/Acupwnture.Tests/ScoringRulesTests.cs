@@ -303,9 +303,7 @@ namespace Acupwnture.Tests
                 screen.pieceCounter[i] = requirement;
             game.Press(Keys.Up);
             game.StepUntil(() => game.Screen<GamePlayCleanUpScreen>() != null, 120, "the level banner");
-            GamePlayCleanUpScreen banner = game.Screen<GamePlayCleanUpScreen>();
-            game.StepUntil(() => TestGame.Field<bool>(banner, "transitionOff"), 120, "banner");
-            game.Press(Keys.Enter);
+            game.ConfirmCleanUp(game.Screen<GamePlayCleanUpScreen>());
         }
 
         /// <summary>

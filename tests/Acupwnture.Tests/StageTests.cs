@@ -175,8 +175,7 @@ namespace Acupwnture.Tests
             Assert.True(SandRow(screen), "no sand rose:\n" + TestGame.Grid(screen));
 
             // Retried, the stage plays again from the start.
-            game.StepUntil(() => TestGame.Field<bool>(cleanUp, "transitionOff"), 120, "banner");
-            game.Press(Keys.Enter);
+            game.ConfirmCleanUp(cleanUp);
             RetryScreen retry = game.WaitFor<RetryScreen>(60);
             game.StepUntil(() => TestGame.Field<int>(retry, "alpha") == 255, 300, "retry menu");
             game.Press(Keys.Enter);

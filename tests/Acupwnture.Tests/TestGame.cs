@@ -137,6 +137,15 @@ namespace Acupwnture.Tests
         }
 
         /// <summary>
+        /// Confirms the win or lose banner once it has landed.
+        /// </summary>
+        public void ConfirmCleanUp(GamePlayCleanUpScreen cleanUp)
+        {
+            StepUntil(() => Field<bool>(cleanUp, "transitionOff"), 120, "banner");
+            Press(Keys.Enter);
+        }
+
+        /// <summary>
         /// Picks the entry that many places down a menu and confirms it.
         /// </summary>
         public void Choose(int down)
