@@ -460,8 +460,8 @@ namespace Acupwnture
 
         /// <summary>
         /// Picks the left side (columns 0..2) or right side (columns 4..) for the tier-one 3x3 ice
-        /// block. The landing spot is the first occupied row found from the top, searching rows 1
-        /// to GridHeight-4. If the search finds nothing, the fallback is row 14, so the 3x3 block
+        /// block. It lands on top of the first occupied row found from the top, searching rows 4
+        /// to GridHeight-1. If the search finds nothing, the fallback is row 14, so the 3x3 block
         /// ends on the bottom row.
         /// </summary>
         private void FindPosition()
@@ -473,7 +473,7 @@ namespace Acupwnture
                 {
                     for (int j = 0; j < 3; j++)
                     {
-                        if (gridSize[i, j] != -1)
+                        if (gridSize[i + 3, j] != -1)
                         {
                             // Piece.GridCoordinates gives pixels. WriteIceToGrid1 turns these back
                             // into cells by dividing by 40.
@@ -496,7 +496,7 @@ namespace Acupwnture
                 {
                     for (int j = 4; j < GridWidth; j++)
                     {
-                        if (gridSize[i, j] != -1)
+                        if (gridSize[i + 3, j] != -1)
                         {
                             endLocation = Piece.GridCoordinates(i, 4);
                             return;
@@ -535,7 +535,7 @@ namespace Acupwnture
                 {
                     for (int j = 0; j < 4; j++)
                     {
-                        if (gridSize[i, j] != -1)
+                        if (gridSize[i + 4, j] != -1)
                         {
                             endLocation = Piece.GridCoordinates(i, 0);
                             return;
@@ -553,7 +553,7 @@ namespace Acupwnture
                 {
                     for (int j = 3; j < GridWidth; j++)
                     {
-                        if (gridSize[i, j] != -1)
+                        if (gridSize[i + 4, j] != -1)
                         {
                             endLocation = Piece.GridCoordinates(i, 3);
                             return;

@@ -329,20 +329,20 @@ namespace Acupwnture
 
         /// <summary>
         /// Picks the left side (columns 0 to 2) or the right side (columns 4 and up) for the 3x3
-        /// ice block and lands it on the highest row that already holds a piece in that area.
+        /// ice block and lands it on top of the highest row that already holds a piece in that area.
         /// </summary>
         void FindIcePosition1()
         {
             attackLocation1 = randomizer.Next(0, 2);
             if (attackLocation1 == 0)
             {
-                // The search starts at row 1 and stops three rows above the bottom, so a 3-row
-                // block placed at the found row still fits inside the grid.
+                // i is the block's top row, from row 1 to three rows above the bottom; the search
+                // stops where the row under the block (i + 3) holds a piece, so it rests on it.
                 for (int i = 1; i < GridHeight - 3; i++)
                 {
                     for (int j = 0; j < 3; j++)
                     {
-                        if (gridSize[i, j] != -1)
+                        if (gridSize[i + 3, j] != -1)
                         {
                             // The block always snaps to column 0 or column 4, whichever column in
                             // the area was occupied.
@@ -362,7 +362,7 @@ namespace Acupwnture
                 {
                     for (int j = 4; j < GridWidth; j++)
                     {
-                        if (gridSize[i, j] != -1)
+                        if (gridSize[i + 3, j] != -1)
                         {
                             endLocation = Piece.GridCoordinates(i, 4);
                             return;
@@ -400,7 +400,7 @@ namespace Acupwnture
                 {
                     for (int j = 0; j < 4; j++)
                     {
-                        if (gridSize[i, j] != -1)
+                        if (gridSize[i + 4, j] != -1)
                         {
                             endLocation = Piece.GridCoordinates(i, 0);
                             return;
@@ -418,7 +418,7 @@ namespace Acupwnture
                 {
                     for (int j = 3; j < GridWidth; j++)
                     {
-                        if (gridSize[i, j] != -1)
+                        if (gridSize[i + 4, j] != -1)
                         {
                             endLocation = Piece.GridCoordinates(i, 3);
                             return;

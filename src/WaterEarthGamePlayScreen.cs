@@ -153,10 +153,10 @@ namespace Acupwnture
                 {
                     for (int column = 0; column < 3; column++)
                     {
-                        if (gridSize[row, column] != -1)
+                        if (gridSize[row + 3, column] != -1)
                         {
-                            // The block lands on the first row from the top that holds anything in
-                            // its three columns, so it sits at that row rather than above it.
+                            // The block rests on the first row from the top that holds anything in
+                            // its three columns, so its top row is three rows above that one.
                             endLocation = Piece.GridCoordinates(row, 0);
                             return;
                         }
@@ -178,7 +178,7 @@ namespace Acupwnture
                 {
                     for (int column = 4; column < GridWidth; column++)
                     {
-                        if (gridSize[row, column] != -1)
+                        if (gridSize[row + 3, column] != -1)
                         {
                             endLocation = Piece.GridCoordinates(row, 4);
                             return;
@@ -214,7 +214,7 @@ namespace Acupwnture
                 {
                     for (int column = 0; column < 4; column++)
                     {
-                        if (gridSize[row, column] != -1)
+                        if (gridSize[row + 4, column] != -1)
                         {
                             endLocation = Piece.GridCoordinates(row, 0);
                             return;
@@ -234,7 +234,7 @@ namespace Acupwnture
                 {
                     for (int column = 3; column < GridWidth; column++)
                     {
-                        if (gridSize[row, column] != -1)
+                        if (gridSize[row + 4, column] != -1)
                         {
                             endLocation = Piece.GridCoordinates(row, 3);
                             return;

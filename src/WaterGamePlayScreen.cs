@@ -199,13 +199,13 @@ namespace Acupwnture
 
             if (attackLocation1 == 0)
             {
-                // Scans rows from the top, starting at row 1. The first row with any occupied cell
-                // under the attack's columns sets the landing row.
+                // Scans rows from the top, starting at row 4. The first row with any occupied cell
+                // under the attack's columns sets the landing row: the block rests on top of it.
                 for (int i = 1; i < GridHeight - 3; i++)
                 {
                     for (int j = 0; j < 3; j++)
                     {
-                        if (gridSize[i, j] != -1)
+                        if (gridSize[i + 3, j] != -1)
                         {
                             endLocation = Piece.GridCoordinates(i, 0);
                             return;
@@ -230,7 +230,7 @@ namespace Acupwnture
                 {
                     for (int j = 4; j < GridWidth; j++)
                     {
-                        if (gridSize[i, j] != -1)
+                        if (gridSize[i + 3, j] != -1)
                         {
                             endLocation = Piece.GridCoordinates(i, 4);
                             return;
@@ -276,7 +276,7 @@ namespace Acupwnture
                 {
                     for (int j = 0; j < 4; j++)
                     {
-                        if (gridSize[i, j] != -1)
+                        if (gridSize[i + 4, j] != -1)
                         {
                             endLocation = Piece.GridCoordinates(i, 0);
                             return;
@@ -298,7 +298,7 @@ namespace Acupwnture
                     // and up.
                     for (int j = 3; j < GridWidth; j++)
                     {
-                        if (gridSize[i, j] != -1)
+                        if (gridSize[i + 4, j] != -1)
                         {
                             endLocation = Piece.GridCoordinates(i, 3);
                             return;

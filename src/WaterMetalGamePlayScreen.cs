@@ -495,13 +495,13 @@ namespace Acupwnture
 
             if (attackLocation1 == 0)
             {
-                // Finds the first occupied row from the top, starting at row 1, inside the chosen
-                // four columns, and aims the block at that row.
+                // Finds the first occupied row from the top, starting at row 5, inside the chosen
+                // four columns, and aims the block to rest on top of that row.
                 for (int row = 1; row < GridHeight - 4; row++)
                 {
                     for (int column = 0; column < 4; column++)
                     {
-                        if (gridSize[row, column] != -1)
+                        if (gridSize[row + 4, column] != -1)
                         {
                             endLocation = Piece.GridCoordinates(row, 0);
                             return;
@@ -521,7 +521,7 @@ namespace Acupwnture
                 {
                     for (int column = 3; column < GridWidth; column++)
                     {
-                        if (gridSize[row, column] != -1)
+                        if (gridSize[row + 4, column] != -1)
                         {
                             endLocation = Piece.GridCoordinates(row, 3);
                             return;

@@ -720,8 +720,8 @@ namespace Acupwnture
         }
 
         /// <summary>
-        /// Finds the topmost row from 1 up that has a gem in the chosen four-column band, and puts
-        /// the ice there. Row 13 is the fallback when the band is empty.
+        /// Finds the topmost row from row 5 on that has a gem in the chosen four-column band, and puts
+        /// the ice on top of it. Row 13 is the fallback when the band is empty.
         /// </summary>
         private void FindIcePosition()
         {
@@ -736,7 +736,7 @@ namespace Acupwnture
                 {
                     for (int gridCol = 0; gridCol < 4; gridCol++)
                     {
-                        if (gridSize[gridRow, gridCol] != -1)
+                        if (gridSize[gridRow + 4, gridCol] != -1)
                         {
                             endLocation = Piece.GridCoordinates(gridRow, 0);
                             return;
@@ -760,7 +760,7 @@ namespace Acupwnture
                     // at column 3 and is four wide.
                     for (int gridCol = 3; gridCol < GridWidth; gridCol++)
                     {
-                        if (gridSize[gridRow, gridCol] != -1)
+                        if (gridSize[gridRow + 4, gridCol] != -1)
                         {
                             endLocation = Piece.GridCoordinates(gridRow, 3);
                             return;

@@ -202,6 +202,39 @@ namespace Acupwnture.Tests
             Assert.True(SandRow(screen) && GridHas(screen, Ice1), "no ice or sand came:\n" + TestGame.Grid(screen));
         }
 
+        [Theory]
+        [InlineData(3, "WaterGamePlayScreen")]
+        [InlineData(13, "FireWaterGamePlayScreen")]
+        [InlineData(14, "WaterEarthGamePlayScreen")]
+        public void IceOfBothTiersRestsOnTheBlocksBelowIt(int stage, string screenName)
+        {
+            TestGame game = new TestGame();
+            GamePlayScreen screen = game.StartPractice(1, 0, 0, stage);
+            Assert.Equal(screenName, screen.GetType().Name);
+
+            // Four rows of blocks across the grid, the columns taking turns of Earth and Metal so
+            // that no gem forms; the ice of each tier must come to rest on them, not over them.
+            WaitForFallingPiece(game, screen);
+            int[,] grid = TestGame.GridOf(screen);
+            for (int r = GamePlayScreen.GridHeight - 4; r < GamePlayScreen.GridHeight; r++)
+                for (int c = 0; c < GamePlayScreen.GridWidth; c++)
+                    grid[r, c] = (int)(c % 2 == 0 ? Element.Earth : Element.Metal);
+            for (int tier = 1; tier <= 2; tier++)
+            {
+                screen.EnemyTimer = (tier == 1 ? FirstTier : SecondTier) - 0.5f;
+                int blocks = -1;
+                game.StepUntil(() =>
+                {
+                    if (GamePlayScreen.AnimationState == Animation.Ice && blocks < 0)
+                        blocks = Blocks(screen);
+                    return blocks >= 0 && GamePlayScreen.AnimationState != Animation.Ice;
+                }, 1800, "the ice of tier " + tier);
+                Assert.True(blocks == Blocks(screen), "the ice landed over blocks:\n" + TestGame.Grid(screen));
+                game.StepUntil(() => TestGame.Field<bool>(screen, "attackTriggered" + tier) && GamePlayScreen.AnimationState == Animation.None,
+                    600, "the attack of tier " + tier + " to end");
+            }
+        }
+
         /// <summary>
         /// Brings the enemy timer near its first tier, plays pieces until the screen's first
         /// attack has fired and its animation is over, checks what the attack left, then plays two
@@ -330,6 +363,16 @@ namespace Acupwnture.Tests
                 if (grid[GamePlayScreen.GridHeight - 1, c] != Sand)
                     return false;
             return true;
+        }
+
+        // The blocks on the grid: every cell but the empty ones, sand and ice.
+        static int Blocks(GamePlayScreen screen)
+        {
+            int blocks = 0;
+            foreach (int cell in TestGame.Field<int[,]>(screen, "gridSize"))
+                if (cell >= 0 && cell != Sand && cell < Ice1)
+                    blocks++;
+            return blocks;
         }
 
         static bool Any(int[,] grid, int value)
